@@ -1,0 +1,248 @@
+#region Using directives
+
+using System;
+using System.Globalization;
+
+using Zentevik.EvvaVex.Private.Interfaces.Stable._101.DataAccess;
+
+#endregion
+
+namespace Zentevik.EvvaVex.Private.Base.Utilities.Dicom
+{
+	/// <summary>
+	/// <para>Build in type wrapping the Dicom TM format for time.</para>
+	/// <para>It may be formatted using a DICOM compliant format;</para>
+	/// <para>Or an extended format (for example: HH:mm).</para>
+	/// <para>Default format is DICOM TM.</para>
+	/// <para>Use the <see cref="Format"/> property to choose the right format.</para>
+	/// </summary>
+	[Serializable]
+	public class DicomTime : IFormattable, IComparable, IConvertible
+	{
+		#region Fields
+
+		DateTime dateTime = DateTime.MinValue;
+
+		#endregion
+
+		#region Static 
+
+		private static string[] dicomTimeFormat = new string[]{"HH",		  "HHmm",		 "HHmmss",		"HHmmss.f",		"HHmmss.ff",		"HHmmss.fff",		"HHmmss.ffff",		"HHmmss.fffff",		"HHmmss.ffffff",	
+																				"HH:mm",		"HH:mm:ss",		"HH:mm:ss.f",	"HH:mm:ss.ff",	"HH:mm:ss.fff",	"HH:mm:ss.ffff",	"HH:mm:ss.fffff",	"HH:mm:ss.ffffff"};
+		private static string defaultFormat;              
+		#endregion
+
+		#region Constructor
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		/// <param name="dicomTime">The DICOM time to store in this DicomTime.</param>
+		public DicomTime(string dicomTime)
+		{
+			if (!string.IsNullOrEmpty(dicomTime) && DateTimeUtil.IsCorrectTime(dicomTime))
+			{
+				dateTime = DateTime.ParseExact(dicomTime,
+				                               dicomTimeFormat,
+				                               CultureInfo.InvariantCulture,
+				                               DateTimeStyles.AllowTrailingWhite);
+			}
+		}
+		#endregion
+
+		#region Public Properties
+
+		/// <summary>
+		/// Specifies how DicomTime is going to be formatted in other classes (like ToString).
+		/// </summary>
+		static public string Format
+		{
+			get { return defaultFormat;}
+			set	{	defaultFormat = value;	}
+		}
+
+		#endregion
+
+		#region Public Methods
+
+		#region Overridden Override Function inherited from IFormattable
+
+		/// <summary>
+		/// Returns a formatted string of the date according to the format specified by the IFormatProvider.
+		/// </summary>
+		/// <param name="format">The format string according to which DicomTime will be formatted</param>
+		/// <param name="formatProvider">an IFormatProvider object retaining to the current culture</param>
+		/// <returns>The formatted string</returns>
+		public string ToString(string format, IFormatProvider formatProvider)
+		{
+			return (dateTime.ToString(format, formatProvider));
+		}
+
+		#endregion
+
+		#region Overridden Override Function inherited from IComparable
+
+		/// <summary>
+		/// the method compare the DicomTime object with another object. If the
+		/// other object is a DicomTime object, it compares the value of each. If
+		/// the other object is not a DicomTime object, it throws an ArgumentException
+		/// </summary>
+		/// <param name="dicomTimeObject">the object which will be compared to this one.</param>
+		/// <returns>
+		/// <para>A signed number indicating the relative values of the other object and this instance.</para>
+		/// <para>Less than zero: The other object is earlier than this instance.</para>
+		/// <para>Zero: This instance is the same as the object..</para>
+		/// <para>Greater than zero: The other object is later than this instance.</para>
+		/// </returns>
+		public int CompareTo(object dicomTimeObject)
+		{
+			if(dicomTimeObject is DicomTime)
+			{
+				DateTime aDateTime = ((DicomTime)dicomTimeObject).dateTime;
+				return aDateTime.CompareTo(this.dateTime);
+			}
+			throw new ArgumentException("Object is not a DicomDate");
+		}
+		#endregion
+
+		#region IConvertible Members
+
+		/// <summary>
+		/// Converts the wrapped time to an unsigned 64 bit integer.
+		/// </summary>
+		ulong IConvertible.ToUInt64(System.IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToUInt64(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a signed byte.
+		/// </summary>
+		sbyte IConvertible.ToSByte(System.IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToSByte(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a double.
+		/// </summary>
+		double IConvertible.ToDouble(System.IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToDouble(provider);
+		}
+
+		/// <summary>
+		/// Returns the wrapped time.
+		/// </summary>
+		DateTime IConvertible.ToDateTime(System.IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToDateTime(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a float.
+		/// </summary>
+		float IConvertible.ToSingle(System.IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToSingle(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a boolean.
+		/// </summary>
+		bool IConvertible.ToBoolean(System.IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToBoolean(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a signed 32 bit integer.
+		/// </summary>
+		int IConvertible.ToInt32(System.IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToInt32(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to an unsigned 16 bit integer.
+		/// </summary>
+		ushort IConvertible.ToUInt16(IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToUInt16(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a signed 16 bit integer.
+		/// </summary>
+		short IConvertible.ToInt16(IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToInt16(provider);
+		}
+
+		/// <summary>
+		/// Formats the wrapped time using the current <see cref="Format"/>.
+		/// </summary>
+		string IConvertible.ToString(IFormatProvider provider)
+		{
+			return this.dateTime.ToString(Format, provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a byte.
+		/// </summary>
+		byte IConvertible.ToByte(IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToByte(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a char.
+		/// </summary>
+		char IConvertible.ToChar(IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToChar(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a signed 64 bit integer.
+		/// </summary>
+		long IConvertible.ToInt64(IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToInt64(provider);
+		}
+
+		/// <summary>
+		/// Returns the type code for this instance.
+		/// </summary>
+		TypeCode IConvertible.GetTypeCode()
+		{
+			return ((IConvertible)this.dateTime).GetTypeCode();
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to a decimal.
+		/// </summary>
+		decimal IConvertible.ToDecimal(IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToDecimal(provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to the given type.
+		/// </summary>
+		object IConvertible.ToType(Type conversionType, IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToType(conversionType, provider);
+		}
+
+		/// <summary>
+		/// Converts the wrapped time to an unsigned 32 bit integer.
+		/// </summary>
+		uint IConvertible.ToUInt32(IFormatProvider provider)
+		{
+			return ((IConvertible)this.dateTime).ToUInt32(provider);
+		}
+        #endregion
+        #endregion
+	}
+}

@@ -1,0 +1,16 @@
+namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit {
+    using System.Xml.Serialization;
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "2.0.50727.3038")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum IHEYr4ActorStartStopApplicationAction {
+        
+        /// <remarks/>
+        Start,
+        
+        /// <remarks/>
+        Stop,
+    }
+}

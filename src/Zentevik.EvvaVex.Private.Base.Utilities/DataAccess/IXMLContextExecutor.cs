@@ -1,0 +1,9 @@
+using System.Xml;
+
+namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
+{ 
+    public interface IXMLContextExecutor
+    {
+        void Execute(XmlDocument xmlDoc);
+    }
+}
