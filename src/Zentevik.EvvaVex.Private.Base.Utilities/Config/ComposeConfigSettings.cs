@@ -7,8 +7,6 @@ using System.Globalization;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Private.Interfaces.Config.Setting;
-using Zentevik.EvvaVex.Private.Base.Utilities.Diagnostics;
-using Zentevik.EvvaVex.Private.Base.Utilities.XML;
 
 using Zentevik.EvvaVex.Public.Interfaces.Miscellaneous.Configuration;
 

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Zentevik.EvvaVex.Private.Base.Utilities.Trace;
 using Zentevik.EvvaVex.Public.Interfaces.Log;
 using System.Windows.Forms;
 using Zentevik.EvvaVex.Public.Utilities;

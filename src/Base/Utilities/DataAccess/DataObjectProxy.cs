@@ -668,7 +668,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
                 RemoveAttribute(to, tag);
             }
             if (from.HasAttribute(tag)) {
-                Zentevik.EvvaVex.Public.Utilities.DataItemsFactoryUtil.CopyAttribute(from as IDataObjectReadAccess, to as IDataObjectWriteAccess, tag);
+                DataItemsFactoryUtil.CopyAttribute(from as IDataObjectReadAccess, to as IDataObjectWriteAccess, tag);
             }
         }
         

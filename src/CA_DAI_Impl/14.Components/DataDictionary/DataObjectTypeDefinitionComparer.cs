@@ -28,7 +28,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             // If any is not IDataObjectTypeDefinition
             if (!(object1 is IDataObjectTypeDefinition) || !(object2 is IDataObjectTypeDefinition))
             {
-                return CompareResult.EQUAL;
+                return CompareResult.Equal;
             }
 
             string str1 = ((IDataObjectTypeDefinition)object1).Name;
@@ -38,14 +38,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
             if (result < 0)
             {
-                return CompareResult.SMALLER;
+                return CompareResult.Less;
             }
             else if (result > 0)
             {
-                return CompareResult.GREATER;
+                return CompareResult.Greater;
             }
 
-            return CompareResult.EQUAL;
+            return CompareResult.Equal;
         }
 
 

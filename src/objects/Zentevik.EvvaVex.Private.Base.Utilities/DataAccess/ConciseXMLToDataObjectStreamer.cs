@@ -197,11 +197,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			curDataObjectArray = null;
 		}
 
-		public IDataObject ReadDataObject(Stream stream)
+		public IDataObject ReadDataObject(System.IO.Stream stream)
 		{
 			return ReadDataObject(stream, null);
 		}
-		public IDataObject ReadDataObject(Stream stream, string baseUri)
+		public IDataObject ReadDataObject(System.IO.Stream stream, string baseUri)
 		{
 			Thread currentThread = Thread.CurrentThread;
 			CultureInfo sysSetCulture = currentThread.CurrentCulture;

@@ -553,7 +553,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// </summary>
         /// <param name="outStream">XML file output stream</param>
         /// <param name="dataObject">A data object.</param>
-        public void WriteDataObject(Stream outStream, IDataObject dataObject)
+        public void WriteDataObject(System.IO.Stream outStream, IDataObject dataObject)
         {
             rootDataObject = dataObject;
             CreateXMLDocument();
@@ -589,7 +589,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// </summary>
         /// <param name="outStream">XML file output stream</param>
         /// <param name="dataObject">A data object.</param>
-        public void WriteHierarchicalDataObject(Stream outStream, IHierarchicalDataObject dataObject)
+        public void WriteHierarchicalDataObject(System.IO.Stream outStream, IHierarchicalDataObject dataObject)
         {
             rootDataObject = dataObject;
             CreateXMLDocument();
@@ -627,7 +627,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// </summary>
         /// <param name="outStream">XML file output stream</param>
         /// <param name="dataObject">A data object.</param>
-        public void WritePersistentDataObject(Stream outStream, IPersistentDataObject dataObject)
+        public void WritePersistentDataObject(System.IO.Stream outStream, IPersistentDataObject dataObject)
         {
             rootDataObject = dataObject;
             CreateXMLDocument();

@@ -97,7 +97,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 		/// <returns>XMLFileType Enum containing file type.</returns>
 		/// <exception cref="System.Xml.XmlException">Thrown for all exceptions originating
 		/// from the System.Xml.XmlTextReader.</exception>
-		private static XMLFileType CheckXMLFileType(Stream stream, string baseUri)
+		private static XMLFileType CheckXMLFileType(System.IO.Stream stream, string baseUri)
 		{
 			XMLFileType type = XMLFileType.Unknown;
 

@@ -18,9 +18,7 @@ using Zentevik.EvvaVex.Public.Services.ServiceToolkit.Logging;
 using Zentevik.EvvaVex.Public.Services.ServiceToolkit.Logging.Logger;
 using Zentevik.EvvaVex.Public.Services.ServiceToolkit.Logging.Log4NetLogger;
 
-using Zentevik.EvvaVex.Private.Base.Utilities.ExceptionHandling;
 using Zentevik.EvvaVex.Private.Base.Utilities.Threading;
-using Zentevik.EvvaVex.Private.Base.Utilities.Security;
 
 using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.Brokering;

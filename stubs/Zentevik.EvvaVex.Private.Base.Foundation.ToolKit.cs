@@ -1,0 +1,11 @@
+// Stand-in for the platform assembly that holds namespace Zentevik.EvvaVex.Private.Base.Foundation.ToolKit:
+// only the members this library calls, declared in the shape its callers use.
+using System;
+
+namespace Zentevik.EvvaVex.Private.Base.Foundation.ToolKit
+{
+    /// <summary>Keeps this namespace present; the library imports it.</summary>
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the platform assembly that holds namespace Zentevik.EvvaVex.Private.Interfaces.Stream:
+// only the members this library calls, declared in the shape its callers use.
+using System;
+
+namespace Zentevik.EvvaVex.Private.Interfaces.Stream
+{
+    public partial interface ITextStreamable
+    {
+    }
+
+}

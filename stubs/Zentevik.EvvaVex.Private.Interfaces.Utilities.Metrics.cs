@@ -1,0 +1,15 @@
+// Stand-in for the platform assembly that holds namespace Zentevik.EvvaVex.Private.Interfaces.Utilities.Metrics:
+// only the members this library calls, declared in the shape its callers use.
+using System;
+
+namespace Zentevik.EvvaVex.Private.Interfaces.Utilities.Metrics
+{
+    public partial interface ICockpitInfoProvider
+    {
+    }
+
+    public partial interface ICpuUsage
+    {
+    }
+
+}

@@ -1,0 +1,11 @@
+// Stand-in for the platform assembly that holds namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Net:
+// only the members this library calls, declared in the shape its callers use.
+using System;
+
+namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Net
+{
+    /// <summary>Keeps this namespace present; the library imports it.</summary>
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -1,0 +1,61 @@
+// Stand-in for the platform assembly that holds namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Repository:
+// only the members this library calls, declared in the shape its callers use.
+using System;
+using System.Collections;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
+
+namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Repository
+{
+    public partial interface IDataRepository
+    {
+        /// <summary>Initialises the repository from its configuration object (may be null).</summary>
+        void Init(IDataObject configuration);
+
+        /// <summary>Opens a connection to the repository.</summary>
+        IDataRepositoryConnection ConnectToRepository();
+    }
+
+    public partial interface IDataRepositoryConnection
+    {
+        /// <summary>The root object of the repository's hierarchy.</summary>
+        IHierarchicalDataObject Root { get; }
+    }
+
+    public partial interface IDataStore
+    {
+        void StoreObject(IDataObject dataObject, IPersistentDataObject parent, out IPersistentDataObject storedObject);
+
+        void StoreObjects(IList dataObjectCltn, IPersistentDataObject parent, out IList storedObjectCltn);
+    }
+
+    public partial interface IDataDelete
+    {
+        void DeleteObject(IPersistentDataObject dataObject);
+
+        void DeleteObjects(IList dataObjectCltn, out IList deletedObjectCltn);
+    }
+
+    public partial interface IDataCreate
+    {
+        void CreateObject(IDataObject dataObject, IPersistentDataObject parent, out IPersistentDataObject createdObject);
+    }
+
+    public partial interface ISaveCache
+    {
+        void SaveCache();
+    }
+
+    public partial interface IManageCache
+    {
+        void ClearCache();
+    }
+
+    public partial interface IDataRepositoryFactory
+    {
+    }
+
+    public partial interface IDataRepositoryObjectTypeNotify
+    {
+    }
+
+}
