@@ -4,6 +4,13 @@ using System;
 
 namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Bulk
 {
+    /// <summary>Bulk data held in memory.</summary>
+    public partial interface IBulkDataMemory
+    {
+        /// <summary>Takes the given bytes as the bulk data.</summary>
+        void Init(byte[] bytes);
+    }
+
     /// <summary>Keeps this namespace present; the library imports it.</summary>
     internal static class NamespaceMarker
     {

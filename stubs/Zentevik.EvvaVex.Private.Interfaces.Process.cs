@@ -8,8 +8,16 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Process
     {
     }
 
+    /// <summary>Creates components by UCL, alias, class name or COM class id.</summary>
     public partial interface IFactory
     {
+        object CreateInstance(string ucl);
+        object CreateInstanceViaClassBroker(string ucl);
+        object CreateInstanceViaProcessBroker(string alias);
+        object CreateInstanceViaReflection(string className);
+        object CreateInstanceViaCom(string comClassID);
+        object CreateInstanceViaComInProcess(string comClassID);
+        object CreateInstanceViaComOutOfProcess(string comClassID);
     }
 
     public partial interface IPIIM2DICOMProcessor

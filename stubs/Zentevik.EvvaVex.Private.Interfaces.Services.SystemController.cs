@@ -8,4 +8,10 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Services.SystemController
     internal static class NamespaceMarker
     {
     }
+
+    /// <summary>The system controller's registration of components (reached as a remoting proxy).</summary>
+    public partial interface IRegisterComponent
+    {
+        void RegisterComponent(object component, object context);
+    }
 }

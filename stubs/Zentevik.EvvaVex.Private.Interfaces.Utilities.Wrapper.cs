@@ -4,8 +4,13 @@ using System;
 
 namespace Zentevik.EvvaVex.Private.Interfaces.Utilities.Wrapper
 {
+    /// <summary>Creates one wrapper instance.</summary>
+    public delegate object CreateObjectInstance();
+
+    /// <summary>Generates .NET wrappers for COM objects.</summary>
     public partial interface IWrapperGenerator
     {
+        CreateObjectInstance GetWrapperFor(object comObject, string wrapperTypeHint);
     }
 
 }

@@ -72,6 +72,12 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities
         public string Remark { get; }
     }
 
+    /// <summary>An object that carries its configuration data.</summary>
+    public partial interface IConfiguration
+    {
+        Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IDataObject ConfigurationData { get; }
+    }
+
     public partial interface ICollectionEvents
     {
     }
@@ -99,8 +105,49 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities
     {
     }
 
+    /// <summary>Creates COM objects from their class id, with their type information.</summary>
     public partial interface IRuntimeDerive
     {
+        object GetDecoratedClassObject(string classInstantiationId, bool inProc);
+    }
+
+    /// <summary>An object that decorates (wraps) another object.</summary>
+    public partial interface IDecorator
+    {
+        IDecorator SetDecoratedObject(object decoratedObject);
+        object GetDecoratedObject();
+    }
+
+    /// <summary>A server-side queue of events for one client; the client polls it.</summary>
+    public partial interface IQueuedEventsSource
+    {
+        /// <summary>Takes the queued messages (empty when none).</summary>
+        CallbackMessage[] Ping();
+
+        void Dispose();
+    }
+
+    /// <summary>A publisher that clients register with to get their events queued.</summary>
+    public partial interface IQueuedEventsRegisterClient
+    {
+        IQueuedEventsSource RegisterClient(MarshalByRefObject client);
+
+        void UnRegisterClient(MarshalByRefObject client);
+    }
+
+    /// <summary>One queued event: the delegate to call and its arguments.</summary>
+    [Serializable]
+    public partial class CallbackMessage
+    {
+        public Delegate callbackDelegate;
+
+        public object[] data;
+
+        public CallbackMessage(Delegate callbackDelegate, object[] data)
+        {
+            this.callbackDelegate = callbackDelegate;
+            this.data = data;
+        }
     }
 
 }

@@ -6,6 +6,8 @@ namespace Zentevik.EvvaVex.Private.Interfaces
 {
     public partial interface IAuditTrail
     {
+        /// <summary>Submits one audit trail record (an audit data object).</summary>
+        void Audit(Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IDataObjectReadAccess auditRecord);
     }
 
 }

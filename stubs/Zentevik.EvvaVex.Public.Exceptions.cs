@@ -8,4 +8,42 @@ namespace Zentevik.EvvaVex.Public.Exceptions
     internal static class NamespaceMarker
     {
     }
+
+    /// <summary>An operation failed; the message says what.</summary>
+    [Serializable]
+    public partial class FailException : Exception
+    {
+        public FailException(string message) : base(message) { }
+        public FailException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
+    /// <summary>A queue was cancelled: no element can be pushed or popped any more.</summary>
+    [Serializable]
+    public partial class QueueCancelledException : Exception
+    {
+        public QueueCancelledException(string message) : base(message) { }
+    }
+
+    /// <summary>A queue was stopped: it accepts no new elements.</summary>
+    [Serializable]
+    public partial class QueueStoppedException : Exception
+    {
+        public QueueStoppedException(string message) : base(message) { }
+    }
+
+    /// <summary>A component could not be initialized (e.g. its definitions could not be read).</summary>
+    [Serializable]
+    public partial class InitializationException : Exception
+    {
+        public InitializationException(string message) : base(message) { }
+        public InitializationException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
+    /// <summary>A broker could not create the object of an alias.</summary>
+    [Serializable]
+    public partial class BrokerObjectCreationException : Exception
+    {
+        public BrokerObjectCreationException(string message) : base(message) { }
+        public BrokerObjectCreationException(string message, Exception innerException) : base(message, innerException) { }
+    }
 }

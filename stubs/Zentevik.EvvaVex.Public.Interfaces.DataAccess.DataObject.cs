@@ -22,14 +22,6 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
     {
     }
 
-    public partial interface IDataAttributeCreate
-    {
-    }
-
-    public partial interface IDataAttributeDefinition
-    {
-    }
-
     public partial interface IDataAttributeValue
     {
     }
@@ -46,10 +38,6 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
     {
     }
 
-    public partial interface IDataObjectCreate
-    {
-    }
-
     public partial interface IDataObjectDictionaryAccess
     {
     }
@@ -63,10 +51,6 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
     }
 
     public partial interface IDataObjectReadAccess
-    {
-    }
-
-    public partial interface IDataObjectTypeDefinition
     {
     }
 
@@ -123,10 +107,6 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
     }
 
     public partial interface IPersistentDataObject
-    {
-    }
-
-    public partial interface IPkgDataObject
     {
     }
 

@@ -6,6 +6,18 @@ using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 
 namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Repository
 {
+    /// <summary>Raised when data objects of one object type were created, updated or deleted in a repository.</summary>
+    /// <param name="objectType">The object type concerned.</param>
+    /// <param name="roidCltn">The ROIDs of the objects concerned.</param>
+    public delegate void DataRepositoryObjectTypeEventHandler(string objectType, string[] roidCltn);
+
+    /// <summary>A repository on a volume that has a label (removable media).</summary>
+    public partial interface IGetVolumeLabel
+    {
+        /// <summary>The label of the volume; may throw an IOException.</summary>
+        string VolumeLabel { get; }
+    }
+
     public partial interface IDataRepository
     {
         /// <summary>Initialises the repository from its configuration object (may be null).</summary>

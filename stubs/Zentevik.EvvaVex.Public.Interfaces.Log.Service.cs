@@ -8,4 +8,10 @@ namespace Zentevik.EvvaVex.Public.Interfaces.Log.Service
     internal static class NamespaceMarker
     {
     }
+
+    /// <summary>Kind of a log entry.</summary>
+    public enum EventType
+    {
+        Informative = 0,
+    }
 }

@@ -4,8 +4,13 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Interfaces.Miscellaneous
 {
+    /// <summary>Creates objects by alias within one broker context.</summary>
     public partial interface IBroker
     {
+        string ContextName { get; }
+        object CreateInstance(string alias);
+        object CreateInstanceFromCache(string alias);
+        bool HasAlias(string alias);
     }
 
     public partial interface IContextAccess

@@ -8,4 +8,11 @@ namespace Zentevik.EvvaVex.Public.Interfaces.Viewing.ResourceManager
     internal static class NamespaceMarker
     {
     }
+
+    /// <summary>The viewing resource manager: the culture of the localized resources.</summary>
+    public partial interface IResourceManager
+    {
+        /// <summary>The culture that texts and formats are localized for.</summary>
+        System.Globalization.CultureInfo Culture { get; }
+    }
 }

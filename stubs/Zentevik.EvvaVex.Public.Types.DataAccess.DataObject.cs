@@ -4,6 +4,23 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Types.DataAccess.DataObject
 {
+    /// <summary>
+    /// A data object in binary streamed form, with the broker context and alias of the
+    /// input stream that reads it back.
+    /// </summary>
+    [Serializable]
+    public class BinaryDataObject
+    {
+        /// <summary>The streamed bytes.</summary>
+        public byte[] ByteBuffer { get; set; }
+
+        /// <summary>Broker context of the streamer that reads the bytes back.</summary>
+        public string BrokerContext { get; set; }
+
+        /// <summary>Broker alias of the input stream that reads the bytes back.</summary>
+        public string BrokerAlias { get; set; }
+    }
+
     /// <summary>Keeps this namespace present; the library imports it.</summary>
     internal static class NamespaceMarker
     {

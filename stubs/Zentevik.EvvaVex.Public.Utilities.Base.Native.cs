@@ -8,4 +8,20 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base.Native
     internal static class NamespaceMarker
     {
     }
+
+    /// <summary>High resolution timer. Stand-in: backed by System.Diagnostics.Stopwatch.</summary>
+    public class HighPerformanceTimer
+    {
+        /// <summary>Current tick count.</summary>
+        public long Now
+        {
+            get { return System.Diagnostics.Stopwatch.GetTimestamp(); }
+        }
+
+        /// <summary>Ticks per second.</summary>
+        public long Frequency
+        {
+            get { return System.Diagnostics.Stopwatch.Frequency; }
+        }
+    }
 }

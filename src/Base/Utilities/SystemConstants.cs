@@ -9,7 +9,7 @@ using Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
 {
-	public static class SystemConstants
+	public static partial class SystemConstants
 	{
 
 		// True iff this is production is in vigilantMode. In vigilantMode, clients will wait and try again when the server fails.

@@ -5,7 +5,6 @@ using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
 using Zentevik.EvvaVex.Private.Base.Utilities.Collections;
 using Zentevik.EvvaVex.Private.Interfaces.Stream;
 using Zentevik.EvvaVex.Public.Interfaces.Miscellaneous;
-using Zentevik.EvvaVex.Private.Base.Utilities.Diagnostics;
 
 using COx = Zentevik.EvvaVex.Private.Base.Utilities.Collections.OrderedCollection;
 using IOCx = Zentevik.EvvaVex.Private.Interfaces.Utilities.IOrderedCollection;

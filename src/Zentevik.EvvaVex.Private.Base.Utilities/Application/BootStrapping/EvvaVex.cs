@@ -17,7 +17,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping {
 	/// The known tokens are read on demand from a txt file registered as embedded resource.
 	/// </summary>
 	[System.Diagnostics.DebuggerStepThrough()]
-	internal class EvvaVex {
+	internal partial class EvvaVex {
 		private const string dynamicAssemblyName = "Anonymously Hosted DynamicMethods Assembly";
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

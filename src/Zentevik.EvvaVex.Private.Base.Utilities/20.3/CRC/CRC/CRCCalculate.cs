@@ -110,7 +110,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.CRC
 		/// </summary>
 		/// <param name="stream">Input stream</param>
 		/// <returns>UInt64 which represents the CRC for the stream sent in.</returns>
-		public virtual ulong CalculateCRCForStream(Stream stream)
+		public virtual ulong CalculateCRCForStream(System.IO.Stream stream)
 		{
             if (stream == null)
             {

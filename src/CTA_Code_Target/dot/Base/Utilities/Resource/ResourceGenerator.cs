@@ -53,7 +53,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.ResourceGenerator {
 						string line;
 						 while((line = reader.ReadLine()) != null) {
 							if(string.IsNullOrEmpty(line) == false && line.StartsWith("#") == false && line.StartsWith("//") == false) {
-								DirectoryInfo dir = new DirectoryInfo(Path.GetDirectoryName(line));
+								DirectoryInfo dir = new DirectoryInfo(Path.GetDirectoryName(Path.GetFullPath(line)));
 								FileInfo [] files = dir.GetFiles(Path.GetFileName(line));
 								for(int i=0; i<files.Length; i++) {
 									this.list.Add(files[i].FullName);

@@ -26,6 +26,18 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 		/// comment character
 		const byte CT_COMMENT = 16;
 
+		/// token type: the end of the input has been read
+		public const int TT_EOF = -1;
+
+		/// token type: a number has been read, its value is in Nval
+		public const int TT_NUMBER = -2;
+
+		/// token type: a word has been read, its contents are in Sval
+		public const int TT_WORD = -3;
+
+		/// token type: the end of a line has been read (only if EOLs are significant)
+		public const int EOL = 10;
+
 		private System.IO.TextReader input;
 		private char[] buf;
 		private bool pushedBack;

@@ -387,7 +387,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections {
         private static UInt32[] keys = new uint[initialSize];
         private static readonly ArrayCacheExactSize<T> cache = new ArrayCacheExactSize<T>();
         private bool isClass;
-        private UIntKeyDictionary<ArrayCacheInternal<T>> caches = new UIntKeyDictionary<ArrayCacheInternal<T>>(initialSize);
+        private UIntKeyArrayDictionary<ArrayCacheInternal<T>> caches = new UIntKeyArrayDictionary<ArrayCacheInternal<T>>(initialSize);
         private ArrayCacheExactSize() {
             this.isClass = typeof(T).IsClass;
             ArrayCacheCleanup.AddCleanupClass(this);
@@ -421,10 +421,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections {
         #endregion
 
         internal ArrayCacheInternal<T> GetCache(int size) {
-            ArrayCacheInternal<T> cache = this.caches[size];
+            ArrayCacheInternal<T> cache = this.caches[(uint)size];
             if (cache == null) {
                 lock (this.caches) {
-                    cache = this.caches[size];
+                    cache = this.caches[(uint)size];
                     if (cache == null) {
                         cache = new ArrayCacheInternal<T>(size);
                         this.caches[(uint)size] = cache;

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Diagnostics;
-using Zentevik.EvvaVex.Private.Base.Utilities.Util;
 using Zentevik.EvvaVex.Private.Base.Utilities.Config;
 using Zentevik.EvvaVex.Private.Base.Utilities.Logging;
 

@@ -1,0 +1,309 @@
+// Stand-in for the platform's data-object interfaces (data objects, their access interfaces,
+// attributes and attribute values): only the members this library calls.
+// PMS value representations (pmsVR) are the codes of PmsRepresentation; DICOM value
+// representations (dicomVR) are the codes of DicomRepresentation; -1 means undefined.
+using System.Collections;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.Bulk;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
+
+namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
+{
+    #region Data objects
+
+    /// <summary>A data object: a typed set of attributes, each identified by its tag.</summary>
+    public partial interface IDataObject
+    {
+        /// <summary>The object type name (from the dictionary), e.g. "Patient".</summary>
+        string Type { get; }
+
+        /// <summary>Sets the object type; the object is emptied.</summary>
+        void Init(string objectType);
+
+        /// <summary>Whether the object type is the given type or one of its sub types.</summary>
+        bool IsKindOfType(string objectType);
+
+        /// <summary>The number of attributes present.</summary>
+        int NumberOfAttributes { get; }
+
+        /// <summary>The tags of the attributes present.</summary>
+        uint[] AttributeTags { get; }
+
+        /// <summary>The attributes present (<see cref="IDataAttribute"/>).</summary>
+        IList Attributes { get; }
+
+        /// <summary>Whether an attribute with the tag is present (with or without value).</summary>
+        bool HasAttribute(uint tag);
+
+        /// <summary>The attribute with the tag, or null if absent.</summary>
+        IDataAttribute GetAttribute(uint tag);
+
+        /// <summary>The value of the attribute with the tag, or null if absent or without value.</summary>
+        IDataAttributeValue GetAttributeValue(uint tag);
+
+        /// <summary>Removes the attribute with the tag, if present.</summary>
+        void RemoveTag(uint tag);
+
+        /// <summary>Sets the attribute with the tag present without a value.</summary>
+        void SetAttributeNoValue(uint tag, int pmsVR, int dicomVR);
+
+        /// <summary>Sets the attribute with the tag to the value.</summary>
+        void SetAttributeValue(uint tag, int pmsVR, int dicomVR, IDataAttributeValue value);
+
+        /// <summary>Sets the attribute with the tag to nested data objects.</summary>
+        void SetDataObject(uint tag, int pmsVR, int dicomVR, IDataObject[] values);
+    }
+
+    /// <summary>Typed reading of attribute values: each returns all values of the tag (null if absent).</summary>
+    public partial interface IDataObjectReadAccess
+    {
+        byte[] GetByte(uint tag);
+        short[] GetInt16(uint tag);
+        ushort[] GetUInt16(uint tag);
+        int[] GetInt32(uint tag);
+        uint[] GetUInt32(uint tag);
+        long[] GetInt64(uint tag);
+        float[] GetSingle(uint tag);
+        double[] GetDouble(uint tag);
+        string[] GetString(uint tag);
+        string[] GetDataROID(uint tag);
+        IDataObject[] GetDataObject(uint tag);
+        IBulkData[] GetBulkData(uint tag);
+    }
+
+    /// <summary>Typed writing of attribute values, with their PMS and DICOM value representation.</summary>
+    public partial interface IDataObjectWriteAccess
+    {
+        void SetByte(uint tag, int pmsVR, int dicomVR, byte[] values);
+        void SetInt16(uint tag, int pmsVR, int dicomVR, short[] values);
+        void SetUInt16(uint tag, int pmsVR, int dicomVR, ushort[] values);
+        void SetInt32(uint tag, int pmsVR, int dicomVR, int[] values);
+        void SetUInt32(uint tag, int pmsVR, int dicomVR, uint[] values);
+        void SetInt64(uint tag, int pmsVR, int dicomVR, long[] values);
+        void SetSingle(uint tag, int pmsVR, int dicomVR, float[] values);
+        void SetDouble(uint tag, int pmsVR, int dicomVR, double[] values);
+        void SetString(uint tag, int pmsVR, int dicomVR, string[] values);
+        void SetDataROID(uint tag, int pmsVR, int dicomVR, string[] values);
+        void SetDataObject(uint tag, int pmsVR, int dicomVR, IDataObject[] values);
+        void SetBulkData(uint tag, int pmsVR, int dicomVR, IBulkData[] values);
+
+        /// <summary>Removes the attribute with the tag, if present.</summary>
+        void RemoveTag(uint tag);
+    }
+
+    /// <summary>Setting attributes as attribute values.</summary>
+    public partial interface IDataObjectAttributeModify
+    {
+        void SetAttributeNoValue(uint tag, int pmsVR, int dicomVR);
+        void SetAttributeValue(uint tag, int pmsVR, int dicomVR, IDataAttributeValue value);
+    }
+
+    /// <summary>Modifying the attribute set of a data object.</summary>
+    public partial interface IDataObjectModify
+    {
+        void AddAttribute(IDataAttribute attribute);
+        void RemoveTag(uint tag);
+        IDataObject[] GetDataObject(uint tag);
+    }
+
+    /// <summary>Dictionary information about a data object and its attributes.</summary>
+    public partial interface IDataObjectDictionaryAccess
+    {
+        IDataObjectTypeDefinition ObjectTypeDefinition { get; }
+        IDataAttributeDefinition GetAttributeDefinition(uint tag);
+        int GetPMSRepresentation(uint tag);
+        int GetDICOMRepresentation(uint tag);
+        string GetName(uint tag);
+    }
+
+    /// <summary>An object that knows the dictionary it was made with.</summary>
+    public partial interface IGetDataDictionary
+    {
+        IDataDictionary Dictionary { get; }
+    }
+
+    /// <summary>A data object in a parent/children hierarchy.</summary>
+    public partial interface IHierarchicalDataObject : IDataObject
+    {
+        /// <summary>The parent, or null for the top.</summary>
+        IHierarchicalDataObject Parent { get; }
+
+        /// <summary>The children (<see cref="IHierarchicalDataObject"/>).</summary>
+        IList Children { get; }
+
+        /// <summary>The children of the given type (or a sub type).</summary>
+        IList GetChildrenOfType(string objectType);
+
+        /// <summary>Takes type and attributes of the given data object.</summary>
+        void InitFrom(IDataObject dataObject);
+    }
+
+    /// <summary>Building a hierarchy.</summary>
+    public partial interface IHierarchicalDataObjectModify : IHierarchicalDataObject
+    {
+        new IHierarchicalDataObject Parent { get; set; }
+        void AddChild(IHierarchicalDataObject child);
+    }
+
+    /// <summary>A data object stored in a repository, identified by its ROID.</summary>
+    public partial interface IPersistentDataObject : IHierarchicalDataObject
+    {
+        string ROID { get; }
+    }
+
+    /// <summary>Creates data objects of a type.</summary>
+    public partial interface IDataObjectFactory
+    {
+        IDataObject CreateDataObject(string objectType);
+    }
+
+    #endregion
+
+    #region Attributes and values
+
+    /// <summary>One attribute: tag, value representations and value.</summary>
+    public partial interface IDataAttribute
+    {
+        uint Tag { get; }
+        int PMSRepresentation { get; }
+        int DICOMRepresentation { get; }
+
+        /// <summary>The value, or null if the attribute has no value.</summary>
+        IDataAttributeValue Value { get; }
+
+        /// <summary>Number of value elements (1 for a scalar, 0 without value).</summary>
+        int NrOfElements { get; }
+
+        /// <summary>The nested data objects of a data object (array) attribute.</summary>
+        IDataObject[] DataObject { get; }
+
+        void Init(uint tag);
+        void InitFrom(IDataAttribute source);
+    }
+
+    /// <summary>A value of an attribute: a scalar, an array, a data object or bulk data.</summary>
+    public partial interface IDataAttributeValue
+    {
+        /// <summary>Number of elements (1 for a scalar).</summary>
+        int NrOfElements { get; }
+
+        /// <summary>Takes the value of another value; null makes it empty.</summary>
+        void InitFrom(IDataAttributeValue source);
+
+        /// <summary>Compares with another value.</summary>
+        CompareResult Compare(IDataAttributeValue other);
+    }
+
+    public partial interface IString : IDataAttributeValue { string Value { get; set; } }
+    public partial interface IInt16 : IDataAttributeValue { short Value { get; set; } }
+    public partial interface IUInt16 : IDataAttributeValue { ushort Value { get; set; } }
+    public partial interface IInt32 : IDataAttributeValue { int Value { get; set; } }
+    public partial interface IUInt32 : IDataAttributeValue { uint Value { get; set; } }
+    public partial interface IInt64 : IDataAttributeValue { long Value { get; set; } }
+    public partial interface ISingle : IDataAttributeValue { float Value { get; set; } }
+    public partial interface IDouble : IDataAttributeValue { double Value { get; set; } }
+    public partial interface IDataROID : IDataAttributeValue { string Value { get; set; } }
+
+    // Array values all share one shape: Init(count), this[i], get_Element(i),
+    // GetElementsRange(first, last) and SetElementsRange(first, last, values) (bounds inclusive).
+
+    public partial interface IByteArray : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        byte this[int index] { get; set; }
+        byte get_Element(int index);
+        byte[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, byte[] values);
+    }
+
+    public partial interface IInt16Array : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        short this[int index] { get; set; }
+        short get_Element(int index);
+        short[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, short[] values);
+    }
+
+    public partial interface IUInt16Array : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        ushort this[int index] { get; set; }
+        ushort get_Element(int index);
+        ushort[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, ushort[] values);
+    }
+
+    public partial interface IInt32Array : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        int this[int index] { get; set; }
+        int get_Element(int index);
+        int[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, int[] values);
+    }
+
+    public partial interface IUInt32Array : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        uint this[int index] { get; set; }
+        uint get_Element(int index);
+        uint[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, uint[] values);
+    }
+
+    public partial interface IInt64Array : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        long this[int index] { get; set; }
+        long get_Element(int index);
+        long[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, long[] values);
+    }
+
+    public partial interface ISingleArray : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        float this[int index] { get; set; }
+        float get_Element(int index);
+        float[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, float[] values);
+    }
+
+    public partial interface IDoubleArray : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        double this[int index] { get; set; }
+        double get_Element(int index);
+        double[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, double[] values);
+    }
+
+    public partial interface IStringArray : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        string this[int index] { get; set; }
+        string get_Element(int index);
+        string[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, string[] values);
+    }
+
+    public partial interface IDataROIDArray : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        string this[int index] { get; set; }
+        string get_Element(int index);
+        string[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, string[] values);
+    }
+
+    public partial interface IDataObjectArray : IDataAttributeValue
+    {
+        void Init(int nrOfElements);
+        IDataObject this[int index] { get; set; }
+        IDataObject get_Element(int index);
+        IDataObject[] GetElementsRange(int first, int last);
+        void SetElementsRange(int first, int last, IDataObject[] values);
+    }
+
+    #endregion
+}
