@@ -4,6 +4,13 @@ using System;
 
 namespace Zentevik.EvvaVex.Private.InformationModels
 {
+    /// <summary>Locates the assembly that holds the information models' resources (the data dictionary files).</summary>
+    public static class InfoModelResourceLocator
+    {
+        /// <summary>The assembly whose manifest resources are the information models' files: the one that defines this class.</summary>
+        public static readonly System.Reflection.Assembly assembly = typeof(InfoModelResourceLocator).Assembly;
+    }
+
     public partial interface IPkgDataDictionaryFactory
     {
     }

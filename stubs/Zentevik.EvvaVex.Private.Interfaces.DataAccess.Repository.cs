@@ -4,46 +4,6 @@ using System;
 
 namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository
 {
-    /// <summary>The kind of storage behind a repository.</summary>
-    public enum RepositoryType
-    {
-        Unknown = 0,
-        Database = 1,
-        DicomFile = 2,
-        Media = 3,
-        MagneticDisk = 4,
-        DicomMod = 5,
-        Network = 6,
-    }
-
-    /// <summary>How fast a repository can be read.</summary>
-    public enum RepositorySpeed
-    {
-        Unknown = 0,
-        Fast = 1,
-        Medium = 2,
-        Slow = 3,
-    }
-
-    /// <summary>The level of an object type in the patient hierarchy; compared with &lt; and &gt;:
-    /// a smaller value is higher in the hierarchy (closer to the root).</summary>
-    public enum ObjectTypeLevel
-    {
-        None = 0,
-        Undefined = 1,
-        Unknown = 2,
-        RootLevel = 3,
-        PatientLevel = 4,
-        StudyLevel = 5,
-        ExaminationLevel = 6,
-        SeriesLevel = 7,
-        OtherNonLeaf = 8,
-        OtherLeaf = 9,
-        Instances = 10,
-        Instance = 11,
-        Frame = 12,
-    }
-
     /// <summary>The kind of medium a repository stores on.</summary>
     public enum RepositoryType
     {

@@ -6,6 +6,16 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess
     /// <summary>Tag helpers.</summary>
     public static partial class Tag
     {
+        /// <summary>The character of one digit in the given radix (2..36), lower case like Java's Character.forDigit; '\0' when the digit or radix is out of range.</summary>
+        public static char CharacterForDigit(uint digit, int radix)
+        {
+            if (radix < 2 || radix > 36 || digit >= (uint)radix)
+            {
+                return '\0';
+            }
+            return digit < 10 ? (char)('0' + digit) : (char)('a' + (digit - 10));
+        }
+
         /// <summary>Formats a tag as "(gggg,eeee)" in hexadecimal.</summary>
         public static string ToString(uint tag)
         {

@@ -15,6 +15,9 @@ namespace Zentevik.EvvaVex.Public.Exceptions
     {
         public FailException(string message) : base(message) { }
         public FailException(string message, Exception innerException) : base(message, innerException) { }
+
+        /// <summary>A number identifying the failure for its handler (0 when not set).</summary>
+        public int ErrorCode { get; set; }
     }
 
     /// <summary>A queue was cancelled: no element can be pushed or popped any more.</summary>

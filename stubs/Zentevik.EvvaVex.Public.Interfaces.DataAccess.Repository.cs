@@ -62,8 +62,10 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Repository
         void ClearCache();
     }
 
+    /// <summary>Creates data repositories by id.</summary>
     public partial interface IDataRepositoryFactory
     {
+        IDataRepository CreateDataRepository(string repositoryID);
     }
 
     public partial interface IDataRepositoryObjectTypeNotify

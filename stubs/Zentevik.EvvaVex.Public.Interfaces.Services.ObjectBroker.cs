@@ -4,8 +4,10 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Interfaces.Services.ObjectBroker
 {
+    /// <summary>Hands out (remote) objects described by a data object.</summary>
     public partial interface IObjectBroker
     {
+        object GetObject(Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IDataObject brokerData);
     }
 
 }

@@ -138,7 +138,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream.Csv
                 }
                 catch (Exception e)
                 {
-                    Log.LogInfoAlways(LogEvent.io, "Exception when closing input StreamReader", e);
+                    Log.LogInfoAlways(Utilities.Stream.LogEvent.io, "Exception when closing input StreamReader", e);
                 }
                 input = null;
             }

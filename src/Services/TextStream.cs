@@ -118,12 +118,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream
 					if (i == EVTokenizer.TT_WORD)
 					{
                         int convertedInt = int.Parse(tokenizer.Sval, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture);
-                        string convertedString = Convert.ToString(convertedInt, 16);
+                        string convertedString = System.Convert.ToString(convertedInt, 16);
                         return convertedString;
 					}
 					if (i == EVTokenizer.TT_NUMBER)
 					{
-                        return Convert.ToString(tokenizer.Nval);
+                        return System.Convert.ToString(tokenizer.Nval);
                     }
 				}
 				catch(IOException e)

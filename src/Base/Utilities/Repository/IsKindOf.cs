@@ -7,7 +7,6 @@ using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
 using Zentevik.EvvaVex.Private.Base.Utilities.Config;
-using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess.ConfigurationListeners;
 using Zentevik.EvvaVex.Private.Base.Utilities.Logging;
 using Zentevik.EvvaVex.Public.Types.DataAccess;
 using Zentevik.EvvaVex.Private.Interfaces.DataAccess.InformationModels;

@@ -716,7 +716,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
             try
             {
-                return (TValue)Convert.ChangeType(value, typeof(TValue));
+                return (TValue)System.Convert.ChangeType(value, typeof(TValue));
             }
             catch (InvalidCastException exception)
             {

@@ -1097,7 +1097,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
                     {
                         IDataObjectWriteAccess userNameDOWA = (IDataObjectWriteAccess)AuditTrailUtil.CreateAuditDataObject("UserType");
                         DataItemsFactoryUtil.SetIString(userNameDOWA, SCUAttributeID.USER_NAME, userName);
-                        DataItemsFactoryUtil.SetIDataObject((IDataObjectWriteAccess)(object)instanceActionDO, SCUAttributeID.USER_INFO, userNameDOWA);
+                        DataItemsFactoryUtil.SetIDataObject((IDataObjectWriteAccess)(object)instanceActionDO, SCUAttributeID.USER_INFO, (IDataObject)userNameDOWA);
                     }
                     DataItemsFactoryUtil.SetIInt32(ihedoWriteAccess, SCUAttributeID.EVENT_OUTCOME_INDICATOR, EventOutcomeIndicator);
                     if (isinstancesDeletedType)
@@ -1117,7 +1117,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
                         {
                             IDataObjectWriteAccess userNameDOWA = (IDataObjectWriteAccess)AuditTrailUtil.CreateAuditDataObject("UserType");
                             DataItemsFactoryUtil.SetIString(userNameDOWA, SCUAttributeID.USER_NAME, userName);
-                            DataItemsFactoryUtil.SetIDataObject((IDataObjectWriteAccess)(object)instanceActionDO, SCUAttributeID.USER_INFO, userNameDOWA);
+                            DataItemsFactoryUtil.SetIDataObject((IDataObjectWriteAccess)(object)instanceActionDO, SCUAttributeID.USER_INFO, (IDataObject)userNameDOWA);
                         }
                     }
                     else if (String.Compare(auditRecordType, "BeginStoringInstancesObject", true) == 0)

@@ -450,7 +450,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
             try
             {
-                return Convert.ToUInt32(key);
+                return System.Convert.ToUInt32(key);
             }
             catch (InvalidCastException e)
             {
@@ -467,7 +467,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
             try
             {
-                return (TValue)Convert.ChangeType(value, typeof(TValue));
+                return (TValue)System.Convert.ChangeType(value, typeof(TValue));
             }
             catch (InvalidCastException e)
             {
@@ -1201,7 +1201,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
 			try
 			{
-				return Convert.ToUInt32(key);
+				return System.Convert.ToUInt32(key);
 			}
 			catch (InvalidCastException e)
 			{

@@ -459,8 +459,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
 				xmlTextWriter.WriteStartDocument();
 				xmlTextWriter.WriteStartElement(assembliesElement);
 				int noOfAssemblies = assemblyNameArray.Count;
-				xmlTextWriter.WriteAttributeString(numberOfAssembliesAttribute, Convert.ToString(noOfAssemblies));
-				xmlTextWriter.WriteAttributeString(numberOfNamespacesAttribute, Convert.ToString(noOfNameSpaces));
+				xmlTextWriter.WriteAttributeString(numberOfAssembliesAttribute, System.Convert.ToString(noOfAssemblies));
+				xmlTextWriter.WriteAttributeString(numberOfNamespacesAttribute, System.Convert.ToString(noOfNameSpaces));
 
 				foreach (string assemblyName in assemblyNameArray)
 				{
@@ -470,7 +470,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
 					if (arrayList == null)
 						arrayList = new ArrayList();
 					int nameSpaces = arrayList.Count;
-					xmlTextWriter.WriteAttributeString(numberOfNamespacesAttribute, Convert.ToString(nameSpaces));
+					xmlTextWriter.WriteAttributeString(numberOfNamespacesAttribute, System.Convert.ToString(nameSpaces));
 					foreach (string namespaceName in arrayList)
 					{
 						xmlTextWriter.WriteStartElement(namespaceElement);

@@ -340,7 +340,7 @@ public sealed class UIntKeyHashtable : IDictionary
 		{
 			try 
 			{
-				return Convert.ToUInt32(key);
+				return System.Convert.ToUInt32(key);
 			}
 			catch (System.InvalidCastException e)
 			{
