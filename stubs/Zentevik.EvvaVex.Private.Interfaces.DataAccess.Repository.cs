@@ -1,6 +1,7 @@
 // Stand-in for the platform assembly that holds namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository:
 // only the members this library calls, declared in the shape its callers use.
 using System;
+using System.Collections;
 
 namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository
 {
@@ -49,10 +50,27 @@ namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository
 
     public partial interface IRepositoryDefinition
     {
+        /// <summary>The ID of the repository in the configuration.</summary>
+        string RepositoryID { get; }
+    }
+
+    /// <summary>Makes repository clients; lists the repositories it knows.</summary>
+    public partial interface IRepositoryClientFactory
+    {
+        /// <summary>The definitions (IRepositoryDefinition) of the known repositories, or null.</summary>
+        IList RepositoryDefinitions();
+    }
+
+    /// <summary>Tells whether full access to objects is cheap.</summary>
+    public partial interface ICheapAccess
+    {
+        bool FullAccessCheap { get; }
     }
 
     public partial interface IStorableObject
     {
+        /// <summary>The client of the repository the object is stored in.</summary>
+        IRepositoryClient RepositoryClient { get; }
     }
 
 }

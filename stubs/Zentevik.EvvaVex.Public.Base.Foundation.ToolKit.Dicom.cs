@@ -7,7 +7,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dicom
 {
     /// <summary>
     /// Generates unique DICOM UIDs below the implementation class UID root:
-    /// root "." serial digits "." time stamp "." process id "." counter, at most 64 characters.
+    /// root "." serial digits "." UTC time stamp "." process id "." counter, at most 64 characters.
     /// </summary>
     public static class DicomUIDGenerator
     {
@@ -39,7 +39,11 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dicom
                 long n = Interlocked.Increment(ref counter);
                 string uid = root + "." + DateTime.UtcNow.ToString("yyyyMMddHHmmss") + "." +
                              System.Diagnostics.Process.GetCurrentProcess().Id + "." + n;
-                return uid.Length <= MaxUidLength ? uid : uid.Substring(0, MaxUidLength).TrimEnd('.');
+                if (uid.Length > MaxUidLength)
+                {
+                    throw new InvalidOperationException("UID root '" + root + "' leaves no room for a unique UID of at most 64 characters");
+                }
+                return uid;
             }
         }
 

@@ -20,6 +20,30 @@ namespace Zentevik.EvvaVex.Public.Exceptions
         public int ErrorCode { get; set; }
     }
 
+    /// <summary>A requested item (object type, attribute, definition, configuration) is not present.</summary>
+    [Serializable]
+    public partial class NotPresentException : Exception
+    {
+        public NotPresentException(string message) : base(message) { }
+        public NotPresentException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
+    /// <summary>An object or value violates a constraint of the operation.</summary>
+    [Serializable]
+    public partial class InConstraintException : Exception
+    {
+        public InConstraintException(string message) : base(message) { }
+        public InConstraintException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
+    /// <summary>Not enough resources (memory, handles, connections, disk) to carry out the operation.</summary>
+    [Serializable]
+    public partial class NotEnoughResourcesException : Exception
+    {
+        public NotEnoughResourcesException(string message) : base(message) { }
+        public NotEnoughResourcesException(string message, Exception innerException) : base(message, innerException) { }
+    }
+
     /// <summary>A queue was cancelled: no element can be pushed or popped any more.</summary>
     [Serializable]
     public partial class QueueCancelledException : Exception

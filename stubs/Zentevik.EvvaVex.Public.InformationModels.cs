@@ -4,8 +4,16 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.InformationModels
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
+    /// <summary>
+    /// PMS value representation codes by the name of the value kind, as the configuration code passes
+    /// them to SetAttributeValue/SetString (INTEGER is the Int32 code 5, STRING the String code 15,
+    /// ITEM the data object code 19; OB is used for the string arrays of SOP/transfer-syntax pairs: 16).
+    /// </summary>
+    public static partial class PMSRepresentation
     {
+        public const int INTEGER = 5;
+        public const int STRING = 15;
+        public const int OB = 16;
+        public const int ITEM = 19;
     }
 }

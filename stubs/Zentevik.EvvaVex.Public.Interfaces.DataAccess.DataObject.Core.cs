@@ -1,13 +1,49 @@
 // Stand-in for the platform's data-object interfaces (data objects, their access interfaces,
 // attributes and attribute values): only the members this library calls.
 // PMS value representations (pmsVR) are the codes of PmsRepresentation; DICOM value
-// representations (dicomVR) are the codes of DicomRepresentation; -1 means undefined.
+// representations (dicomVR) are DICOM VR codes, only stored and reported here; -1 means undefined.
 using System.Collections;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.Bulk;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
 
 namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
 {
+    #region Value representations
+
+    /// <summary>
+    /// The PMS value representations: the kind of value an attribute holds. These are the codes
+    /// that data objects, attributes and attribute definitions report as their PMS representation.
+    /// </summary>
+    public enum PmsRepresentation
+    {
+        UNDEFINED = -1,
+        BYTE_ARRAY = 0,
+        INT16 = 1,
+        INT16_ARRAY = 2,
+        UINT16 = 3,
+        UINT16_ARRAY = 4,
+        INT32 = 5,
+        INT32_ARRAY = 6,
+        UINT32 = 7,
+        UINT32_ARRAY = 8,
+        INT64 = 9,
+        INT64_ARRAY = 10,
+        SINGLE = 11,
+        SINGLE_ARRAY = 12,
+        DOUBLE = 13,
+        DOUBLE_ARRAY = 14,
+        STRING = 15,
+        STRING_ARRAY = 16,
+        DATA_ROID = 17,
+        DATA_ROID_ARRAY = 18,
+        DATA_OBJECT = 19,
+        DATA_OBJECT_ARRAY = 20,
+        BULK_DATA = 21,
+        BYTE_ARRAY_BINARY = 22,
+    }
+
+    #endregion
+
     #region Data objects
 
     /// <summary>A data object: a typed set of attributes, each identified by its tag.</summary>

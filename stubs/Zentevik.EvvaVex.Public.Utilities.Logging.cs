@@ -8,4 +8,11 @@ namespace Zentevik.EvvaVex.Public.Utilities.Logging
     internal static class NamespaceMarker
     {
     }
+
+    /// <summary>The parts of the system that log messages with predefined texts.</summary>
+    public enum Originator
+    {
+        /// <summary>The network of the system.</summary>
+        SystemNetwork = 1,
+    }
 }

@@ -128,7 +128,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping
             if (LogEvent.wallLoaderFiles.isOn)
                 Log.LogInfo( LogEvent.wallLoaderFiles, "Loading Wall from " + fileName ) ;            
             try {
-                using ( Stream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read)) {
+                using ( System.IO.Stream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read)) {
                     using (StreamReader reader = new StreamReader(fs, Encoding.UTF7)) {
                         activeWall = Wall.RootGetWall();
                         int lineno = 1;

@@ -7,6 +7,7 @@ using Zentevik.EvvaVex.Public.Utilities.Logging;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
 {
+  using Stream = System.IO.Stream;
   /// <summary>
   /// Throttle support for any network streams.
   /// </summary>

@@ -149,7 +149,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 					System.Text.StringBuilder sb = new System.Text.StringBuilder();
 					sb.Append(Thread.CurrentThread.Name);
 					sb.Append("(");
-					sb.Append((Convert.ToString(hash, 16)));
+					sb.Append((System.Convert.ToString(hash, 16)));
 					sb.Append(") is a MTA thread");
 					Log.LogInfo(LogEvent.mtaThreadUtil, sb.ToString());
 				}
@@ -164,7 +164,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 						System.Text.StringBuilder sb = new System.Text.StringBuilder();
 						sb.Append(Thread.CurrentThread.Name);
 						sb.Append("(");
-						sb.Append((Convert.ToString(hash, 16)));
+						sb.Append((System.Convert.ToString(hash, 16)));
 						sb.Append(") is a STA thread, when checking for MTA");
 						Log.LogInfo(LogEvent.mtaThreadUtil, sb.ToString());
 					}
@@ -177,7 +177,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 						System.Text.StringBuilder sb = new System.Text.StringBuilder();
 						sb.Append(Thread.CurrentThread.Name);
 						sb.Append("@");
-						sb.Append((Convert.ToString(hash, 16)));
+						sb.Append((System.Convert.ToString(hash, 16)));
 						sb.Append("is not a COM aware thread");
 						Log.LogInfo(LogEvent.unknownApartmentState, sb.ToString());
 					}

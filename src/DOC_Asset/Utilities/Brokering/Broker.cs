@@ -102,6 +102,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
         private static bool definitionsLoaded = false;
 
         /// <summary>
+        /// True while the definitions are read.</summary>
+        private static bool loadingDefinitions = false;
+
+        /// <summary>
         /// Objects created by <see cref="GetSingleton"/>, by class name: one per process.</summary>
         private static readonly Dictionary<string, object> singletons = new Dictionary<string, object>(StringComparer.Ordinal);
 
@@ -157,7 +161,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
                 {
                     string parent = contextName == BrokerConstants.defaultContext ? null : BrokerConstants.defaultContext;
                     broker = new Broker(new BrokerContext(contextName, parent));
-                    contextTable[contextName] = broker;
+                    // A context asked for while the definitions are read (by code the reading runs)
+                    // is not kept, so the definitions can still define it.
+                    if (!loadingDefinitions)
+                    {
+                        contextTable[contextName] = broker;
+                    }
                 }
                 return broker;
             }
@@ -352,13 +361,23 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
                 }
                 // Set first: creating objects while loading may ask for a broker again.
                 definitionsLoaded = true;
+                Exception problem = null;
+                loadingDefinitions = true;
                 try
                 {
                     BrokerStreamUtil.LoadBrokerDefinitions(BrokerDefinitionsIndex, contextTable, Assembly.GetExecutingAssembly());
                 }
                 catch (Exception ex)
                 {
-                    Log.LogNonRecoverableError(LogEvent.internally, "Broker definitions " + BrokerDefinitionsIndex + " could not be read", ex);
+                    problem = ex;
+                }
+                finally
+                {
+                    loadingDefinitions = false;
+                }
+                if (problem != null)
+                {
+                    Log.LogNonRecoverableError(LogEvent.internally, "Broker definitions " + BrokerDefinitionsIndex + " could not be read", problem);
                 }
             }
         }

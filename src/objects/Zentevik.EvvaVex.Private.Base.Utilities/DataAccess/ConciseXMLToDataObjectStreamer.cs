@@ -470,7 +470,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 								String name = String.Empty;
 								uint precision = 0;
 								name = ParsePIValue("Name", pi.Value);
-								precision = Convert.ToUInt32(ParsePIValue("Precision", pi.Value));
+								precision = System.Convert.ToUInt32(ParsePIValue("Precision", pi.Value));
 								if (!string.IsNullOrEmpty(name))
 								{
 									if (precision == 0)
@@ -692,8 +692,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			string name = curAttributeValues[(int)DataObjectAttributeType.Name];
 			string groupStr = curAttributeValues[(int)DataObjectAttributeType.Group];
 			string elementStr = curAttributeValues[(int)DataObjectAttributeType.Element];
-			uint group = Convert.ToUInt32(groupStr,16);
-			uint element = Convert.ToUInt32(elementStr,16);
+			uint group = System.Convert.ToUInt32(groupStr,16);
+			uint element = System.Convert.ToUInt32(elementStr,16);
 			int tag = -1;
 
 			

@@ -20,8 +20,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
     /// setting of its originator;</item>
     /// <item>else the event is off.</item>
     /// </list>
-    /// The settings are read when an event is initialized, and again for all registered
-    /// events whenever <see cref="TouchAllLogEvent"/> is set to <c>true</c>.
+    /// Registering an event never starts the wall (and with it the boot strap): log events are
+    /// initialized from static fields, often while the start-up itself runs. The settings are
+    /// found by the first <see cref="IsOn"/> asked once the wall holds its "Logging" settings;
+    /// then all registered events read them, and so does every event registered later. Setting
+    /// <see cref="TouchAllLogEvent"/> to <c>true</c> reads them again for all events.
     /// </remarks>
     public class BaseLogEvent
     {
@@ -50,6 +53,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
         /// <summary>
         /// Problems found while registering events, collected until someone reads and clears them.</summary>
         private static string exceptionString = String.Empty;
+
+        /// <summary>
+        /// The "Logging" sub wall once found; null before.</summary>
+        private static volatile Wall loggingSettings;
 
         #endregion
 
@@ -122,7 +129,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
                 }
                 logEvents[key] = this;
             }
-            ApplySetting(GetLoggingWall());
+            ApplySetting(loggingSettings);
         }
 
         #endregion
@@ -133,7 +140,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
         /// Is the log event on?</summary>
         public bool IsOn
         {
-            get { return isOn; }
+            get
+            {
+                if (loggingSettings == null)
+                {
+                    FindLoggingSettings();
+                }
+                return isOn;
+            }
         }
 
         /// <summary>
@@ -176,15 +190,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
                 if (value)
                 {
                     Wall loggingWall = GetLoggingWall();
-                    List<BaseLogEvent> all;
-                    lock (registryLock)
+                    if (loggingWall != null)
                     {
-                        all = new List<BaseLogEvent>(logEvents.Values);
+                        loggingSettings = loggingWall;
                     }
-                    foreach (BaseLogEvent logEvent in all)
-                    {
-                        logEvent.ApplySetting(loggingWall);
-                    }
+                    ApplySettingToAll(loggingSettings);
                 }
             }
         }
@@ -239,6 +249,37 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
         private static long Key(int oid, int id)
         {
             return ((long)oid << 32) | (uint)id;
+        }
+
+        /// <summary>
+        /// Looks for the logging settings; once found, all registered events read them.</summary>
+        private static void FindLoggingSettings()
+        {
+            Wall loggingWall = GetLoggingWall();
+            if (loggingWall != null && loggingSettings == null)
+            {
+                loggingSettings = loggingWall;
+                ApplySettingToAll(loggingWall);
+            }
+        }
+
+        /// <summary>
+        /// Every registered event reads its setting.</summary>
+        private static void ApplySettingToAll(Wall loggingWall)
+        {
+            if (loggingWall == null)
+            {
+                return;
+            }
+            List<BaseLogEvent> all;
+            lock (registryLock)
+            {
+                all = new List<BaseLogEvent>(logEvents.Values);
+            }
+            foreach (BaseLogEvent logEvent in all)
+            {
+                logEvent.ApplySetting(loggingWall);
+            }
         }
 
         /// <summary>

@@ -955,9 +955,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                                 }
                                 int cmp;
                                 if (value is int)
-                                    cmp = ((int) value) - Convert.ToInt32((string) target);
+                                    cmp = ((int) value) - System.Convert.ToInt32((string) target);
                                 else if (target is int)
-                                    cmp = Convert.ToInt32((string) value) - (int) target;
+                                    cmp = System.Convert.ToInt32((string) value) - (int) target;
                                 else
                                     cmp = String.Compare((string) value, (string) target);
                                 bool result = false;
