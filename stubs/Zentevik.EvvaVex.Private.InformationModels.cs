@@ -11,8 +11,11 @@ namespace Zentevik.EvvaVex.Private.InformationModels
         public static readonly System.Reflection.Assembly assembly = typeof(InfoModelResourceLocator).Assembly;
     }
 
+    /// <summary>Reads data dictionaries.</summary>
     public partial interface IPkgDataDictionaryFactory
     {
+        /// <summary>Reads the dictionary whose index file is found in the search directory, else in the fallback assembly's resources.</summary>
+        Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels.IDataDictionary CreateDataDictionary(string searchDir, string indexFileName, System.Reflection.Assembly fallback);
     }
 
 }

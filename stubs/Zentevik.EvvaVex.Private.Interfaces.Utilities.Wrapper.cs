@@ -13,4 +13,9 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities.Wrapper
         CreateObjectInstance GetWrapperFor(object comObject, string wrapperTypeHint);
     }
 
+    /// <summary>Marks a .NET wrapper around a (COM) object.</summary>
+    public partial interface IDotnetWrapper
+    {
+    }
+
 }

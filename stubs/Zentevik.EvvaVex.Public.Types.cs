@@ -4,8 +4,19 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Types
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
+    /// <summary>DICOM value representations; the values are the DICOM VR codes the data objects store.</summary>
+    public enum ValueRepresentation
     {
+        SQ = 17,
+        UI = 21,
+        UL = 22,
+    }
+
+    /// <summary>The kind of value an attribute holds; the values are the PMS value representation codes.</summary>
+    public enum AttributeValueType
+    {
+        UInt32 = 7,
+        String = 15,
+        DataObject = 19,
     }
 }

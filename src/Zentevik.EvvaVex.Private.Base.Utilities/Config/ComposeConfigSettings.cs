@@ -672,7 +672,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
             IDataObjectWriteAccess rc = (IDataObjectWriteAccess) DataItemsFactoryUtil.CreateDataObject(null, dictionary, CONTEXT_BROKER);
 			rc.SetString(DICOMTags.SOP_CLASS_UID, PMSRepresentation.OB, -1, sops);
 			rc.SetString(DICOMTags.TRANSFER_SYNTAX_UID, PMSRepresentation.OB, -1, transferSyntaxes);
-			return rc;
+			return (IDataObject)rc;
 		}
 	}
 }

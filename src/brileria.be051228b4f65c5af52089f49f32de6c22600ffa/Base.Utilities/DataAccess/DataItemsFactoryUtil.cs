@@ -1620,6 +1620,21 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         }
 
         /// <summary>
+        /// Creates an instance of IDataObject in the default context, with the object type defined in
+        /// the complete dictionary of all information models
+        /// </summary>
+        /// <param name="objectType">
+        /// object type used to determine the object type
+        /// </param>
+        /// <returns>
+        /// An instance implementing IDataObject
+        /// </returns>
+        public static IDataObject CreateDataObject(string objectType)
+        {
+            return CreateDataObject(objectType, DAIDictionaryUtil.CompleteMultiDictionary, defaultContext);
+        }
+
+        /// <summary>
         /// Creates a copy of a data object using the IBrokerContext
         /// </summary>
         /// <param name="dataObject">
@@ -1987,7 +2002,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                     break;
 
                 case (int)VRStringUtil.pmsVR.PmsVrDataObject:
-                    SetIDataObject(dataObject, tag, StringToDataObject(dataObject, val));
+                    SetIDataObject(dataObject, tag, StringToDataObject((IDataObject)dataObject, val));
                     break;
 
                 case (int)VRStringUtil.pmsVR.PmsVrDataObjectArray:

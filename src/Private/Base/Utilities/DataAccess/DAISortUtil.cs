@@ -370,8 +370,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                     // managed data types. This eats up heap in a major way.
                     //
                     // Instead, we ask the helpers in DAIUtil to get the attribute.
-                    IComparable o1value = null;
-                    IComparable o2value = null;
+                    System.IComparable o1value = null;
+                    System.IComparable o2value = null;
                     switch (representation)
                     {
                         case DataAttributeRepresentation.DA_SBIN:

@@ -53,7 +53,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			byte[] bytes = new byte[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				bytes[i] = Convert.ToByte(stringArray[i]);
+				bytes[i] = System.Convert.ToByte(stringArray[i]);
 			}
 
 			return bytes;
@@ -73,11 +73,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			{
 				if (stringArray[i].IndexOf("0x") >= 0)
 				{
-					ints[i] = Convert.ToInt16(stringArray[i], 16);
+					ints[i] = System.Convert.ToInt16(stringArray[i], 16);
 				}
 				else
 				{
-					ints[i] = Convert.ToInt16(stringArray[i]);
+					ints[i] = System.Convert.ToInt16(stringArray[i]);
 				}
 				
 			}
@@ -98,11 +98,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			{
 				if (stringArray[i].IndexOf("0x") >= 0)
 				{
-					uInts[i] = Convert.ToUInt16(stringArray[i], 16);
+					uInts[i] = System.Convert.ToUInt16(stringArray[i], 16);
 				}
 				else
 				{
-					uInts[i] = Convert.ToUInt16(stringArray[i]);
+					uInts[i] = System.Convert.ToUInt16(stringArray[i]);
 				}
 			}
 
@@ -122,11 +122,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			{
 				if (stringArray[i].IndexOf("0x") >= 0)
 				{
-					ints[i] = Convert.ToInt32(stringArray[i], 16);
+					ints[i] = System.Convert.ToInt32(stringArray[i], 16);
 				}
 				else
 				{
-					ints[i] = Convert.ToInt32(stringArray[i]);
+					ints[i] = System.Convert.ToInt32(stringArray[i]);
 				}
 			}
 
@@ -144,7 +144,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			uint[] uInts = new uint[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				uInts[i] = Convert.ToUInt32(stringArray[i]);
+				uInts[i] = System.Convert.ToUInt32(stringArray[i]);
 			}
 
 			return uInts;
@@ -161,7 +161,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			long[] longs = new long[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				longs[i] = Convert.ToInt64(stringArray[i]);
+				longs[i] = System.Convert.ToInt64(stringArray[i]);
 			}
 
 			return longs;
@@ -178,7 +178,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			float[] floats = new float[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				floats[i] = (float)Convert.ToDouble(stringArray[i]);
+				floats[i] = (float)System.Convert.ToDouble(stringArray[i]);
 			}
 
 			return floats;
@@ -195,7 +195,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			double[] doubles = new double[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				doubles[i] = Convert.ToDouble(stringArray[i]);
+				doubles[i] = System.Convert.ToDouble(stringArray[i]);
 			}
 
 			return doubles;

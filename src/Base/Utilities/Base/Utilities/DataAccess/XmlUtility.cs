@@ -48,7 +48,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			for (i = 0; i < tmpNodeList.Count; i++)
 			{
 				tmpNode = tmpNodeList[i].FirstChild;
-				tmpNode.Value = String.Format(stringSpace, Convert.ToUInt32(tmpNode.Value));
+				tmpNode.Value = String.Format(stringSpace, System.Convert.ToUInt32(tmpNode.Value));
 			}
 
 			//Add to XML Document that HexConversion is needed on the client side

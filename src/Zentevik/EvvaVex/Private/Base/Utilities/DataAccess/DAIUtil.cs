@@ -1857,7 +1857,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// <param name="dataObject">The IDataObject to check.</param>
         /// <param name="tag">The required tag.</param>
         /// <returns>The first value of the specified tag, or 0 The tag has no values.</returns>
-        public static string GetStringValue(IDataObject dataObject, uint tag)
+        public static string GetStringValue(this IDataObject dataObject, uint tag)
         {
             return GetStringValue(dataObject, tag, null);
         }
@@ -1910,7 +1910,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// <param name="dataObject">The IDataObject to check.</param>
         /// <param name="tag">The required tag.</param>
         /// <returns>The of the specified tag, can be null</returns>
-        public static string[] GetStringArrayValue(IDataObject dataObject, uint tag)
+        public static string[] GetStringArrayValue(this IDataObject dataObject, uint tag)
         {
             return GetStringArrayValue(dataObject, tag, null);
         }
@@ -2073,7 +2073,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// <param name="dataObject">The IDataObject to check.</param>
         /// <param name="tag">The required tag.</param>
         /// <returns>The first value of the specified tag, or null if the tag is not present.</returns>
-        public static IDataObject GetDataObjectValue(IDataObject dataObject, uint tag)
+        public static IDataObject GetDataObjectValue(this IDataObject dataObject, uint tag)
         {
             return GetDataObjectValue(dataObject, tag, null);
         }
