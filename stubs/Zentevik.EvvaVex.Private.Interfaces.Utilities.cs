@@ -88,8 +88,13 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities
         Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.CompareResult Compare(object object1, object object2);
     }
 
+    /// <summary>An attribute a query sorts on, and the direction.</summary>
     public partial interface IDataSortAttribute
     {
+        uint Tag { get; }
+
+        /// <summary>0 ascending, 1 descending.</summary>
+        int SortOrder { get; }
     }
 
     public partial interface IOrderedCollection : System.Collections.IList

@@ -8,4 +8,14 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels
     {
     }
 
+    /// <summary>
+    /// Structural representations an attribute definition reports in its Representation
+    /// (the PMS codes of a data object array and of a single data object).
+    /// </summary>
+    public enum Representation
+    {
+        EmbeddedDataObject = 19,
+        Sequence = 20,
+    }
+
 }
