@@ -7,7 +7,7 @@ using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 namespace Zentevik.EvvaVex.Private.Interfaces.Database.DataAccess.DataObject
 {
     /// <summary>A database-backed hierarchical data object that caches its children in memory until saved.</summary>
-    public partial interface IDbHierarchicalDataObjectCache : IDataObject, IHierarchicalDataObject, IPersistentDataObject
+    public partial interface IDbHierarchicalDataObjectCache : IPersistentDataObject
     {
         /// <summary>The cached children of one type.</summary>
         IList GetChildrenOfTypeFromCache(string objectType);
