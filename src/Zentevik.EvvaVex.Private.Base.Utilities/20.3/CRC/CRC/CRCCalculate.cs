@@ -124,7 +124,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.CRC
 			}
 
             byte[] buffer = ByteArrayCacheExactSize.Cache.Alloc(maxBufferSize);
-            ulong calculatedCRC = 0;
+            ulong calculatedCRC = crcCalculated;
             int totalRead = 0;
             int readChunk = 0;
 
