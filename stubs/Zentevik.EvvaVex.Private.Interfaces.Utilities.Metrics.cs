@@ -22,4 +22,22 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities.Metrics
         double CurrentCpuTime { get; }
     }
 
+    /// <summary>
+    /// Stand-in for the platform's CPU usage component (broker alias "ICPUUsage"): the CPU times
+    /// of the current process, read from <see cref="System.Diagnostics.Process"/>.</summary>
+    public sealed class CpuUsage : ICpuUsage
+    {
+        /// <summary>Time spent in the kernel, in milliseconds.</summary>
+        public double CurrentKernelTime
+        {
+            get { return System.Diagnostics.Process.GetCurrentProcess().PrivilegedProcessorTime.TotalMilliseconds; }
+        }
+
+        /// <summary>Total CPU time (user and kernel), in milliseconds.</summary>
+        public double CurrentCpuTime
+        {
+            get { return System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime.TotalMilliseconds; }
+        }
+    }
+
 }

@@ -11,7 +11,8 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
 
     /// <summary>
     /// The platform's log entry point. Stand-in: each entry becomes one line
-    /// "time level oid.eventId message [exception]" written to System.Diagnostics.Trace;
+    /// "time level oid.eventId message [exception]" written to System.Diagnostics.Trace
+    /// and appended to <see cref="LogFile"/>;
     /// when a log repository is set, the entry is also handed to it.</summary>
     public static class LogUtility
     {
@@ -57,6 +58,34 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
                 line.Append(" [").Append(stacktrace ? exception.ToString() : exception.GetType().FullName + ": " + exception.Message).Append(']');
             }
             System.Diagnostics.Trace.WriteLine(line.ToString());
+            string file = LogFile;
+            if (file != null)
+            {
+                lock (typeof(LogUtility))
+                {
+                    System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+                    System.IO.File.AppendAllText(file, line.Replace("\r", " ").Replace("\n", " ").Append(Environment.NewLine).ToString());
+                }
+            }
+        }
+
+        /// <summary>The log file, EvvaVex.log in the library's SystemConstants.loggingPath (read by name:
+        /// this assembly is built before that library; a relative path is taken under the system temp
+        /// folder); null when that path is not known.</summary>
+        public static string LogFile
+        {
+            get
+            {
+                Type constants = Type.GetType("Zentevik.EvvaVex.Private.Base.Utilities.Config.SystemConstants, Zentevik.EvvaVex.Private.Base.Utilities", false);
+                System.Reflection.FieldInfo path = constants == null ? null : constants.GetField("loggingPath");
+                string dir = path == null ? null : (string)path.GetValue(null);
+                if (string.IsNullOrEmpty(dir))
+                {
+                    return null;
+                }
+                // a path that is not rooted here (e.g. "C:\temp\acpLogging" off Windows) goes under the system temp folder
+                return System.IO.Path.Combine(System.IO.Path.GetTempPath(), dir, "EvvaVex.log");
+            }
         }
     }
 

@@ -382,7 +382,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream
 				tokenizer.EolIsSignificant(true);
 				int type = tokenizer.NextToken();
 				
-				while (type != EVTokenizer.EOL)
+				while (type != EVTokenizer.EOL && type != EVTokenizer.TT_EOF)
 				{
 					type = tokenizer.NextToken();
 				}

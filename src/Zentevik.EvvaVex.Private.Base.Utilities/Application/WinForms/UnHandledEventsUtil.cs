@@ -217,9 +217,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities {
 				logMessage.Append("\n\tThread Object [");
 				logMessage.Append(sender);
 				logMessage.Append("]\n\tThread Name [");
-				logMessage.Append(((System.Threading.Thread)sender).Name);
+				logMessage.Append(System.Threading.Thread.CurrentThread.Name);
 				logMessage.Append("]  is Background Thread [");
-				logMessage.Append(((System.Threading.Thread)sender).IsBackground);
+				logMessage.Append(System.Threading.Thread.CurrentThread.IsBackground);
 				logMessage.Append("]");
 				Exception ex = uhte.Exception;
 				Log.LogNonRecoverableError(LogEvent.unHandledAppDomainExceptions, logMessage.ToString(), ex);

@@ -420,7 +420,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities {
 			dt = dt.AddSeconds(seconds);
 			int ms = 0;
 			if (dateTimeString.Length > 18){
-				ms = int.Parse(dateTimeString.Substring(18, 3), CultureInfo.InvariantCulture);
+				ms = int.Parse((dateTimeString + "00").Substring(18, 3), CultureInfo.InvariantCulture);
 			}
 			DateTimeUtil dtBase = new DateTimeUtil(DateTimeUtil.DateTimeToDateTimeString(dt, ms));
 			return dtBase;
@@ -573,11 +573,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities {
 		/// <returns>Long with YYYYMMDDHHMMSSFFF format</returns>
 		private static long DateTimeStringToLong(string dtString){
 			StringBuilder sb = new StringBuilder();
-			sb.Append(dtString.Substring(0,14));
-			if (dtString.Length == 14){
+			sb.Append(dtString.PadRight(14, '0').Substring(0,14));
+			if (dtString.Length <= 15){
 				sb.Append("000");
 			}else{
-				sb.Append(dtString.Substring(15,3));
+				sb.Append((dtString + "00").Substring(15,3));
 			}
 			return long.Parse(sb.ToString(), CultureInfo.InvariantCulture);
 		}

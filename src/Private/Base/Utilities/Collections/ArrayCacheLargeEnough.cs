@@ -8,7 +8,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 	/// Sizes up to maxSize are rounded up to a power of two, larger sizes are
 	/// rounded up to a multiple of exceptionalStep.
 	/// </summary>
-	public sealed class ArrayCacheLargeEnough<T>
+	public sealed class ArrayCacheLargeEnough<T> : Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections.IArrayCache
 	{
 		/// <summary>
 		/// Large allocations are rounded to a multiple of this number of elements
@@ -236,5 +236,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 			}
 			return high;
 		}
+
+		#region IArrayCache
+		Array Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections.IArrayCache.Alloc(int size) { return Alloc(size); }
+		void Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections.IArrayCache.Free(ref Array array) { T[] corArray = (T[])array; Free(ref corArray); array = null; }
+		void Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections.IArrayCache.Resize(ref Array array, int size) { T[] corArray = (T[])array; Expand(ref corArray, size); array = corArray; }
+		#endregion
 	}
 }

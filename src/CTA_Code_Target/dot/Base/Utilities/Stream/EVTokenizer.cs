@@ -726,6 +726,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 					{
 						c = this.peekc;
 						this.peekc = NextChar();
+						readEOL = c == this.ttype; // only an unescaped quote ends the string
 					}
 					if (i >= buf.Length)
 					{
@@ -739,7 +740,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 						ctype = ct[c];
 					else
 						ctype = CT_ALPHA;
-					if (c == this.ttype)
+					if (readEOL)
 						readEOL = true;
 					else
 						buf[i++] = (char)c;

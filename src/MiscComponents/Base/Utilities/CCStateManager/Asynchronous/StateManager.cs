@@ -31,7 +31,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.CCStateManager.Asynchronous
 			createdState = new CreatedState(impl);
 			initializedState = new InitializedState(impl);
 			activatedState = new ActivatedState(impl);
-			transitionState = new TransitionState();
+			transitionState = new TransitionState(impl);
 			fromState = toState = currentState = createdState;
 		}
 

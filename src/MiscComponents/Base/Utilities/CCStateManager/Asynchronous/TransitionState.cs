@@ -7,6 +7,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.CCStateManager.Asynchronous
 	/// </summary>
 	public class TransitionState : State
 	{
+		public TransitionState(ComponentControlImpl impl)
+		{
+			controllerImpl = impl;
+		}
+
 		public override bool InTransition()
 		{
 			return true;
