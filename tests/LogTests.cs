@@ -23,12 +23,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             logging.Put("99031.2", false);
             BaseLogEvent.TouchAllLogEvent = true;
 
-            Log.LogDebug(TestLogEvent.on, "w3 line on");
-            Log.LogDebug(TestLogEvent.off, "w3 line off");
+            string run = System.Guid.NewGuid().ToString("N");
+            Log.LogDebug(TestLogEvent.on, "line on " + run);
+            Log.LogDebug(TestLogEvent.off, "line off " + run);
 
             string[] lines = File.ReadAllLines(LogUtility.LogFile);
-            Assert.Single(lines, l => l.Contains("99031.1") && l.Contains("w3 line on"));
-            Assert.DoesNotContain(lines, l => l.Contains("w3 line off"));
+            Assert.Single(lines, l => l.Contains("99031.1") && l.Contains("line on " + run));
+            Assert.DoesNotContain(lines, l => l.Contains("line off " + run));
         }
     }
 }
