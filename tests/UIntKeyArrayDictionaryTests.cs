@@ -34,9 +34,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.True(map.TryGetValue(1000, out string big) && big == "big");
             Assert.True(map.ContainsValue("changed"));
             int entries = 0;
-            for (IDictionaryEnumerator e = map.GetEnumerator(); e.MoveNext(); entries++)
+            IDictionaryEnumerator e = map.GetEnumerator();
+            while (e.MoveNext())
             {
                 Assert.Equal(map[(uint)e.Key], e.Value);
+                entries++;
             }
             Assert.Equal(40, entries);
         }
