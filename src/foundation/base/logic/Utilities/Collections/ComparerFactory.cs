@@ -53,6 +53,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
                                                             new Type[] {type}, typeof (PrimitiveComparer<T>), true);
                 System.Reflection.Emit.ILGenerator ilGen = dynMethod.GetILGenerator();
                 ilGen.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
+                ilGen.Emit(System.Reflection.Emit.OpCodes.Conv_I4);
                 ilGen.Emit(System.Reflection.Emit.OpCodes.Ret);
                 asInt = (AsInt) dynMethod.CreateDelegate(typeof (AsInt));
             }

@@ -484,6 +484,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             {
                 if (fastAccess.Contains(value))
                 {
+                    if (InnerList.IndexOf(value) < index) index--;
                     InnerList.Remove(value);
                 }
                 else
@@ -508,6 +509,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             {
                 if (fastAccess.Contains(value))
                 {
+                    if (InnerList.IndexOf(value) < index) index--;
                     InnerList.Remove(value);
                 }
                 else
