@@ -23,9 +23,4 @@ namespace Zentevik.EvvaVex.Private.InformationModels.Piim
         /// <summary>Series Instance UID (0020,000E).</summary>
         public static readonly uint[] SeriesKeyAttributeTags = new uint[] { 0x0020000Eu };
     }
-
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
 }

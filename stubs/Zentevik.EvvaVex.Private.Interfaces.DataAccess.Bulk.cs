@@ -10,9 +10,4 @@ namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Bulk
         /// <summary>Takes the given bytes as the bulk data.</summary>
         void Init(byte[] bytes);
     }
-
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
 }

@@ -25,7 +25,10 @@ namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository
         IList<IStorableObjectKey> TryGetChildKeys { get; }
 
         /// <summary>The keys of the children; setting null makes the next load read them again.</summary>
-        IList<IStorableObjectKey> ChildKeys { get; set; }
+        IList<IStorableObjectKey> ChildKeys { set; }
+
+        /// <summary>The client of the repository the object is stored in.</summary>
+        IRepositoryClient RepositoryClient { get; }
 
         /// <summary>Loads the object (and its children keys) from the repository.</summary>
         void Load();
@@ -66,6 +69,9 @@ namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository
     /// <summary>The configured definition of a repository.</summary>
     public partial interface IRepositoryDefinition
     {
+        /// <summary>The ID of the repository in the configuration.</summary>
+        string RepositoryID { get; }
+
         /// <summary>The configuration object type of the repository (e.g. "DBRepository").</summary>
         string RepositoryType { get; }
 
@@ -80,16 +86,17 @@ namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository
         IStorableObject GetCachedStorableObject(string roid);
     }
 
-    /// <summary>Tells how expensive access to a repository is.</summary>
+    /// <summary>Tells how expensive access to a repository is: whether full access to objects is cheap, and allowed.</summary>
     public partial interface ICheapAccess
     {
+        bool FullAccessCheap { get; }
         bool FullAccessAllowed { get; }
     }
 
     /// <summary>The view mode of a storable object.</summary>
     public partial interface IViewMode
     {
-        bool ModeFullAccess { get; set; }
+        bool ModeFullAccess { set; }
     }
 
     /// <summary>Marks a connection that wraps a native (e.g. DICOM) repository connection.</summary>

@@ -44,33 +44,11 @@ namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository
         Frame = 12,
     }
 
-    public partial interface IRepositoryClient
-    {
-    }
-
-    public partial interface IRepositoryDefinition
-    {
-        /// <summary>The ID of the repository in the configuration.</summary>
-        string RepositoryID { get; }
-    }
-
     /// <summary>Makes repository clients; lists the repositories it knows.</summary>
     public partial interface IRepositoryClientFactory
     {
         /// <summary>The definitions (IRepositoryDefinition) of the known repositories, or null.</summary>
         IList RepositoryDefinitions();
-    }
-
-    /// <summary>Tells whether full access to objects is cheap.</summary>
-    public partial interface ICheapAccess
-    {
-        bool FullAccessCheap { get; }
-    }
-
-    public partial interface IStorableObject
-    {
-        /// <summary>The client of the repository the object is stored in.</summary>
-        IRepositoryClient RepositoryClient { get; }
     }
 
 }

@@ -9,6 +9,6 @@ namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Streamer
     {
         void WriteBulkValues(bool writeBulkValues);
 
-        bool Filtering { get; set; }
+        bool Filtering { set; }
     }
 }

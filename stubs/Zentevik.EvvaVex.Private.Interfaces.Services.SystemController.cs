@@ -4,11 +4,6 @@ using System;
 
 namespace Zentevik.EvvaVex.Private.Interfaces.Services.SystemController
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-
     /// <summary>The system controller's registration of components (reached as a remoting proxy).</summary>
     public partial interface IRegisterComponent
     {

@@ -44,7 +44,6 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities.IO
     /// <summary>A byte source that can read into native memory.</summary>
     public partial interface INativeInputStream
     {
-        int ReadBytesExact(int count, int offset, IntPtr buffer);
     }
 
     /// <summary>A byte source with a length and a settable read position.</summary>
@@ -52,7 +51,7 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities.IO
     {
         long Length { get; }
 
-        long Offset { get; set; }
+        long Offset { set; }
     }
 
 }

@@ -64,12 +64,15 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = false)]
     public sealed class ControlledByTqtAttribute : Attribute
     {
+        /// <param name="remark">Why the class is controlled (kept in the attribute's metadata).</param>
         public ControlledByTqtAttribute(string remark)
         {
-            Remark = remark;
         }
+    }
 
-        public string Remark { get; }
+    /// <summary>An object that creates its parts through a named broker context.</summary>
+    public partial interface IBrokerContext
+    {
     }
 
     /// <summary>An object that carries its configuration data.</summary>
@@ -128,8 +131,6 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities
     {
         /// <summary>Takes the queued messages (empty when none).</summary>
         CallbackMessage[] Ping();
-
-        void Dispose();
     }
 
     /// <summary>A publisher that clients register with to get their events queued.</summary>

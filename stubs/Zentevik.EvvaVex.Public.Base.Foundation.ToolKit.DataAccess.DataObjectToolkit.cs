@@ -10,15 +10,6 @@ using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
 
 namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess
 {
-    public static partial class Tag
-    {
-        /// <summary>The group number (upper 16 bits) of a tag.</summary>
-        public static uint GetGroup(uint tag)
-        {
-            return tag >> 16;
-        }
-    }
-
     /// <summary>Helpers that work on data objects through their interfaces.</summary>
     public static partial class DataObjectToolkit
     {

@@ -4,11 +4,6 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Exceptions
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-
     /// <summary>An operation failed; the message says what.</summary>
     [Serializable]
     public partial class FailException : Exception
@@ -40,8 +35,6 @@ namespace Zentevik.EvvaVex.Public.Exceptions
     [Serializable]
     public partial class NotEnoughResourcesException : Exception
     {
-        public NotEnoughResourcesException(string message) : base(message) { }
-        public NotEnoughResourcesException(string message, Exception innerException) : base(message, innerException) { }
     }
 
     /// <summary>A queue was cancelled: no element can be pushed or popped any more.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the platform assembly that holds namespace Zentevik.EvvaVex.Public.InformationModels:
 // only the members this library calls, declared in the shape its callers use.
 using System;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 
 namespace Zentevik.EvvaVex.Public.InformationModels
 {
@@ -11,9 +12,9 @@ namespace Zentevik.EvvaVex.Public.InformationModels
     /// </summary>
     public static partial class PMSRepresentation
     {
-        public const int INTEGER = 5;
-        public const int STRING = 15;
-        public const int OB = 16;
-        public const int ITEM = 19;
+        public const int INTEGER = (int)PmsRepresentation.INT32;
+        public const int STRING = (int)PmsRepresentation.STRING;
+        public const int OB = (int)PmsRepresentation.STRING_ARRAY;
+        public const int ITEM = (int)PmsRepresentation.DATA_OBJECT;
     }
 }

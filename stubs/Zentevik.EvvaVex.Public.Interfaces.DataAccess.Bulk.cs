@@ -1,11 +1,12 @@
-// Stand-in for the platform assembly that holds namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Bulk:
-// only the members this library calls, declared in the shape its callers use.
-using System;
+// Stand-in for the platform's bulk data value: only the members this library calls.
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 
 namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Bulk
 {
-    public partial interface IBulkData
+    /// <summary>A bulk data attribute value (e.g. pixel data).</summary>
+    public partial interface IBulkData : IDataAttributeValue
     {
+        /// <summary>Size in bytes.</summary>
+        long Size { get; }
     }
-
 }

@@ -5,6 +5,7 @@
 using System.Collections;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.Bulk;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
+using Zentevik.EvvaVex.Public.Types;
 
 namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
 {
@@ -122,6 +123,12 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
         void SetDataObject(uint tag, int pmsVR, int dicomVR, IDataObject[] values);
         void SetBulkData(uint tag, int pmsVR, int dicomVR, IBulkData[] values);
 
+        /// <summary>Sets a string attribute given by its DICOM VR and the kind of its value.</summary>
+        void SetString(uint tag, ValueRepresentation dicomVR, AttributeValueType valueType, string[] values);
+
+        /// <summary>Sets an unsigned 32 bit attribute given by its DICOM VR and the kind of its value.</summary>
+        void SetUInt32(uint tag, ValueRepresentation dicomVR, AttributeValueType valueType, uint[] values);
+
         /// <summary>Removes the attribute with the tag, if present.</summary>
         void RemoveTag(uint tag);
     }
@@ -131,6 +138,9 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
     {
         void SetAttributeNoValue(uint tag, int pmsVR, int dicomVR);
         void SetAttributeValue(uint tag, int pmsVR, int dicomVR, IDataAttributeValue value);
+
+        /// <summary>Sets an attribute value given by its DICOM VR and the kind of its value.</summary>
+        void SetAttributeValue(uint tag, ValueRepresentation dicomVR, AttributeValueType valueType, IDataAttributeValue value);
     }
 
     /// <summary>Modifying the attribute set of a data object.</summary>
@@ -184,12 +194,22 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
     public partial interface IPersistentDataObject : IHierarchicalDataObject
     {
         string ROID { get; }
+
+        /// <summary>Writes the object back to its repository.</summary>
+        void Save();
     }
 
     /// <summary>Creates data objects of a type.</summary>
     public partial interface IDataObjectFactory
     {
         IDataObject CreateDataObject(string objectType);
+    }
+
+    /// <summary>Creates attribute values (e.g. for query expressions) of a PMS value representation.</summary>
+    public partial interface IDataAttributeValueFactory
+    {
+        /// <summary>A new, empty value of the PMS representation for the attribute <paramref name="tag"/> of <paramref name="objectType"/> (may be null).</summary>
+        IDataAttributeValue CreateDataAttributeValue(int pmsRepresentation, uint tag, string objectType);
     }
 
     #endregion
@@ -239,103 +259,81 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
     public partial interface IDouble : IDataAttributeValue { double Value { get; set; } }
     public partial interface IDataROID : IDataAttributeValue { string Value { get; set; } }
 
-    // Array values all share one shape: Init(count), this[i], get_Element(i),
-    // GetElementsRange(first, last) and SetElementsRange(first, last, values) (bounds inclusive).
+    // Array values: this[i], get_Element(i), GetElementsRange(first, last) and
+    // SetElementsRange(first, last, values) (bounds inclusive), as far as the library calls them.
 
     public partial interface IByteArray : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        byte this[int index] { get; set; }
-        byte get_Element(int index);
+        byte this[int index] { get; }
         byte[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, byte[] values);
     }
 
     public partial interface IInt16Array : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        short this[int index] { get; set; }
+        short this[int index] { get; }
         short get_Element(int index);
         short[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, short[] values);
     }
 
     public partial interface IUInt16Array : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        ushort this[int index] { get; set; }
+        ushort this[int index] { get; }
         ushort get_Element(int index);
         ushort[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, ushort[] values);
     }
 
     public partial interface IInt32Array : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        int this[int index] { get; set; }
+        int this[int index] { get; }
         int get_Element(int index);
         int[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, int[] values);
     }
 
     public partial interface IUInt32Array : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        uint this[int index] { get; set; }
+        uint this[int index] { get; }
         uint get_Element(int index);
         uint[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, uint[] values);
     }
 
     public partial interface IInt64Array : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        long this[int index] { get; set; }
+        long this[int index] { get; }
         long get_Element(int index);
         long[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, long[] values);
     }
 
     public partial interface ISingleArray : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        float this[int index] { get; set; }
+        float this[int index] { get; }
         float get_Element(int index);
         float[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, float[] values);
     }
 
     public partial interface IDoubleArray : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        double this[int index] { get; set; }
-        double get_Element(int index);
+        double this[int index] { get; }
         double[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, double[] values);
     }
 
     public partial interface IStringArray : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        string this[int index] { get; set; }
+        string this[int index] { get; }
         string get_Element(int index);
         string[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, string[] values);
     }
 
     public partial interface IDataROIDArray : IDataAttributeValue
     {
-        void Init(int nrOfElements);
-        string this[int index] { get; set; }
+        string this[int index] { get; }
         string get_Element(int index);
         string[] GetElementsRange(int first, int last);
-        void SetElementsRange(int first, int last, string[] values);
     }
 
     public partial interface IDataObjectArray : IDataAttributeValue
     {
         void Init(int nrOfElements);
-        IDataObject this[int index] { get; set; }
+        IDataObject this[int index] { get; }
         IDataObject get_Element(int index);
         IDataObject[] GetElementsRange(int first, int last);
         void SetElementsRange(int first, int last, IDataObject[] values);

@@ -36,12 +36,6 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject
         event NestedDataObjectEventHandler NestedDataObjectTransientChanged;
     }
 
-    /// <summary>A data object that can be carried through .NET serialization.</summary>
-    public partial interface ISerializedDataObject
-    {
-        IDataObject IDataObject { get; }
-    }
-
     /// <summary>An attribute value that can be set to "no value".</summary>
     public partial interface IDataAttributeModifyValue
     {

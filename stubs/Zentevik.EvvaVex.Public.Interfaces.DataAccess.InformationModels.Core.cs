@@ -28,6 +28,9 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels
 
         /// <summary>The indexed property AttributeDefinition: <c>AttributeDefinition[tag]</c> is the definition of the tag, or null.</summary>
         IAttributeDefinitionIndexer AttributeDefinition { get; }
+
+        /// <summary>The attribute definition of the tag, or null if unknown.</summary>
+        IDataAttributeDefinition this[uint tag] { get; }
     }
 
     /// <summary>The indexed property <see cref="IDataDictionary.AttributeDefinition"/>.</summary>

@@ -11,15 +11,15 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Streamer
     /// <summary>Common streaming switch: whether bulk data is streamed too.</summary>
     public partial interface IStreamSettings
     {
-        bool IsStreamingIBulkData { get; set; }
+        bool IsStreamingIBulkData { set; }
     }
 
     /// <summary>Reads data objects from a stream.</summary>
     public partial interface IDataObjectInputStream
     {
-        bool IsStreamingIBulkData { get; set; }
+        bool IsStreamingIBulkData { set; }
 
-        IDataDictionary Dictionary { get; set; }
+        IDataDictionary Dictionary { set; }
 
         IDataObject ReadDataObject(Stream stream);
 
@@ -31,9 +31,9 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Streamer
     /// <summary>Settings of a data object input stream.</summary>
     public partial interface IDataObjectInputStreamCtl
     {
-        IDataDictionary Dictionary { get; set; }
+        IDataDictionary Dictionary { set; }
 
-        IDataObjectFactory DataObjectFactory { get; set; }
+        IDataObjectFactory DataObjectFactory { set; }
     }
 
     /// <summary>Reads an array of data objects from a stream.</summary>
@@ -45,7 +45,7 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Streamer
     /// <summary>Reads data objects from a text reader.</summary>
     public partial interface IDataObjectInputTextReader
     {
-        IDataDictionary Dictionary { get; set; }
+        IDataDictionary Dictionary { set; }
 
         IDataObject ReadHierarchicalDataObject(TextReader reader);
     }
@@ -63,29 +63,29 @@ namespace Zentevik.EvvaVex.Public.Interfaces.DataAccess.Streamer
     /// <summary>Settings of a data object output stream.</summary>
     public partial interface IDataObjectOutputStreamCtl : IDataObjectOutputStream
     {
-        IDataDictionary Dictionary { get; set; }
+        IDataDictionary Dictionary { set; }
 
-        bool IsUsingHexForBulk { get; set; }
+        bool IsUsingHexForBulk { set; }
 
-        bool IsWritingAttributeNames { get; set; }
+        bool IsWritingAttributeNames { set; }
 
-        bool IsWritingDICOMRepresentation { get; set; }
+        bool IsWritingDICOMRepresentation { set; }
     }
 
     /// <summary>Further settings of a data object output stream.</summary>
     public partial interface IDataObjectOutputStreamSettings
     {
-        bool IsWritingRepresentation { get; set; }
+        bool IsWritingRepresentation { set; }
 
-        bool IsWritingTagNumber { get; set; }
+        bool IsWritingTagNumber { set; }
     }
 
     /// <summary>Settings of an XML data object writer.</summary>
     public partial interface IDataObjectOutputXMLWriter
     {
-        string StyleSheet { get; set; }
+        string StyleSheet { set; }
 
-        bool IsWritingDTD { get; set; }
+        bool IsWritingDTD { set; }
     }
 
     /// <summary>Writes data objects to a text writer.</summary>

@@ -4,11 +4,6 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Interfaces.Log.Service
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-
     /// <summary>Kind of a log entry.</summary>
     public enum EventType
     {

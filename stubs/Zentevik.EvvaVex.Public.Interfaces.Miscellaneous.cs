@@ -13,10 +13,6 @@ namespace Zentevik.EvvaVex.Public.Interfaces.Miscellaneous
         bool HasAlias(string alias);
     }
 
-    public partial interface IContextAccess
-    {
-    }
-
     /// <summary>A selection of objects, single or multiple, that reports its changes.</summary>
     public partial interface ISelection : System.Collections.ICollection
     {

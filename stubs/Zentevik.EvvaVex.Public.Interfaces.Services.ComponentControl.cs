@@ -4,11 +4,6 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Interfaces.Services.ComponentControl
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-
     /// <summary>The life-cycle state of a controlled component.</summary>
     public enum ComponentState
     {

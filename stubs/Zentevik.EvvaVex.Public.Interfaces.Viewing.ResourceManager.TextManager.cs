@@ -12,7 +12,7 @@ namespace Zentevik.EvvaVex.Public.Interfaces.Viewing.ResourceManager
     public sealed class TextManager : Zentevik.EvvaVex.Public.Interfaces.Miscellaneous.ITextManager
     {
         /// <summary>Manifest name of the text table.</summary>
-        public const string TextTable = "Texts.txt";
+        private const string TextTable = "Texts.txt";
 
         private readonly Dictionary<string, string> texts = new Dictionary<string, string>(StringComparer.Ordinal);
 

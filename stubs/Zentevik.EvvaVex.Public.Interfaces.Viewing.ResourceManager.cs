@@ -4,11 +4,6 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Interfaces.Viewing.ResourceManager
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-
     /// <summary>The viewing resource manager: the culture of the localized resources.</summary>
     public partial interface IResourceManager
     {

@@ -4,11 +4,6 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Services.ServiceToolkit.Logging
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-
     /// <summary>
     /// Stack trace helpers. Stand-in: the traces come from System.Diagnostics.</summary>
     public static class ExceptionHelper

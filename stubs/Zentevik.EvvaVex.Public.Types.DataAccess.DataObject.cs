@@ -20,9 +20,4 @@ namespace Zentevik.EvvaVex.Public.Types.DataAccess.DataObject
         /// <summary>Broker alias of the input stream that reads the bytes back.</summary>
         public string BrokerAlias { get; set; }
     }
-
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the platform assembly that holds namespace Zentevik.EvvaVex.Public.Types:
 // only the members this library calls, declared in the shape its callers use.
 using System;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 
 namespace Zentevik.EvvaVex.Public.Types
 {
@@ -15,8 +16,8 @@ namespace Zentevik.EvvaVex.Public.Types
     /// <summary>The kind of value an attribute holds; the values are the PMS value representation codes.</summary>
     public enum AttributeValueType
     {
-        UInt32 = 7,
-        String = 15,
-        DataObject = 19,
+        UInt32 = (int)PmsRepresentation.UINT32,
+        String = (int)PmsRepresentation.STRING,
+        DataObject = (int)PmsRepresentation.DATA_OBJECT,
     }
 }

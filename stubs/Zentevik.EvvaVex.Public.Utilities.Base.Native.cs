@@ -4,11 +4,6 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Utilities.Base.Native
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-
     /// <summary>High resolution timer. Stand-in: backed by System.Diagnostics.Stopwatch.</summary>
     public class HighPerformanceTimer
     {

@@ -4,20 +4,20 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Utilities.Base
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-
     /// <summary>
     /// The platform's log entry point. Stand-in: each entry becomes one line
     /// "time level oid.eventId message [exception]" written to System.Diagnostics.Trace
-    /// and appended to <see cref="LogFile"/>;
-    /// when a log repository is set, the entry is also handed to it.</summary>
+    /// and appended to <see cref="LogFile"/>.</summary>
     public static class LogUtility
     {
         private static bool stacktrace;
-        private static Zentevik.EvvaVex.Public.Interfaces.Log.ILogging logRepository;
+
+        /// <summary>The library's SystemConstants.loggingPath field, or null when the library does not have it.</summary>
+        private static readonly Lazy<System.Reflection.FieldInfo> loggingPath = new Lazy<System.Reflection.FieldInfo>(() =>
+        {
+            Type constants = UtilitiesLibrary.GetType("Config.SystemConstants", false);
+            return constants == null ? null : constants.GetField("loggingPath");
+        });
 
         /// <summary>Whether exceptions are written with their stack trace.</summary>
         public static bool Stacktrace
@@ -26,11 +26,10 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
             set { stacktrace = value; }
         }
 
-        /// <summary>The repository that receives the log entries.</summary>
+        /// <summary>The repository that receives the log entries: not used by this stand-in, which writes each entry itself.</summary>
         public static Zentevik.EvvaVex.Public.Interfaces.Log.ILogging LogRepository
         {
-            get { return logRepository; }
-            set { logRepository = value; }
+            set { }
         }
 
         public static void Info(int originatorId, int eventId, string message) { Write("Info", originatorId, eventId, message, null); }
@@ -76,8 +75,7 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
         {
             get
             {
-                Type constants = Type.GetType("Zentevik.EvvaVex.Private.Base.Utilities.Config.SystemConstants, Zentevik.EvvaVex.Private.Base.Utilities", false);
-                System.Reflection.FieldInfo path = constants == null ? null : constants.GetField("loggingPath");
+                System.Reflection.FieldInfo path = loggingPath.Value;
                 string dir = path == null ? null : (string)path.GetValue(null);
                 if (string.IsNullOrEmpty(dir))
                 {
@@ -96,9 +94,6 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
     /// </summary>
     public static class BrokerUtilities
     {
-        private const string BrokerTypeName =
-            "Zentevik.EvvaVex.Private.Base.Utilities.Brokering.Broker, Zentevik.EvvaVex.Private.Base.Utilities";
-
         private static System.Reflection.MethodInfo getBroker;
 
         /// <summary>The broker of the named context (null or "DEFAULT": the default context).</summary>
@@ -106,13 +101,13 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
         {
             if (getBroker == null)
             {
-                Type brokerType = Type.GetType(BrokerTypeName, true);
+                Type brokerType = UtilitiesLibrary.GetType("Brokering.Broker", true);
                 getBroker = brokerType.GetMethod("GetBroker",
                     System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static,
                     null, new[] { typeof(string) }, null);
                 if (getBroker == null)
                 {
-                    throw new MissingMethodException(BrokerTypeName, "GetBroker(string)");
+                    throw new MissingMethodException(brokerType.AssemblyQualifiedName, "GetBroker(string)");
                 }
             }
             try
@@ -124,6 +119,21 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 throw;
             }
+        }
+    }
+
+    /// <summary>
+    /// The types of the Zentevik.EvvaVex.Private.Base.Utilities library that the stand-ins above use,
+    /// looked up by name because this assembly is built before that library.
+    /// </summary>
+    internal static class UtilitiesLibrary
+    {
+        private const string Name = "Zentevik.EvvaVex.Private.Base.Utilities";
+
+        /// <summary>The library's type of that name below its root namespace (e.g. "Brokering.Broker").</summary>
+        internal static Type GetType(string name, bool throwOnError)
+        {
+            return Type.GetType(Name + "." + name + ", " + Name, throwOnError);
         }
     }
 }

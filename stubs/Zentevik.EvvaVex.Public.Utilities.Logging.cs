@@ -4,11 +4,6 @@ using System;
 
 namespace Zentevik.EvvaVex.Public.Utilities.Logging
 {
-    /// <summary>Keeps this namespace present; the library imports it.</summary>
-    internal static class NamespaceMarker
-    {
-    }
-
     /// <summary>The parts of the system that log messages with predefined texts.</summary>
     public enum Originator
     {

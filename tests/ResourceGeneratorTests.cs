@@ -1,8 +1,6 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Resources;
 using Xunit;
 using Generator = Zentevik.EvvaVex.Private.Base.Utilities.ResourceGenerator.ResourceGenerator;
 
@@ -23,21 +21,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 dir.File("notes.txt", "not an image");
                 dir.File("list.txt", "# images\n" + dir.File("*.png") + "\n" + dir.File("*.bmp") + "\n");
                 // Mono's ResXResourceWriter cannot write an empty .resx, so the tool adds to an existing one here.
-                using (var writer = new ResXResourceWriter(dir.File("icons.resx")))
-                {
-                    writer.AddResource("title", "Icons");
-                }
+                dir.WriteResx("icons.resx", ("title", "Icons"));
 
                 Assert.Equal(0, Generator.Main(new[] { dir.File("list.txt"), dir.File("icons.resx") }));
 
-                var values = new Dictionary<string, object>();
-                using (var reader = new ResXResourceReader(dir.File("icons.resx")))
-                {
-                    foreach (DictionaryEntry entry in reader)
-                    {
-                        values[(string)entry.Key] = entry.Value;
-                    }
-                }
+                Dictionary<string, object> values = dir.ReadResx<object>("icons.resx");
                 Assert.Equal("Icons", values["title"]);
                 Assert.Equal(new Size(3, 2), Assert.IsAssignableFrom<Image>(values["arrow"]).Size);
                 Assert.IsAssignableFrom<Image>(values["grid"]);
@@ -50,10 +38,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         {
             using (var dir = new TempFolder())
             {
-                using (var writer = new ResXResourceWriter(dir.File("icons.resx")))
-                {
-                    writer.AddResource("title", "Icons");
-                }
+                dir.WriteResx("icons.resx", ("title", "Icons"));
                 Assert.Equal(1, Generator.Main(new[] { dir.File("missing.txt"), dir.File("icons.resx") }));
                 Assert.Equal(1, Generator.Main(new[] { dir.File("missing.txt"), dir.File("icons.txt") }));
             }

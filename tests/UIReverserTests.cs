@@ -1,6 +1,4 @@
-using System.Collections;
 using System.Collections.Generic;
-using System.Resources;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.BuildTasks;
 
@@ -13,27 +11,18 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         {
             using (var dir = new TempFolder())
             {
-                using (var writer = new ResXResourceWriter(dir.File("en.resx")))
-                {
-                    writer.AddResource("string.save", "Save &As");
-                    writer.AddResource("tooltip.two", "ab\r\ncd");
-                    writer.AddResource("string.open", "Open {Exam:Protocol} now");
-                    writer.AddResource("string.pal", "abba");
-                    writer.AddResource("string.general.punctuation.colon", ": ");
-                    writer.AddResource("icon.ok", "left alone");
-                }
+                dir.WriteResx("en.resx",
+                    ("string.save", "Save &As"),
+                    ("tooltip.two", "ab\r\ncd"),
+                    ("string.open", "Open {Exam:Protocol} now"),
+                    ("string.pal", "abba"),
+                    ("string.general.punctuation.colon", ": "),
+                    ("icon.ok", "left alone"));
                 int code = dir.XBuild(typeof(UIReverser),
                     "<UIReverser OriginalTextsFile=\"en.resx\" ReversedTextsFile=\"rev.resx\" />", out string output);
                 Assert.True(code == 0, output);
 
-                var reversed = new Dictionary<string, string>();
-                using (var reader = new ResXResourceReader(dir.File("rev.resx")))
-                {
-                    foreach (DictionaryEntry entry in reader)
-                    {
-                        reversed[(string)entry.Key] = (string)entry.Value;
-                    }
-                }
+                Dictionary<string, string> reversed = dir.ReadResx<string>("rev.resx");
                 Assert.Equal("sA evaS", reversed["string.save"]);
                 Assert.Equal("dc\r\nba", reversed["tooltip.two"]);
                 Assert.Equal("won {Exam:Protocol} nepO", reversed["string.open"]);

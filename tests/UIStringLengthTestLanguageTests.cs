@@ -1,6 +1,4 @@
-using System.Collections;
 using System.Collections.Generic;
-using System.Resources;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.BuildTasks;
 
@@ -32,14 +30,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     out string output);
                 Assert.True(code == 0, output);
 
-                var values = new Dictionary<string, string>();
-                using (var reader = new ResXResourceReader(dir.File("long.resx")))
-                {
-                    foreach (DictionaryEntry entry in reader)
-                    {
-                        values[(string)entry.Key] = (string)entry.Value;
-                    }
-                }
+                Dictionary<string, string> values = dir.ReadResx<string>("long.resx");
                 Assert.Equal("~Akkoord graag~", values["string.ok"]);
                 Assert.Equal("¦Warning¦", values["string.warn"]);
                 Assert.Equal("|PIN code|", values["string.pin"]);

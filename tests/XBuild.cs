@@ -1,11 +1,14 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Resources;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 {
     /// <summary>
-    /// Test helper: a temporary folder, deleted on dispose, and runs of Debian's xbuild, the MSBuild tasks' host here.
+    /// Test helper: a temporary folder, deleted on dispose, its .resx files, and runs of Debian's xbuild, the MSBuild tasks' host here.
     /// </summary>
     internal sealed class TempFolder : IDisposable
     {
@@ -25,6 +28,32 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 System.IO.File.WriteAllText(file, text);
             }
             return file;
+        }
+
+        /// <summary>Writes a .resx file named <paramref name="name"/> holding the given string resources.</summary>
+        public void WriteResx(string name, params (string Key, string Value)[] resources)
+        {
+            using (var writer = new ResXResourceWriter(File(name)))
+            {
+                foreach (var resource in resources)
+                {
+                    writer.AddResource(resource.Key, resource.Value);
+                }
+            }
+        }
+
+        /// <summary>Reads the .resx file named <paramref name="name"/> into a dictionary; each value must be a <typeparamref name="T"/>.</summary>
+        public Dictionary<string, T> ReadResx<T>(string name)
+        {
+            var values = new Dictionary<string, T>();
+            using (var reader = new ResXResourceReader(File(name)))
+            {
+                foreach (DictionaryEntry entry in reader)
+                {
+                    values[(string)entry.Key] = (T)entry.Value;
+                }
+            }
+            return values;
         }
 
         /// <summary>Writes a project that loads <paramref name="taskType"/> from the library and runs <paramref name="targetBody"/>; returns xbuild's exit code and output.</summary>

@@ -17,11 +17,6 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Caching
 		}
 
 		///<summary>
-		/// A message occurred using the default constructor and default init method.
-		///</summary>
-		internal static readonly BaseLogEvent unknown = new LogEvent().Init(OID, 0, "unknown");
-
-		///<summary>
 		/// Statistics of the object caches.
 		///</summary>
 		internal static readonly BaseLogEvent arrayCaches = new LogEvent().Init(OID, 1, "arrayCaches");

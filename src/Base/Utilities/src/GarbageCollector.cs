@@ -36,17 +36,17 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities
         ///<summary>
         /// The sum of hints (about the KB released) at which a garbage collection is done.
         ///</summary>
-        public const long GcHintThreshold = 4096;
+        private const long GcHintThreshold = 4096;
 
         ///<summary>
         /// The time between two periodic cleanups.
         ///</summary>
-        public static readonly TimeSpan CleanupPeriod = TimeSpan.FromSeconds(60);
+        private static readonly TimeSpan CleanupPeriod = TimeSpan.FromSeconds(60);
 
         ///<summary>
         /// The time after which a cleanup asked for by <see cref="ActSoon"/> runs.
         ///</summary>
-        public static readonly TimeSpan ActSoonDelay = TimeSpan.FromSeconds(1);
+        private static readonly TimeSpan ActSoonDelay = TimeSpan.FromSeconds(1);
 
         #endregion
 

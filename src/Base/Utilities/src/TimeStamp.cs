@@ -20,7 +20,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities
         ///<summary>
         /// Time after which the stamps are resynchronised with the system clock.
         ///</summary>
-        public static readonly TimeSpan SynchronisationInterval = TimeSpan.FromSeconds(10);
+        private static readonly TimeSpan SynchronisationInterval = TimeSpan.FromSeconds(10);
 
         ///<summary>
         /// The synchronisation interval in performance counter ticks.

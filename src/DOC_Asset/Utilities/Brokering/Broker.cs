@@ -51,20 +51,17 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
             {
                 if (type == null)
                 {
-                    Type found = null;
                     try
                     {
-                        found = AssemblyUtil.GetType(className);
+                        // Searches the item locations, the named assembly, then the framework (Type.GetType).
+                        type = AssemblyUtil.GetType(className);
                     }
                     catch (SystemException)
                     {
-                        // not in the item locations or its assembly: try the framework way below
+                        // AssemblyUtil.GetType wraps what stopped its search: asking the framework once more
+                        // gives null (not found) or raises the framework's own load error.
+                        type = Type.GetType(className, false);
                     }
-                    if (found == null)
-                    {
-                        found = Type.GetType(className, false);
-                    }
-                    type = found;
                 }
                 return type;
             }
@@ -420,12 +417,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
             BrokerClassTarget target = FindTarget(alias);
             if (target == null)
             {
-                string message = "Alias " + alias + " is not defined in broker context " + context.Name;
-                if (LogEvent.brokerObjectCreationException.isOn)
-                {
-                    Log.LogDebug(LogEvent.brokerObjectCreationException, message);
-                }
-                throw new BrokerObjectCreationException(message);
+                throw CreationFailure("Alias " + alias + " is not defined in broker context " + context.Name, null);
             }
             return target;
         }
@@ -437,12 +429,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
             Type type = target.GetTargetType();
             if (type == null)
             {
-                string message = "Class " + target.className + " of alias " + alias + " (broker context " + context.Name + ") not found";
-                if (LogEvent.brokerObjectCreationException.isOn)
-                {
-                    Log.LogDebug(LogEvent.brokerObjectCreationException, message);
-                }
-                throw new BrokerObjectCreationException(message);
+                throw CreationFailure("Class " + target.className + " of alias " + alias + " (broker context " + context.Name + ") not found", null);
             }
             try
             {
@@ -451,13 +438,21 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
             catch (Exception ex)
             {
                 Exception cause = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
-                string message = "Could not create " + target.className + " for alias " + alias + " (broker context " + context.Name + ")";
-                if (LogEvent.brokerObjectCreationException.isOn)
-                {
-                    Log.LogDebug(LogEvent.brokerObjectCreationException, message, cause);
-                }
-                throw new BrokerObjectCreationException(message, cause);
+                throw CreationFailure("Could not create " + target.className + " for alias " + alias + " (broker context " + context.Name + ")", cause);
             }
+        }
+
+        /// <summary>
+        /// Logs (when the event is on) and returns the exception for an object that cannot be created.</summary>
+        /// <param name="message">What failed</param>
+        /// <param name="cause">The underlying problem, or null</param>
+        private static BrokerObjectCreationException CreationFailure(string message, Exception cause)
+        {
+            if (LogEvent.brokerObjectCreationException.isOn)
+            {
+                Log.LogDebug(LogEvent.brokerObjectCreationException, message, cause);
+            }
+            return new BrokerObjectCreationException(message, cause);
         }
 
         #endregion

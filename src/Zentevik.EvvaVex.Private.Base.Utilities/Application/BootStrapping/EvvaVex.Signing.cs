@@ -80,10 +80,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping {
 				return;
 			}
 			lock (patchedTokens) {
-				foreach (byte[] patched in patchedTokens) {
-					if (Compare(patched, token)) {
-						return;
-					}
+				if (IsPatched(token)) {
+					return;
 				}
 				patchedTokens.Add(token);
 				if (!nunitResolveHooked) {
@@ -104,16 +102,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping {
 				return null;
 			}
 			byte[] token = requested.GetPublicKeyToken();
-			bool patched = false;
-			lock (patchedTokens) {
-				foreach (byte[] candidate in patchedTokens) {
-					if (Compare(candidate, token)) {
-						patched = true;
-						break;
-					}
-				}
-			}
-			if (!patched) {
+			if (!IsPatched(token)) {
 				return null;
 			}
 			string location = Location(typeof(EvvaVex).Assembly);
@@ -137,6 +126,20 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping {
 				}
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// Tells whether <see cref="PatchNunitConsole"/> was called for the public key token.
+		/// </summary>
+		private static bool IsPatched(byte[] token) {
+			lock (patchedTokens) {
+				foreach (byte[] patched in patchedTokens) {
+					if (Compare(patched, token)) {
+						return true;
+					}
+				}
+			}
+			return false;
 		}
 
 		private static bool nunitChecked = false;

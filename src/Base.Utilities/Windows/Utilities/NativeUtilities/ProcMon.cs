@@ -30,26 +30,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
 
         private const uint GENERIC_WRITE = 0x40000000;
         private const uint FILE_SHARE_READ_WRITE_DELETE = 0x00000007;
-        private const uint OPEN_EXISTING = 3;
-        private const uint FILE_ATTRIBUTE_NORMAL = 0x00000080;
         private static readonly IntPtr InvalidHandleValue = new IntPtr(-1);
 
         #endregion
 
         #region API declarations
 
-        [DllImport("kernel32.dll", EntryPoint = "CreateFileW", CharSet = CharSet.Unicode, ExactSpelling = true, SetLastError = true)]
-        private static extern IntPtr CreateFile(string lpFileName, uint dwDesiredAccess, uint dwShareMode, IntPtr lpSecurityAttributes,
-                                                uint dwCreationDisposition, uint dwFlagsAndAttributes, IntPtr hTemplateFile);
-
         [DllImport("kernel32.dll", ExactSpelling = true, SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool DeviceIoControl(IntPtr hDevice, uint dwIoControlCode, byte[] lpInBuffer, uint nInBufferSize,
                                                    IntPtr lpOutBuffer, uint nOutBufferSize, out uint lpBytesReturned, IntPtr lpOverlapped);
-
-        [DllImport("kernel32.dll", ExactSpelling = true, SetLastError = true)]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool CloseHandle(IntPtr hObject);
 
         #endregion
 
@@ -94,8 +84,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
                 {
                     if (device == IntPtr.Zero)
                     {
-                        IntPtr handle = CreateFile(DeviceName, GENERIC_WRITE, FILE_SHARE_READ_WRITE_DELETE, IntPtr.Zero,
-                                                   OPEN_EXISTING, FILE_ATTRIBUTE_NORMAL, IntPtr.Zero);
+                        IntPtr handle = Win32Native.CreateFile(DeviceName, GENERIC_WRITE, FILE_SHARE_READ_WRITE_DELETE, IntPtr.Zero,
+                                                               Win32Native.OPEN_EXISTING, Win32Native.FILE_ATTRIBUTE_NORMAL, IntPtr.Zero);
                         if (handle == InvalidHandleValue || handle == IntPtr.Zero)
                         {
                             // Process Monitor does not run (now)
@@ -107,7 +97,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
                     if (!DeviceIoControl(device, IoctlExternalLogDebugOut, bytes, (uint)length, IntPtr.Zero, 0, out bytesReturned, IntPtr.Zero))
                     {
                         // Process Monitor has stopped: open the device again next time
-                        CloseHandle(device);
+                        Win32Native.CloseHandle(device);
                         device = IntPtr.Zero;
                     }
                 }

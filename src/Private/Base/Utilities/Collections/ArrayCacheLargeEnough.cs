@@ -1,4 +1,5 @@
 using System;
+using Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 {
@@ -8,7 +9,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 	/// Sizes up to maxSize are rounded up to a power of two, larger sizes are
 	/// rounded up to a multiple of exceptionalStep.
 	/// </summary>
-	public sealed class ArrayCacheLargeEnough<T> : Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections.IArrayCache
+	public sealed class ArrayCacheLargeEnough<T> : IArrayCache
 	{
 		/// <summary>
 		/// Large allocations are rounded to a multiple of this number of elements
@@ -238,9 +239,24 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 		}
 
 		#region IArrayCache
-		Array Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections.IArrayCache.Alloc(int size) { return Alloc(size); }
-		void Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections.IArrayCache.Free(ref Array array) { T[] corArray = (T[])array; Free(ref corArray); array = null; }
-		void Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections.IArrayCache.Resize(ref Array array, int size) { T[] corArray = (T[])array; Expand(ref corArray, size); array = corArray; }
+		Array IArrayCache.Alloc(int size)
+		{
+			return Alloc(size);
+		}
+
+		void IArrayCache.Free(ref Array array)
+		{
+			T[] corArray = (T[])array;
+			Free(ref corArray);
+			array = null;
+		}
+
+		void IArrayCache.Resize(ref Array array, int size)
+		{
+			T[] corArray = (T[])array;
+			Expand(ref corArray, size);
+			array = corArray;
+		}
 		#endregion
 	}
 }

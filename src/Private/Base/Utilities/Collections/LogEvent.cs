@@ -17,11 +17,6 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 		}
 
 		///<summary>
-		/// A message occurred using the default constructor and default init method.
-		///</summary>
-		internal static readonly BaseLogEvent unknown = new LogEvent().Init(OID, 0, "unknown");
-
-		///<summary>
 		/// Creation and growth of the uint keyed dictionaries and hash tables.
 		///</summary>
 		internal static readonly BaseLogEvent uintkey = new LogEvent().Init(OID, 1, "uintkey");

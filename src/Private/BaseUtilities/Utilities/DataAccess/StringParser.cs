@@ -7,6 +7,8 @@ using Zentevik.EvvaVex.Private.Base.Utilities.Caching;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 {
+	using Convert = System.Convert;
+
 	/// <summary>
 	/// This class separated a string into different parts in an array. This is used for getting
 	/// elements of an array as a different type. For instance, probing from an 120 byte array
@@ -53,7 +55,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			byte[] bytes = new byte[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				bytes[i] = System.Convert.ToByte(stringArray[i]);
+				bytes[i] = Convert.ToByte(stringArray[i]);
 			}
 
 			return bytes;
@@ -73,11 +75,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			{
 				if (stringArray[i].IndexOf("0x") >= 0)
 				{
-					ints[i] = System.Convert.ToInt16(stringArray[i], 16);
+					ints[i] = Convert.ToInt16(stringArray[i], 16);
 				}
 				else
 				{
-					ints[i] = System.Convert.ToInt16(stringArray[i]);
+					ints[i] = Convert.ToInt16(stringArray[i]);
 				}
 				
 			}
@@ -98,11 +100,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			{
 				if (stringArray[i].IndexOf("0x") >= 0)
 				{
-					uInts[i] = System.Convert.ToUInt16(stringArray[i], 16);
+					uInts[i] = Convert.ToUInt16(stringArray[i], 16);
 				}
 				else
 				{
-					uInts[i] = System.Convert.ToUInt16(stringArray[i]);
+					uInts[i] = Convert.ToUInt16(stringArray[i]);
 				}
 			}
 
@@ -122,11 +124,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			{
 				if (stringArray[i].IndexOf("0x") >= 0)
 				{
-					ints[i] = System.Convert.ToInt32(stringArray[i], 16);
+					ints[i] = Convert.ToInt32(stringArray[i], 16);
 				}
 				else
 				{
-					ints[i] = System.Convert.ToInt32(stringArray[i]);
+					ints[i] = Convert.ToInt32(stringArray[i]);
 				}
 			}
 
@@ -144,7 +146,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			uint[] uInts = new uint[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				uInts[i] = System.Convert.ToUInt32(stringArray[i]);
+				uInts[i] = Convert.ToUInt32(stringArray[i]);
 			}
 
 			return uInts;
@@ -161,7 +163,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			long[] longs = new long[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				longs[i] = System.Convert.ToInt64(stringArray[i]);
+				longs[i] = Convert.ToInt64(stringArray[i]);
 			}
 
 			return longs;
@@ -178,7 +180,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			float[] floats = new float[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				floats[i] = (float)System.Convert.ToDouble(stringArray[i]);
+				floats[i] = (float)Convert.ToDouble(stringArray[i]);
 			}
 
 			return floats;
@@ -195,7 +197,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			double[] doubles = new double[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				doubles[i] = System.Convert.ToDouble(stringArray[i]);
+				doubles[i] = Convert.ToDouble(stringArray[i]);
 			}
 
 			return doubles;

@@ -740,9 +740,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 						ctype = ct[c];
 					else
 						ctype = CT_ALPHA;
-					if (readEOL)
-						readEOL = true;
-					else
+					if (!readEOL)
 						buf[i++] = (char)c;
 				}
 				this.svalLength = i;

@@ -246,7 +246,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
             }
         }
 
-        private static long Key(int oid, int id)
+        /// <summary>
+        /// One key for an (originator id, event id) pair.</summary>
+        internal static long Key(int oid, int id)
         {
             return ((long)oid << 32) | (uint)id;
         }

@@ -77,12 +77,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
 
 		private static void Add(Dictionary<long, string[]> table, int originatorId, BaseLogEvent logEvent, string description, string resolution)
 		{
-			table[Key(originatorId, logEvent.EventId)] = new string[] { description, resolution };
-		}
-
-		private static long Key(int originatorId, int eventId)
-		{
-			return ((long)originatorId << 32) | (uint)eventId;
+			table[BaseLogEvent.Key(originatorId, logEvent.EventId)] = new string[] { description, resolution };
 		}
 
 		#endregion
@@ -103,7 +98,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
 													 out string description, out string resolution)
 		{
 			string[] predefined;
-			if (texts.TryGetValue(Key(originatorId, eventId), out predefined))
+			if (texts.TryGetValue(BaseLogEvent.Key(originatorId, eventId), out predefined))
 			{
 				description = Fill(predefined[0], descriptionParams);
 				resolution = Fill(predefined[1], resolutionParams);

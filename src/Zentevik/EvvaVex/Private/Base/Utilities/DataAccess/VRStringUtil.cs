@@ -1,4 +1,6 @@
+using System;
 using System.Globalization;
+using System.Reflection;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 {
@@ -93,24 +95,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         #region Fields
 
         /// <summary>
-        /// Names of the PMS VRs, indexed by their code.
+        /// Names of the PMS VRs (ByteArray ... ByteArrayForBinary), indexed by their code: the names
+        /// of the <see cref="PMSValueRep"/> constants.
         /// </summary>
-        private static readonly string[] pmsVrNames = new string[]
-            {
-                "ByteArray", "Int16", "Int16Array", "UInt16", "UInt16Array", "Int32", "Int32Array",
-                "UInt32", "UInt32Array", "Int64", "Int64Array", "Single", "SingleArray", "Double",
-                "DoubleArray", "String", "StringArray", "DataROID", "DataROIDArray", "DataObject",
-                "DataObjectArray", "BulkData", "ByteArrayForBinary"
-            };
+        private static readonly string[] pmsVrNames = NamesByCode(typeof(PMSValueRep), PMSValueRep.ByteArrayForBinary);
 
         /// <summary>
-        /// Names of the DICOM VRs, indexed by their code.
+        /// Names of the DICOM VRs (AE ... OF), indexed by their code: the names of the
+        /// <see cref="DICOMValueRep"/> constants.
         /// </summary>
-        private static readonly string[] dicomVrNames = new string[]
-            {
-                "AE", "AS", "AT", "CS", "DA", "DS", "DT", "FL", "FD", "IS", "LO", "LT", "OB", "OW",
-                "PN", "SH", "SL", "SQ", "SS", "ST", "TM", "UI", "UL", "UN", "US", "UT", "OF"
-            };
+        private static readonly string[] dicomVrNames = NamesByCode(typeof(DICOMValueRep), DICOMValueRep.OF);
 
         /// <summary>
         /// Meaning of the DICOM VRs, indexed by their code.
@@ -124,6 +118,30 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 "Short Text", "Time", "Unique Identifier (UID)", "Unsigned Long", "Unknown",
                 "Unsigned Short", "Unlimited Text", "Other Float String"
             };
+
+        #endregion
+
+        #region Names
+
+        /// <summary>
+        /// Gets the names of the integer constants of a class of VR codes, indexed by their code.
+        /// </summary>
+        /// <param name="codes">The class of VR codes.</param>
+        /// <param name="lastCode">The highest code that is named; codes below 0 are not named.</param>
+        /// <returns>The name of each code 0 ... <paramref name="lastCode"/>.</returns>
+        private static string[] NamesByCode(Type codes, int lastCode)
+        {
+            string[] names = new string[lastCode + 1];
+            foreach (FieldInfo field in codes.GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                int code = (int)field.GetRawConstantValue();
+                if ((code >= 0) && (code <= lastCode))
+                {
+                    names[code] = field.Name;
+                }
+            }
+            return names;
+        }
 
         #endregion
 
