@@ -107,6 +107,7 @@ namespace Zentevik.EvvaVex.Private.Interfaces.Utilities
         bool AddAll(System.Collections.ICollection sourceCollection);
         bool AddAll(System.Collections.IEnumerator addEnumeration);
         bool AddAllUnique(System.Collections.IEnumerator addEnumeration);
+        bool AddAllUnique(System.Collections.ICollection sourceCollection);
     }
 
     public partial interface IPropertyBundle

@@ -1,6 +1,6 @@
 // Stand-in for the platform's data-object toolkit (namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess):
-// only the members this library calls. The lookups are done for real on the data-object interfaces;
-// copying and setting through factories and dictionaries belong to the in-memory data objects of a later issue.
+// only the members this library calls, done for real on the data-object interfaces (copying, moving and
+// setting in DataObjectCopy).
 using System;
 using System.Collections;
 using System.Globalization;
@@ -201,60 +201,60 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess
 
         #endregion
 
-        #region Copy and set (the in-memory data objects' work, a later issue)
+        #region Copy, move and set (done by DataObjectCopy)
 
         /// <summary>Moves (or copies) an attribute to another tag of another object.</summary>
         public static void MoveDataAttribute(uint fromTag, IDataObject fromDataObject, uint toTag, IDataObject toDataObject, bool removeOriginal)
         {
-            throw new NotImplementedException("stand-in: DataObjectToolkit.MoveDataAttribute");
+            DataObjectCopy.MoveDataAttribute(fromTag, fromDataObject, toTag, toDataObject, removeOriginal);
         }
 
         /// <summary>Deep copy of a data object, made in the broker context.</summary>
         public static IDataObject CopyDataObject(IDataObject dataObject, IDataDictionary dataDictionary, string brokerContext)
         {
-            throw new NotImplementedException("stand-in: DataObjectToolkit.CopyDataObject");
+            return DataObjectCopy.CopyDataObject(dataObject, dataDictionary, brokerContext);
         }
 
         /// <summary>Deep copy of a data object, read through its read access.</summary>
         public static IDataObject CopyDataObjectViaReadAccess(IDataObject dataObject, IDataDictionary dataDictionary, string brokerContext)
         {
-            throw new NotImplementedException("stand-in: DataObjectToolkit.CopyDataObjectViaReadAccess");
+            return DataObjectCopy.CopyDataObjectViaReadAccess(dataObject, dataDictionary, brokerContext);
         }
 
         /// <summary>Deep copy of a data object, made by the factory.</summary>
         public static IDataObject CopyDataObjectViaFactory(IDataObject dataObject, IDataDictionary dataDictionary, IDataObjectFactory dataObjectFactory)
         {
-            throw new NotImplementedException("stand-in: DataObjectToolkit.CopyDataObjectViaFactory");
+            return DataObjectCopy.CopyDataObjectViaFactory(dataObject, dataDictionary, dataObjectFactory);
         }
 
         /// <summary>Copies the attributes with the tags from the read access to the write access.</summary>
         public static void CopyAttributesViaReadAccess(IDataObjectReadAccess readAccess, IDataObjectWriteAccess writeAccess, IDataObjectAttributeModify modify, uint[] tags, IDataDictionary dataDictionary, string brokerContext)
         {
-            throw new NotImplementedException("stand-in: DataObjectToolkit.CopyAttributesViaReadAccess");
+            DataObjectCopy.CopyAttributesViaReadAccess(readAccess, writeAccess, modify, tags, dataDictionary, brokerContext);
         }
 
         /// <summary>Copies one attribute, deep for nested data objects.</summary>
         public static void CopyDataObjectAttribute(IDataObject fromDataObject, uint tag, int pmsVR, int dicomVR, IDataObject toDataObject, IDataObjectAttributeModify modify, IDataDictionary dataDictionary, string brokerContext)
         {
-            throw new NotImplementedException("stand-in: DataObjectToolkit.CopyDataObjectAttribute");
+            DataObjectCopy.CopyDataObjectAttribute(fromDataObject, tag, pmsVR, dicomVR, toDataObject, modify, dataDictionary, brokerContext);
         }
 
         /// <summary>Copies one attribute with the given value representations.</summary>
         public static void CopyAttribute(IDataObject fromDataObject, uint tag, int pmsVR, int dicomVR, IDataObject toDataObject, IDataObjectAttributeModify modify)
         {
-            throw new NotImplementedException("stand-in: DataObjectToolkit.CopyAttribute");
+            DataObjectCopy.CopyAttribute(fromDataObject, tag, pmsVR, dicomVR, toDataObject, modify);
         }
 
         /// <summary>Sets an attribute value (nested data objects made by the factory).</summary>
         public static void SetAttribute(IDataObjectWriteAccess dataObject, uint tag, int pmsVR, IDataAttributeValue value, IDataObjectFactory dataObjectFactory)
         {
-            throw new NotImplementedException("stand-in: DataObjectToolkit.SetAttribute");
+            DataObjectCopy.SetAttribute(dataObject, tag, pmsVR, -1, value, dataObjectFactory, null);
         }
 
         /// <summary>Sets an attribute value with its DICOM value representation.</summary>
         public static void SetAttribute(IDataObjectWriteAccess dataObject, uint tag, int pmsVR, int dicomVR, IDataAttributeValue value, IDataObjectFactory dataObjectFactory, IDataDictionary dataDictionary)
         {
-            throw new NotImplementedException("stand-in: DataObjectToolkit.SetAttribute");
+            DataObjectCopy.SetAttribute(dataObject, tag, pmsVR, dicomVR, value, dataObjectFactory, dataDictionary);
         }
 
         #endregion

@@ -72,7 +72,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess
     /// <summary>Configuration tag: the DICOM application entity title.</summary>
     public static class AETitle
     {
-        public const uint Value = 0x30011004u;
+        public const uint Value = 0x30011028u;
     }
 
     /// <summary>Configuration tag: the network service port.</summary>
@@ -84,13 +84,13 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess
     /// <summary>Configuration tag: the host name.</summary>
     public static class HostName
     {
-        public const uint Value = 0x30011006u;
+        public const uint Value = 0x30011030u;
     }
 
     /// <summary>Configuration tag: the IP address.</summary>
     public static class IPAddress
     {
-        public const uint Value = 0x30011007u;
+        public const uint Value = 0x30011031u;
     }
 
     /// <summary>Configuration tag: the CLSID of the local logging repository.</summary>

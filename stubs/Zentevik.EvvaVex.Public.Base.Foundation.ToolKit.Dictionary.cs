@@ -1,6 +1,7 @@
 // Stand-in for the platform's dictionary toolkit (namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary):
 // only the members this library calls. Lookups in a given dictionary are done for real on the dictionary
-// interfaces; the platform's own dictionaries (read from their definition data) belong to a later issue.
+// interfaces; the platform's own dictionaries are read once from their definition data, the resource
+// DataDictionaries.xml (see Zentevik.EvvaVex.Private.InformationModels.DataDictionaryReader).
 using System;
 using System.Collections;
 using System.Globalization;
@@ -15,50 +16,50 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
         #region The platform's dictionaries
 
         /// <summary>The PIIM (patient information) dictionary.</summary>
-        public static IDataDictionary PIIMDictionary { get { return NotYetRead("PIIM"); } }
+        public static IDataDictionary PIIMDictionary { get { return Read("PIIM"); } }
 
         /// <summary>The DICOM dictionary.</summary>
-        public static IDataDictionary DICOMDictionary { get { return NotYetRead("DICOM"); } }
+        public static IDataDictionary DICOMDictionary { get { return Read("DICOM"); } }
 
         /// <summary>The configuration dictionary.</summary>
-        public static IDataDictionary ConfigDictionary { get { return NotYetRead("Config"); } }
+        public static IDataDictionary ConfigDictionary { get { return Read("Config"); } }
 
         /// <summary>The audit dictionary.</summary>
-        public static IDataDictionary AuditDictionary { get { return NotYetRead("Audit"); } }
+        public static IDataDictionary AuditDictionary { get { return Read("Audit"); } }
 
         /// <summary>The user information dictionary.</summary>
-        public static IDataDictionary UserInformationDictionary { get { return NotYetRead("UserInformation"); } }
+        public static IDataDictionary UserInformationDictionary { get { return Read("UserInformation"); } }
 
         /// <summary>The PIM dictionary.</summary>
-        public static IDataDictionary PIMDictionary { get { return NotYetRead("PIM"); } }
+        public static IDataDictionary PIMDictionary { get { return Read("PIM"); } }
 
         /// <summary>The FSIM dictionary.</summary>
-        public static IDataDictionary FSIMDictionary { get { return NotYetRead("FSIM"); } }
+        public static IDataDictionary FSIMDictionary { get { return Read("FSIM"); } }
 
         /// <summary>The APIM dictionary.</summary>
-        public static IDataDictionary ApimDictionary { get { return NotYetRead("APIM"); } }
+        public static IDataDictionary ApimDictionary { get { return Read("APIM"); } }
 
         /// <summary>The AFIM dictionary.</summary>
-        public static IDataDictionary AfimDictionary { get { return NotYetRead("AFIM"); } }
+        public static IDataDictionary AfimDictionary { get { return Read("AFIM"); } }
 
         /// <summary>The data handling dictionary.</summary>
-        public static IDataDictionary DataHandlingDictionary { get { return NotYetRead("DataHandling"); } }
+        public static IDataDictionary DataHandlingDictionary { get { return Read("DataHandling"); } }
 
         /// <summary>The export dictionary.</summary>
-        public static IDataDictionary ExportDictionary { get { return NotYetRead("Export"); } }
+        public static IDataDictionary ExportDictionary { get { return Read("Export"); } }
 
         /// <summary>The PIIM DICOM dictionary.</summary>
-        public static IDataDictionary PIIMDICOMDictionary { get { return NotYetRead("PIIM DICOM"); } }
+        public static IDataDictionary PIIMDICOMDictionary { get { return Read("PIIMDICOM"); } }
 
         /// <summary>The PIM multi dictionary.</summary>
-        public static IDataDictionary PIMMultiDictionary { get { return NotYetRead("PIM multi"); } }
+        public static IDataDictionary PIMMultiDictionary { get { return Read("PIMMulti"); } }
 
         /// <summary>The complete multi dictionary (all information models).</summary>
-        public static IDataDictionary CompleteMultiDictionary { get { return NotYetRead("complete multi"); } }
+        public static IDataDictionary CompleteMultiDictionary { get { return Read("CompleteMulti"); } }
 
-        private static IDataDictionary NotYetRead(string name)
+        private static IDataDictionary Read(string name)
         {
-            throw new NotImplementedException("stand-in: the platform's " + name + " dictionary");
+            return Zentevik.EvvaVex.Private.InformationModels.DataDictionaryReader.GetPlatformDictionary(name);
         }
 
         #endregion

@@ -12,56 +12,65 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
     {
         public static IDataObject ReadDataObjectFromTextString(string textString, IDataDictionary dictionary, bool skipBulk)
         {
-            throw new NotImplementedException("stand-in: read a data object from its text form");
+            DataObjectTextStreamer streamer = new DataObjectTextStreamer();
+            streamer.IsStreamingIBulkData = !skipBulk;
+            return streamer.ReadFromString(textString, dictionary);
         }
 
         public static IHierarchicalDataObject ReadHierarchicalDataObjectFromTextString(string textString, IDataDictionary dictionary)
         {
-            throw new NotImplementedException("stand-in: read a hierarchical data object from its text form");
+            return DataObjectStreamer.AsHierarchical(new DataObjectTextStreamer().ReadFromString(textString, dictionary));
         }
 
         public static string WriteDataObjectToTextString(IDataObject dataObject, IDataDictionary dictionary)
         {
-            throw new NotImplementedException("stand-in: write a data object in text form");
+            return new DataObjectTextStreamer().WriteToString(dataObject, dictionary, false);
         }
 
         public static string WriteHierarchicalDataObjectToTextString(IHierarchicalDataObject dataObject, IDataDictionary dictionary)
         {
-            throw new NotImplementedException("stand-in: write a hierarchical data object in text form");
+            return new DataObjectTextStreamer().WriteToString(dataObject, dictionary, true);
         }
 
         public static string WritePersistentDataObjectToTextString(IPersistentDataObject dataObject, IDataDictionary dictionary)
         {
-            throw new NotImplementedException("stand-in: write a persistent data object in text form");
+            return new DataObjectTextStreamer().WriteToString(dataObject, dictionary, true);
         }
     }
 
     /// <summary>Converts data objects to and from the platform's XML form.</summary>
     public static class DataObjectXMLStream
     {
+        private static DataObjectXMLStreamer XmlStreamer(string stylesheet)
+        {
+            DataObjectXMLStreamer streamer = new DataObjectXMLStreamer();
+            streamer.StyleSheet = stylesheet;
+            return streamer;
+        }
+
         public static IDataObject ReadDataObjectFromXMLString(string xmlString, IDataDictionary dictionary)
         {
-            throw new NotImplementedException("stand-in: read a data object from its XML form");
+            return new DataObjectXMLStreamer().ReadFromString(xmlString, dictionary);
         }
 
         public static IHierarchicalDataObject ReadHierarchicalDataObjectFromXMLString(string xmlString, IDataDictionary dictionary)
         {
-            throw new NotImplementedException("stand-in: read a hierarchical data object from its XML form");
+            return DataObjectStreamer.AsHierarchical(new DataObjectXMLStreamer().ReadFromString(xmlString, dictionary));
         }
 
         public static string WriteDataObjectToXMLString(IDataObject dataObject, IDataDictionary dictionary, string stylesheet)
         {
-            throw new NotImplementedException("stand-in: write a data object in XML form");
+            return XmlStreamer(stylesheet).WriteToString(dataObject, dictionary, false);
         }
 
         public static string WriteHierarchicalDataObjectToXMLString(IHierarchicalDataObject dataObject, IDataDictionary dictionary, string stylesheet)
         {
-            throw new NotImplementedException("stand-in: write a hierarchical data object in XML form");
+            return XmlStreamer(stylesheet).WriteToString(dataObject, dictionary, true);
         }
 
         public static string WritePersistentDataObjectToXMLString(IPersistentDataObject dataObject, IDataDictionary dictionary, string stylesheet)
         {
-            throw new NotImplementedException("stand-in: write a persistent data object in XML form");
+            return XmlStreamer(stylesheet).WriteToString(dataObject, dictionary, true);
         }
     }
 }

@@ -6,6 +6,8 @@ namespace Zentevik.EvvaVex.Public.Interfaces.Log
 {
     public partial interface ILogging
     {
+        /// <summary>Stores one log entry, already formatted as a line, in the repository.</summary>
+        void Write(string entry);
     }
 
 }

@@ -101,6 +101,19 @@ namespace Zentevik.EvvaVex.Public.Services.ServiceToolkit.Logging
     }
 
     /// <summary>
+    /// The platform's logging repository, created through the Factory from the LoggingCLSID of the
+    /// config init parameters (broker alias "TestLoggingRepository"). Stand-in: it stores each entry
+    /// as one line in the log file of LogUtility.</summary>
+    public sealed class TestLoggingRepository : Zentevik.EvvaVex.Public.Interfaces.Log.ILogging
+    {
+        /// <summary>Appends the entry to the log file.</summary>
+        public void Write(string entry)
+        {
+            Zentevik.EvvaVex.Public.Utilities.Base.LogUtility.AppendToLogFile(entry);
+        }
+    }
+
+    /// <summary>
     /// Writer of the platform's trace log. Stand-in: each record becomes one line on System.Diagnostics.Trace.</summary>
     public sealed class LogWriterInt
     {

@@ -11,6 +11,7 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
     public static class LogUtility
     {
         private static bool stacktrace;
+        private static Zentevik.EvvaVex.Public.Interfaces.Log.ILogging logRepository;
 
         /// <summary>The library's SystemConstants.loggingPath field, or null when the library does not have it.</summary>
         private static readonly Lazy<System.Reflection.FieldInfo> loggingPath = new Lazy<System.Reflection.FieldInfo>(() =>
@@ -26,10 +27,10 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
             set { stacktrace = value; }
         }
 
-        /// <summary>The repository that receives the log entries: not used by this stand-in, which writes each entry itself.</summary>
+        /// <summary>The repository that receives the log entries once it is set; until then this stand-in writes each entry to <see cref="LogFile"/> itself.</summary>
         public static Zentevik.EvvaVex.Public.Interfaces.Log.ILogging LogRepository
         {
-            set { }
+            set { logRepository = value; }
         }
 
         public static void Info(int originatorId, int eventId, string message) { Write("Info", originatorId, eventId, message, null); }
@@ -57,13 +58,40 @@ namespace Zentevik.EvvaVex.Public.Utilities.Base
                 line.Append(" [").Append(stacktrace ? exception.ToString() : exception.GetType().FullName + ": " + exception.Message).Append(']');
             }
             System.Diagnostics.Trace.WriteLine(line.ToString());
+            string entry = line.Replace("\r", " ").Replace("\n", " ").ToString();
+            Zentevik.EvvaVex.Public.Interfaces.Log.ILogging repository = logRepository;
+            if (repository != null)
+            {
+                repository.Write(entry);
+            }
+            else
+            {
+                AppendToLogFile(entry);
+            }
+        }
+
+        /// <summary>Appends one line to <see cref="LogFile"/>, when that is known; while a reader holds
+        /// the file without sharing it for writing, it waits for it (up to about a second).</summary>
+        internal static void AppendToLogFile(string entry)
+        {
             string file = LogFile;
             if (file != null)
             {
                 lock (typeof(LogUtility))
                 {
                     System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
-                    System.IO.File.AppendAllText(file, line.Replace("\r", " ").Replace("\n", " ").Append(Environment.NewLine).ToString());
+                    for (int attempt = 1; ; attempt++)
+                    {
+                        try
+                        {
+                            System.IO.File.AppendAllText(file, entry + Environment.NewLine);
+                            return;
+                        }
+                        catch (System.IO.IOException) when (attempt < 100 && System.IO.File.Exists(file))
+                        {
+                            System.Threading.Thread.Sleep(10);
+                        }
+                    }
                 }
             }
         }

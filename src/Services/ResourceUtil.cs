@@ -83,9 +83,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream
 						if (dirInfo.Exists)
 						{
 							aPathPart = dirInfo.FullName;
-							if (aPathPart[aPathPart.Length - 1] != '\\')
+							if (aPathPart[aPathPart.Length - 1] != Path.DirectorySeparatorChar)
 							{
-								aPathPart += '\\';
+								aPathPart += Path.DirectorySeparatorChar;
 							}
 						}
 						else

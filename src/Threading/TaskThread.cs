@@ -38,8 +38,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 		/// </summary>
 		public virtual void StopRequested()
 		{
-			stopRequestedRenamedField = true;
-			internalThread.Interrupt();
+			lock(this)
+			{
+				stopRequestedRenamedField = true;
+				internalThread.Interrupt();
+			}
 		}
 
 		/// <summary>
@@ -80,6 +83,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 						taskScheduler.RegistrateTaskDataCompleted(current);
 					}
 				}
+			}
+
+			// Mono (unlike .NET) raises an interrupt still pending when the thread ends, which ends the process:
+			// the lock waits for StopRequested to have sent its interrupt, the sleep takes it.
+			try
+			{
+				lock(this)
+				{
+					Thread.Sleep(0);
+				}
+			}
+			catch (ThreadInterruptedException)
+			{
 			}
 
 			if(LogEvent.stop.isOn)

@@ -154,9 +154,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics
     {
       internal int dwOemId;
       internal int dwPageSize;
-      internal int lpMinimumApplicationAddress;
-      internal int lpMaximumApplicationAddress;
-      internal int dwActiveProcessorMask;
+      internal UIntPtr lpMinimumApplicationAddress;
+      internal UIntPtr lpMaximumApplicationAddress;
+      internal UIntPtr dwActiveProcessorMask;
       internal int dwNumberOfProcessors;
       internal int dwProcessorType;
       internal int dwAllocationGranularity;
@@ -197,9 +197,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics
       GetSystemInfo(&systemInfo);
       Format1(info, "OemId", systemInfo.dwOemId);
       Format2(info, "PageSize", systemInfo.dwPageSize);
-      Format2(info, "MinApplicationAddress", systemInfo.lpMinimumApplicationAddress);
-      Format2(info, "MaxApplicationAddress", systemInfo.lpMaximumApplicationAddress);
-      Format1(info, "ActiveProcessorMask", systemInfo.dwActiveProcessorMask);
+      Format2(info, "MinApplicationAddress", (ulong)systemInfo.lpMinimumApplicationAddress);
+      Format2(info, "MaxApplicationAddress", (ulong)systemInfo.lpMaximumApplicationAddress);
+      Format1(info, "ActiveProcessorMask", (ulong)systemInfo.dwActiveProcessorMask);
       Format1(info, "NumberOfProcessors", systemInfo.dwNumberOfProcessors);
       Format1(info, "ProcessorType", systemInfo.dwProcessorType);
       Format2(info, "AllocationGranularity", systemInfo.dwAllocationGranularity);

@@ -111,7 +111,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 					Object current = it.Current;
 					while (!found && collectionEnumerator.MoveNext())
 					{
-						if (collectionEnumerator.Current == current)
+						if (Equals(collectionEnumerator.Current, current))
 						{
 							found = true;
 						}
@@ -160,7 +160,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 		public override bool Equals(Object anObject) {
 
 			bool bRet = true;
-			Set set = anObject as Set;
+			SetBase set = anObject as SetBase;
 
 			if (set == null)
 			{

@@ -27,7 +27,7 @@ theFileName) { fileName = theFileName; handle = CreateFile(fileName, GENERIC_REA
 theFileName; handle = CreateFile(fileName, GENERIC_WRITE | GENERIC_READ, (uint)FileShare.ReadWrite,0, (uint)FileMode.Open, 0, 0 );
 return handle; } public string FileName { get{return fileName;} } public int Handle { get{return handle;} } public int Read
 (IntPtr buffer, int offset, int length) { int numberOfBytesRead = 0; uint off = (uint)offset; int r = ReadFile(handle, (void
-*)((int)buffer + off), length, &numberOfBytesRead, 0 ); if(r==0 || r==-1)//failed
+*)((long)buffer + off), length, &numberOfBytesRead, 0 ); if(r==0 || r==-1)//failed
 { int iError=Marshal.GetLastWin32Error() ; throw
 new Exception(GetMessage(iError)); } return numberOfBytesRead; } public int Read(byte[] buffer, int offset, int length) { int
 numberOfBytesRead = 0; uint off = (uint)offset; fixed(byte *pBuff = buffer) { int r = ReadFile(handle, (void *)(pBuff + off),
@@ -49,7 +49,7 @@ public int Write(byte[] buffer, int offset, int length) { int numberOfBytesWritt
 WriteFile(handle,(void*)(pBuff + offset), length, &numberOfBytesWritten, 0 ); if(r==0 || r==-1)//failed
 { int iError=Marshal.
 GetLastWin32Error() ; throw new Exception(GetMessage(iError)); } } return numberOfBytesWritten; } public int Write(IntPtr
-buffer, int offset, int length) { int numberOfBytesWritten = 0; int r = WriteFile(handle, (void *)((int)buffer + offset),
+buffer, int offset, int length) { int numberOfBytesWritten = 0; int r = WriteFile(handle, (void *)((long)buffer + offset),
 length, &numberOfBytesWritten, 0 ); if(r==0 || r==-1)//failed
 { int iError=Marshal.GetLastWin32Error() ; throw new Exception(
 GetMessage(iError)); } return numberOfBytesWritten; } private static string GetMessage(int errorCode) { StringBuilder sb = new

@@ -239,7 +239,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
 			else
 			{
                 Dictionary<string, HashSet<ATNASopInfo>>  storeATNAInformation = GetMap( patientIDName );
-				if(storeATNAInformation.ContainsKey(suid))
+				if(storeATNAInformation != null)
 				{
 					storeATNAInformation[suid] = GetATNAInfoMaps(suid);
 				}

@@ -93,7 +93,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
     public override void Flush()    { }
     public override long Length    {
       get {
-        return data.LongLength;
+        return CanWrite ? position : data.LongLength;
       }
     }
     public override long Position {
@@ -125,7 +125,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
       switch (origin) {
       case SeekOrigin.Begin:   position  = ((int) offset);                 break;
       case SeekOrigin.Current: position += ((int) offset);                 break;
-      case SeekOrigin.End:     position  = data.Length + (int) offset ;    break;
+      case SeekOrigin.End:     position  = (int) Length + (int) offset ;    break;
       }
       // validate the results
       if (position > data.Length) { position = data.Length; }

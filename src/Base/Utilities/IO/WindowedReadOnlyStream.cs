@@ -66,7 +66,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
 
     public override int Read(byte[] buffer, int offset, int count) {
       int result = 0;
-      if (((this.Position + count) <= endOffset)) {
+      if ((count = (int) Math.Min(count, endOffset - this.Position)) > 0) {
         result = inputStream.Read(buffer, offset, count);
       }
       return result;

@@ -503,7 +503,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Repository
             {
                 int ix = HierarchyLevel(x);
                 int iy = HierarchyLevel(y);
-                if (x == y)
+                if (ix == iy)
                 {
                     return StringComparer.OrdinalIgnoreCase.Compare(x, y); // to get a sorted result
                 }

@@ -46,13 +46,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 		/// When the maximum number of elements are queued and being processed,
 		/// this method call will wait 
 		/// </remarks>
-		public virtual void QueueTaskData( ITaskData taskData )
+		public override void QueueTaskData( ITaskData taskData )
 		{
 			lock( this )
 			{
 				if( !taskDataQueue.Contains(taskData) )
 				{
-					while( maxNrOfElements < taskDataQueue.Count)
+					while( maxNrOfElements <= taskDataQueue.Count)
 					{
 						// The problem here is these rogue waits is possible because 
 						// a BoundedTaskDataQueue may contain more than one TaskData and

@@ -274,7 +274,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities
             internal void Populate(IntPtr userAccPtr)
             {
                 //First member is username 520 chars in length
-                userName = Marshal.PtrToStringAuto(userAccPtr);
+                userName = Marshal.PtrToStringUni(userAccPtr);
                 
                 //Second member is Uint32 containing groupCount directly after the user name.
                 groupCount = (uint)Marshal.ReadInt32(userAccPtr + MaxCharsOffset);
@@ -284,7 +284,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities
                 int currOffset = GroupListStartPoint;
                 for (int i = 0; i < (uint)groupCount; i++)
                 {
-                    groupMembership[i] = Marshal.PtrToStringAuto(userAccPtr + currOffset);
+                    groupMembership[i] = Marshal.PtrToStringUni(userAccPtr + currOffset);
                     currOffset += MaxCharsOffset; // New group name after offset of 1040;                    
                 }
             }

@@ -222,7 +222,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading.Test
 
 			fis.Close();
 			fos.Close();
-			Console.Out.WriteLine("Interval: " + (end - start) + " ns.");
+			Console.Out.WriteLine("Interval: " + (end - start) * 100 + " ns.");
 		}
 	}
 }

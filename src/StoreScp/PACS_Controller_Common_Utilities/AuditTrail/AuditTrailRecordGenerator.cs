@@ -479,7 +479,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
 
                             currentARA.StoreMap(key, currentSUID);
                         }
-                        currentARAccumulator.ResetTheSOPInfoMap();
+                        currentARA.ResetTheSOPInfoMap();
                     }
                 }
             }

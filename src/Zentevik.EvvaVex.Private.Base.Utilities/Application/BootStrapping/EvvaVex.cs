@@ -97,12 +97,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping {
 		[System.Diagnostics.DebuggerHidden()]
 		[System.Diagnostics.DebuggerStepThrough()]
 		private static bool IsDynamicAssembly(Assembly provided) {
-			IEnumerator hosts = provided.Evidence.GetHostEnumerator();
+			IEnumerator hosts;
+			try { hosts = provided.Evidence.GetHostEnumerator(); } catch (ArgumentNullException) { return false; } // Mono: an assembly without a location has no Url
 			while (hosts.MoveNext()) {
 				Url host = (hosts.Current as Url);
 				if (host != null) {
 					try {
 						string path = new Uri(host.Value).LocalPath;
+						if (path == provided.Location) return false; // Mono raises AssemblyLoad again for a loaded path
 						Assembly candidate = Assembly.LoadFrom(path);
 						if (candidate != null && !candidate.Equals(provided)) {
 							return _(candidate);

@@ -2194,7 +2194,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
                 else if (Char.GetUnicodeCategory(c) != UnicodeCategory.SpaceSeparator)
                 {
-                    break;
+                    val = val.Substring(pos); break;
                 }
             }
 
@@ -3268,7 +3268,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             // no further validations at the moment
             if (val == null || val.Length == 0)
             {
-                return null;
+                return new string[0];
             }
 
             // validates if at the end of the val there is an array repeater
@@ -3368,7 +3368,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             }
 
             string[] values = new string[numItems];
-            for (int i = 0; i < numItems; i++)
+            for (int i = 0; i < oc.Count; i++)
             {
                 values[i] = (string)oc[i];
             }

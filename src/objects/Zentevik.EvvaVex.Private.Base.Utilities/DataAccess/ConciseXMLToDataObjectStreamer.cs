@@ -375,7 +375,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
 		public IDataObject ReadDataObject(string str, string baseUri)
 		{
-			ASCIIEncoding encoding=new ASCIIEncoding();
+			UTF8Encoding encoding=new UTF8Encoding();
 			byte[] bytes=encoding.GetBytes(str);
 			MemoryStream sourceStream = new MemoryStream(bytes);
 			IDataObject doj = ReadDataObject(sourceStream);

@@ -331,6 +331,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
         {
             int waitResult = -1;
             IntPtr[] handleArray = null;
+            int[] slots = null;
 
             int x = 0;
             if (!disposed)
@@ -344,11 +345,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
                         {
                             count = handleList.Count;
                             handleArray = new IntPtr[count];
+                            slots = new int[count];
                             for (int i = 0; i < count; i++)
                             {
                                 if (handleList[i] != null)
                                 {
-                                    handleArray[i] = (IntPtr)(handleList[i]);
+                                    slots[x] = i; // the event list index of each handle passed
+                                    handleArray[x] = (IntPtr)(handleList[i]);
                                     x++;
                                 }
                             }
@@ -358,6 +361,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
                 if (x > 0)
                 {
                     waitResult = WaitForMultipleObjects(x, handleArray, bWaitAll, -1);
+                    if (!bWaitAll && waitResult >= 0 && waitResult < x) waitResult = slots[waitResult];
                 }
             }
 

@@ -103,7 +103,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 		{
 			lock (this)
 			{
-				while (maxNrOfElements < objectQueue.Count || suspended || stopped || cancelled)
+				while (maxNrOfElements <= objectQueue.Count || suspended || stopped || cancelled)
 				{
 					if (cancelled)
 					{

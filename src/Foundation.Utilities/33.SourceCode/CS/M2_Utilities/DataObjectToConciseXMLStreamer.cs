@@ -502,7 +502,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 return;
             }
 
-            IContextAccess contextAccess = (IContextAccess)rootDataObject;
+            IContextAccess contextAccess = rootDataObject as IContextAccess;
             if (contextAccess == null)
             {
                 return;
@@ -536,7 +536,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             xmlDoc.Save(memStream);
             memStream.Flush();
 
-            ASCIIEncoding encoding = new ASCIIEncoding();
+            UTF8Encoding encoding = new UTF8Encoding();
             string str = new string(encoding.GetChars(memStream.ToArray()));
             memStream.Close();
             return str;

@@ -165,7 +165,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 			}
 			if (li is IOrderedCollection)
 			{
-				return ((IOrderedCollection)li).AddAll(sourceCollection);
+				return ((IOrderedCollection)li).AddAllUnique(sourceCollection);
 			}
 			bool wasAdd = false;
 			foreach (object anObject in sourceCollection)

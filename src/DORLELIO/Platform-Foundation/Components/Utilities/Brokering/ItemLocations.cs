@@ -316,7 +316,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
 				ManifestResourceInfo manifestResourceInfo = assembly.GetManifestResourceInfo(namespacePrefix+resourceName);
                 if (manifestResourceInfo != null)
 				{
-                    return new ResourceLocation( namespacePrefix+resourceName, manifestResourceInfo.ReferencedAssembly.FullName );
+                    return new ResourceLocation( namespacePrefix+resourceName, (manifestResourceInfo.ReferencedAssembly ?? assembly).FullName );
 				}
 			}
 

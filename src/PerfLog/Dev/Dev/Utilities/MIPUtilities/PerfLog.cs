@@ -1051,7 +1051,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
          #region Fields
 
          /// <summary></summary>
-         private static readonly ContextLogger logger = new ContextLogger( LogEvent.componentPerformance, "Process" );
+         private static readonly ContextLogger logger = new ContextLogger( LogEvent.processPerformance, "Process" );
 
          #endregion Fields
       }
@@ -1170,7 +1170,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
          #region Fields
 
          /// <summary></summary>
-         private static readonly ContextLogger logger = new ContextLogger( LogEvent.componentPerformance, "Service" );
+         private static readonly ContextLogger logger = new ContextLogger( LogEvent.servicePerformance, "Service" );
 
          #endregion Fields
       }

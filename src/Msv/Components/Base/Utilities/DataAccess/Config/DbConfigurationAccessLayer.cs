@@ -189,6 +189,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
             System.Collections.IDictionary cachedObjects = obj.CachedObjects;
             if (cachedObjects != null && cachedObjects.Count > 0)
             {
+                if ((obj.CacheChange & CachedObjectChanged) == CachedObjectChanged && obj.DeletedChildren != null && obj.DeletedChildren.Count > 0)
+                {
+                    foreach (Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IDataObject deleted in obj.DeletedChildren)
+                    {
+                        ((IDataDelete)queryConnection).DeleteObject(deleted as Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IPersistentDataObject);
+                    }
+                }
                 foreach (string objType in cachedObjects.Keys)
                 {   
                     System.Collections.IList objects = cachedObjects[objType] as System.Collections.IList;
@@ -203,13 +210,6 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                                 Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IPersistentDataObject store = null;
                                 ((Zentevik.EvvaVex.Public.Interfaces.DataAccess.Repository.IDataStore)queryConnection).StoreObject(child, obj, out store);
                                 child.CacheChange = Saved;
-                            }
-                            if (obj.DeletedChildren != null && obj.DeletedChildren.Count > 0)
-                            {
-                                foreach (Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IDataObject deleted in obj.DeletedChildren)
-                                {
-                                    ((IDataDelete)queryConnection).DeleteObject(deleted as Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IPersistentDataObject);
-                                }
                             }
                         }
 

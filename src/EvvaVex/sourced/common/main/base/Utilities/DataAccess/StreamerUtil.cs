@@ -489,7 +489,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                     dataObjectXMLInputStream.Dictionary = dictionary;
                     dataObject = dataObjectXMLInputStream.ReadHierarchicalDataObject(inputStream);
 
-                    dataObjectXMLInputStream.ReadHierarchicalDataObject(inputStream, baseUri);
+                    //dataObjectXMLInputStream.ReadHierarchicalDataObject(inputStream, baseUri);
                 }
             }
             return dataObject;

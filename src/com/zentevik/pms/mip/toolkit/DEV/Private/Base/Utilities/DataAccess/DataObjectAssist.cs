@@ -941,8 +941,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         case Scanner.GT:
                         case Scanner.GE:
                             {
-                                object value = PopValue(obj);
                                 object target = PopValue(obj);
+                                object value = PopValue(obj);
                                 if (value is uint)
                                 {
                                     int value1 = (int) (uint) value;

@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
+{
+    public class BrokerTestTests
+    {
+        [Fact]
+        public void Main_CreatesTheStringOfTheDicomContextAndReportsTheUnknownAlias()
+        {
+            using (var dir = new TempFolder())
+            {
+                string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BrokerTest.exe");
+                var start = new ProcessStartInfo("mono", "\"" + program + "\"")
+                {
+                    WorkingDirectory = dir.Path,
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                };
+                using (Process process = Process.Start(start))
+                {
+                    try
+                    {
+                        var output = new StringBuilder();
+                        string line;
+                        while ((line = process.StandardOutput.ReadLine()) != null)
+                        {
+                            output.AppendLine(line);
+                            if (line == "Instance created. Press any key to continue.")
+                            {
+                                break;
+                            }
+                        }
+                        process.StandardInput.WriteLine();
+
+                        // IString came from the DICOM context (through its parent DEFAULT); only the unknown alias failed
+                        Assert.True(line != null, output.ToString());
+                        Assert.StartsWith("Alias Nonexisting is not defined in broker context DICOM" + Environment.NewLine, output.ToString());
+                        Assert.DoesNotContain("IString", output.ToString());
+                    }
+                    finally
+                    {
+                        // after Main the process waits for the trust check (DESIGN.md §3), which ends it 30 s after start
+                        if (!process.WaitForExit(1000))
+                        {
+                            process.Kill();
+                            process.WaitForExit();
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.IO;
+using Xunit;
+using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
+using Zentevik.EvvaVex.Public.Types.DataAccess.DataObject;
+using static Zentevik.EvvaVex.Private.Base.Utilities.Tests.DataObjectSteps;
+
+namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
+{
+    public class DAIStreamUtilTests
+    {
+        [Fact]
+        public void DAIStreamUtil_StreamsForLogsAndReadsBinaryApfAndXmlFormsBack()
+        {
+            IPersistentDataObject patient = PatientWithStudy();
+            using (var dir = new TempFolder())
+            {
+                File.WriteAllText(dir.File("p.apf"), StreamerUtil.WritePersistentDataObjectToTextString(patient, Dictionary));
+                File.WriteAllText(dir.File("p.xml"), StreamerUtil.WritePersistentDataObjectToXMLString(patient, Dictionary));
+
+                IPersistentDataObject fromApf = DAIStreamUtil.ReadFromFile(dir.File("p.apf"), Dictionary, null, GetType().Assembly);
+                IPersistentDataObject fromXml = DAIStreamUtil.ReadFromFile(dir.File("p.xml"), Dictionary, null, GetType().Assembly);
+                BinaryDataObject binary = DAIStreamUtil.GetBinaryData(patient);
+
+                Assert.True(Same(patient, fromApf));
+                Assert.True(Same((IDataObject)patient.Children[0], (IDataObject)fromXml.Children[0]));
+                Assert.Equal("BINARY_STREAMER", binary.BrokerContext);
+                Assert.True(Same(patient, DAIStreamUtil.GetDataObject(binary)));
+            }
+            string filtered = DAIStreamUtil.StreamDataObject(patient, false, true);
+            string xml = DAIStreamUtil.StreamDataObject(patient, true, false);
+            Assert.DoesNotContain("Müller", filtered);
+            Assert.Contains("PatientName", filtered);
+            Assert.Contains("Müller", xml);
+            Assert.Equal("null", DAIStreamUtil.StreamDataObject(null));
+        }
+    }
+}

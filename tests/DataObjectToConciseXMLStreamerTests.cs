@@ -1,0 +1,52 @@
+using System.Xml;
+using Xunit;
+using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
+using static Zentevik.EvvaVex.Private.Base.Utilities.Tests.DataObjectSteps;
+
+namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
+{
+    public class DataObjectToConciseXMLStreamerTests
+    {
+        /// <summary>A patient in concise XML, with the attributes its schema would supply written out.</summary>
+        internal const string ConcisePatient =
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" +
+            "<Patient xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:piim piim.xsd\" TagType=\"PersistentDataObject\" ObjectType=\"Patient\" ROID=\"R1\">\n" +
+            "  <PatientName TagType=\"Attribute\" Group=\"0010\" Element=\"0010\" PMSVR=\"String\">Müller^Jo</PatientName>\n" +
+            "  <PatientWeight TagType=\"Attribute\" Group=\"0010\" Element=\"1030\" PMSVR=\"Double\">71.25</PatientWeight>\n" +
+            "  <PixelSpacing TagType=\"Attribute\" Group=\"0028\" Element=\"0030\" PMSVR=\"DoubleArray\">0.5 0.25</PixelSpacing>\n" +
+            "  <MRMultiFrameSequence TagType=\"Array\" Group=\"1001\" Element=\"100F\" PMSVR=\"DataObjectArray\">\n" +
+            "    <MFImageObject TagType=\"DataObject\">\n" +
+            "      <SOPInstanceUID TagType=\"Attribute\" Group=\"0008\" Element=\"0018\" PMSVR=\"String\">1.2.3.4</SOPInstanceUID>\n" +
+            "    </MFImageObject>\n" +
+            "    <MFImageObject TagType=\"DataObject\">\n" +
+            "      <Rows TagType=\"Attribute\" Group=\"0028\" Element=\"0010\" PMSVR=\"UInt16\">512</Rows>\n" +
+            "    </MFImageObject>\n" +
+            "  </MRMultiFrameSequence>\n" +
+            "</Patient>\n";
+
+        [Fact]
+        public void ConciseXml_ReadsObjectsNestedArraysAndRoidsAndWritesThemBackByName()
+        {
+            IDataObject patient = StreamerUtil.ReadDataObjectFromXMLString(ConcisePatient, Dictionary);
+            var read = (IDataObjectReadAccess)patient;
+            IDataObject[] items = read.GetDataObject(0x1001100F);
+
+            var doc = new XmlDocument();
+            doc.LoadXml(StreamerUtil.WritePersistentDataObjectToConciseXMLString((IPersistentDataObject)patient, Dictionary));
+            XmlElement root = doc.DocumentElement;
+
+            Assert.Equal("R1", ((IPersistentDataObject)patient).ROID);
+            Assert.Equal(new[] { "Müller^Jo" }, read.GetString(0x00100010));
+            Assert.Equal(new[] { 0.5, 0.25 }, read.GetDouble(0x00280030));
+            Assert.Equal(new[] { "MFImageObject", "MFImageObject" }, new[] { items[0].Type, items[1].Type });
+            Assert.Equal(new ushort[] { 512 }, ((IDataObjectReadAccess)items[1]).GetUInt16(0x00280010));
+            Assert.Equal("Patient", root.Name);
+            Assert.Equal("R1", root.GetAttribute("ROID"));
+            Assert.Equal("Müller^Jo", root["PatientName"].InnerText);
+            Assert.Equal("0.5 0.25", root["PixelSpacing"].InnerText);
+            Assert.Equal("1.2.3.4", root.SelectSingleNode("MRMultiFrameSequence/MFImageObject/SOPInstanceUID").InnerText);
+            Assert.Equal("512", root.SelectSingleNode("MRMultiFrameSequence/MFImageObject[2]/Rows").InnerText);
+        }
+    }
+}

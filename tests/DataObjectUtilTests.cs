@@ -1,0 +1,65 @@
+using System.Linq;
+using Xunit;
+using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
+using static Zentevik.EvvaVex.Private.Base.Utilities.Tests.DataObjectSteps;
+
+namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
+{
+    public class DataObjectUtilTests
+    {
+        private static string[] Uids(IDataObject[] objects) =>
+            objects.Select(o => ((IDataObjectReadAccess)o).GetString(0x00080018)[0]).ToArray();
+
+        private static IDataObject Item(string uid, ushort rows) =>
+            New("MFImageObject", (0x00080018u, uid), (0x00280010u, rows));
+
+        [Fact]
+        public void FilterObject_CopiesTheTypesAttributesAndAddsMissingType2OnesWithoutValue()
+        {
+            IDataObject source = New("Study", (0x00100010u, "Doe^Jane"), (0x00100020u, "P1"), (0x0020000Du, "1.2.3"), (0x00101030u, 60.5));
+            IDataObject patient = DataItemsFactoryUtil.CreateDataObject("Patient");
+
+            DataObjectUtil.FilterObject(patient, source, true, false, 1, null, true);
+
+            Assert.Equal(new[] { "Doe^Jane" }, ((IDataObjectReadAccess)patient).GetString(0x00100010));
+            Assert.Equal(new[] { 60.5 }, ((IDataObjectReadAccess)patient).GetDouble(0x00101030));
+            Assert.False(patient.HasAttribute(0x0020000D));
+            Assert.True(patient.HasAttribute(0x00100030) && patient.GetAttributeValue(0x00100030) == null);
+            Assert.False(patient.HasAttribute(0x00101020)); // type 3: left out
+            Assert.Equal(new uint[] { 0x0020000D }, source.AttributeTags); // moved, not copied
+        }
+
+        [Fact]
+        public void CompleteDataObject_CompletesItemsOfTheSameIdentityAndPutsNewItemsInFront()
+        {
+            IDataObject stem = New("Series", (0x0020000Eu, "9"), (0x1001100Fu, new[] { New("MFImageObject", (0x00080018u, "1")) }));
+            IDataObject graft = New("Series", (0x0020000Eu, "other"), (0x00080060u, "MR"),
+                (0x1001100Fu, new[] { Item("2", 64), Item("1", 128) }));
+
+            Assert.True(DataObjectUtil.CompleteDataObject(stem, graft, new uint[] { 0x00080018 }));
+
+            IDataObject[] items = ((IDataObjectReadAccess)stem).GetDataObject(0x1001100F);
+            Assert.Equal(new[] { "9" }, ((IDataObjectReadAccess)stem).GetString(0x0020000E));
+            Assert.Equal(new[] { "MR" }, ((IDataObjectReadAccess)stem).GetString(0x00080060));
+            Assert.Equal(new[] { "2", "1" }, Uids(items));
+            Assert.Equal(new ushort[] { 128 }, ((IDataObjectReadAccess)items[1]).GetUInt16(0x00280010));
+        }
+
+        [Fact]
+        public void SelectObjects_FindsNestedObjectsByPathAndFilter()
+        {
+            IDataObject study = New("Study", (0x0020000Du, "1.2"),
+                (0x1001100Fu, new[] { Item("1", 512), Item("2", 128), Item("3", 256) }));
+
+            Assert.Equal(new[] { "1" }, Uids(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[Rows > 256]")));
+            Assert.Equal(new[] { "2", "3" }, Uids(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[Rows <= 256]")));
+            Assert.Equal(new[] { "1", "3" }, Uids(DataObjectUtil.SelectObjects(study, "#1001100F.MFImageObject[Rows >= 256]")));
+            Assert.Equal(new[] { "2" }, Uids(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[Rows < 256 && !(SOPInstanceUID == '1')]")));
+            Assert.Equal(new[] { "1", "3" }, Uids(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[SOPInstanceUID ~ '3$' || Rows == 512]")));
+            Assert.Equal("3", Uids(new[] { DataObjectUtil.SelectSingleObject(study, "MRMultiFrameSequence[@]",
+                o => ((IDataObjectReadAccess)o).GetUInt16(0x00280010)[0] == 256) })[0]);
+            Assert.Null(DataObjectUtil.SelectSingleObject(study, "MRMultiFrameSequence.Frame"));
+        }
+    }
+}
