@@ -458,15 +458,7 @@ namespace Zentevik.EvvaVex.Private.InformationModels
         /// <summary>The first definition of that object type, or null.</summary>
         public IDataObjectTypeDefinition GetObjectTypeDefinition(string objectType)
         {
-            foreach (IDataDictionary dictionary in dictionaries)
-            {
-                IDataObjectTypeDefinition definition = dictionary.GetObjectTypeDefinition(objectType);
-                if (definition != null)
-                {
-                    return definition;
-                }
-            }
-            return null;
+            return First(dictionary => dictionary.GetObjectTypeDefinition(objectType));
         }
 
         /// <summary>Whether any dictionary defines the object type.</summary>
@@ -478,43 +470,13 @@ namespace Zentevik.EvvaVex.Private.InformationModels
         /// <summary>The object type definitions of all dictionaries, a name defined earlier hiding later ones.</summary>
         public IList AllObjectTypeDefinitions
         {
-            get
-            {
-                ArrayList all = new ArrayList();
-                HashSet<string> seen = new HashSet<string>(StringComparer.Ordinal);
-                foreach (IDataDictionary dictionary in dictionaries)
-                {
-                    foreach (IDataObjectTypeDefinition definition in dictionary.AllObjectTypeDefinitions)
-                    {
-                        if (seen.Add(definition.Name))
-                        {
-                            all.Add(definition);
-                        }
-                    }
-                }
-                return all;
-            }
+            get { return FirstOfEach<IDataObjectTypeDefinition, string>(dictionary => dictionary.AllObjectTypeDefinitions, definition => definition.Name); }
         }
 
         /// <summary>The attribute definitions of all dictionaries, a tag defined earlier hiding later ones.</summary>
         public IList AllAttributeDefinitions
         {
-            get
-            {
-                ArrayList all = new ArrayList();
-                HashSet<uint> seen = new HashSet<uint>();
-                foreach (IDataDictionary dictionary in dictionaries)
-                {
-                    foreach (IDataAttributeDefinition definition in dictionary.AllAttributeDefinitions)
-                    {
-                        if (seen.Add(definition.Tag))
-                        {
-                            all.Add(definition);
-                        }
-                    }
-                }
-                return all;
-            }
+            get { return FirstOfEach<IDataAttributeDefinition, uint>(dictionary => dictionary.AllAttributeDefinitions, definition => definition.Tag); }
         }
 
         /// <summary>Whether any dictionary defines the tag.</summary>
@@ -526,15 +488,7 @@ namespace Zentevik.EvvaVex.Private.InformationModels
         /// <summary>The first definition of the tag, or null.</summary>
         public IDataAttributeDefinition GetAttributeDefinition(uint tag)
         {
-            foreach (IDataDictionary dictionary in dictionaries)
-            {
-                IDataAttributeDefinition definition = dictionary.GetAttributeDefinition(tag);
-                if (definition != null)
-                {
-                    return definition;
-                }
-            }
-            return null;
+            return First(dictionary => dictionary.GetAttributeDefinition(tag));
         }
 
         /// <summary>The first definition of the tag, or null.</summary>
@@ -558,16 +512,43 @@ namespace Zentevik.EvvaVex.Private.InformationModels
         /// <summary>The first definition of the nested object type, or null.</summary>
         public IDataObjectTypeDefinition GetNestedObjectTypeDefinition(string objectType)
         {
-            foreach (IDataDictionary dictionary in dictionaries)
+            return First(dictionary =>
             {
                 IGetNestedObjectTypeDefinition nested = dictionary as IGetNestedObjectTypeDefinition;
-                IDataObjectTypeDefinition definition = nested != null ? nested.GetNestedObjectTypeDefinition(objectType) : null;
-                if (definition != null)
+                return nested != null ? nested.GetNestedObjectTypeDefinition(objectType) : null;
+            });
+        }
+
+        /// <summary>The first result of the lookup that is not null, in search order; null if there is none.</summary>
+        private T First<T>(Func<IDataDictionary, T> lookup) where T : class
+        {
+            foreach (IDataDictionary dictionary in dictionaries)
+            {
+                T found = lookup(dictionary);
+                if (found != null)
                 {
-                    return definition;
+                    return found;
                 }
             }
             return null;
+        }
+
+        /// <summary>The definitions of all dictionaries, one of each key: the first in search order hides later ones.</summary>
+        private IList FirstOfEach<TDefinition, TKey>(Func<IDataDictionary, IList> definitions, Func<TDefinition, TKey> keyOf)
+        {
+            ArrayList all = new ArrayList();
+            HashSet<TKey> seen = new HashSet<TKey>();
+            foreach (IDataDictionary dictionary in dictionaries)
+            {
+                foreach (TDefinition definition in definitions(dictionary))
+                {
+                    if (seen.Add(keyOf(definition)))
+                    {
+                        all.Add(definition);
+                    }
+                }
+            }
+            return all;
         }
 
         /// <summary>The names of the dictionaries, in search order.</summary>

@@ -6,6 +6,8 @@ using System.Collections;
 using Zentevik.EvvaVex.Private.Interfaces.Config.Setting;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Public.Utilities.Base;
+using RepositoryIDTag = Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.RepositoryID;
+using RepositoryTypeTag = Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.RepositoryType;
 
 namespace Zentevik.EvvaVex.Private.Interfaces.Config.Setting
 {
@@ -21,9 +23,6 @@ namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository
     /// <summary>Lists the repositories of the configuration.</summary>
     public class RepositoryClientFactory : IRepositoryClientFactory
     {
-        private const uint RepositoryIDTag = 0x30011059;
-        private const uint RepositoryTypeTag = 0x30011002;
-
         /// <summary>The definitions (<see cref="IRepositoryDefinition"/>) of the configured repositories.</summary>
         public IList RepositoryDefinitions()
         {
@@ -53,12 +52,12 @@ namespace Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository
 
             public string RepositoryID
             {
-                get { return Text(RepositoryIDTag); }
+                get { return Text(RepositoryIDTag.Value); }
             }
 
             public string RepositoryType
             {
-                get { return Text(RepositoryTypeTag) ?? definition.Type; }
+                get { return Text(RepositoryTypeTag.Value) ?? definition.Type; }
             }
 
             public IDataObject Definition

@@ -12,7 +12,6 @@
 // for which the expression holds; sort attributes are not applied.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -54,12 +53,6 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
         #endregion
 
         #region Properties
-
-        /// <summary>The file the configuration is read from and written to (null before Init).</summary>
-        public string FileName
-        {
-            get { return fileName; }
-        }
 
         /// <summary>The dictionary of the configuration types.</summary>
         public IDataDictionary Dictionary
@@ -107,7 +100,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
             if (string.IsNullOrEmpty(name))
             {
                 name = ReadLibraryValue("Config.ConfigRepositoryInitParameters", "ConfigurationFile")
-                       ?? ReadLibraryValue("SystemConstants", "configurationFileName");
+                       ?? ReadLibraryValue("Config.SystemConstants", "configurationFileName");
             }
             if (string.IsNullOrEmpty(name))
             {
@@ -343,7 +336,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
             {
                 added = Copy(dataObject);
             }
-            target.AttachChild(added);
+            target.AddChild(added);
             AssignRoids(added);
             return added;
         }
@@ -358,7 +351,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
             {
                 foreach (IDataObject child in hierarchical.Children)
                 {
-                    copy.AttachChild(Copy(child));
+                    copy.AddChild(Copy(child));
                 }
             }
             return copy;
@@ -376,7 +369,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
             {
                 throw new NotPresentException("Data object " + dataObject.Type + " (ROID " + dataObject.ROID + ") is not in the configuration");
             }
-            ((ConfigDataObject)existing.Parent).DetachChild(existing);
+            ((ConfigDataObject)existing.Parent).RemoveChild(existing);
         }
 
         #endregion
@@ -722,7 +715,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
     /// repository, whose children the repository adds and removes, and which keeps a cache of its children
     /// by type for the database configuration access layer (IDbHierarchicalDataObjectCache).
     /// </summary>
-    public class ConfigDataObject : InMemoryPersistentDataObject, IHierarchicalDataObjectModify, IPersistentDataObject, IDbHierarchicalDataObjectCache
+    public class ConfigDataObject : InMemoryPersistentDataObject, IDbHierarchicalDataObjectCache
     {
         #region Fields
 
@@ -731,8 +724,6 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
         private const byte ChildAdded = 4;
 
         private readonly XMLConfigDataRepository repository;
-        private readonly List<IHierarchicalDataObject> children = new List<IHierarchicalDataObject>();
-        private IHierarchicalDataObject parent;
         private InMemoryDataObject savedState;
         private Hashtable cachedObjects;
         private readonly ArrayList deletedChildren = new ArrayList();
@@ -750,58 +741,9 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
             get { return repository; }
         }
 
-        #region Hierarchy
+        #region Attributes
 
-        /// <summary>The parent, or null.</summary>
-        public new IHierarchicalDataObject Parent
-        {
-            get { return parent; }
-            set { parent = value; }
-        }
-
-        /// <summary>The children in document order (a new list).</summary>
-        public new IList Children
-        {
-            get { return new ArrayList(children); }
-        }
-
-        /// <summary>The children of the type or a sub type.</summary>
-        public new IList GetChildrenOfType(string objectType)
-        {
-            ArrayList result = new ArrayList();
-            foreach (IHierarchicalDataObject child in children)
-            {
-                if (child.IsKindOfType(objectType))
-                {
-                    result.Add(child);
-                }
-            }
-            return result;
-        }
-
-        /// <summary>Adds the child (used while the configuration is read).</summary>
-        public new void AddChild(IHierarchicalDataObject child)
-        {
-            AttachChild(child);
-        }
-
-        internal void AttachChild(IHierarchicalDataObject child)
-        {
-            children.Add(child);
-            IHierarchicalDataObjectModify modify = child as IHierarchicalDataObjectModify;
-            if (modify != null)
-            {
-                modify.Parent = this;
-            }
-        }
-
-        internal void DetachChild(ConfigDataObject child)
-        {
-            children.Remove(child);
-            child.parent = null;
-        }
-
-        /// <summary>Takes the attributes (copies) of the object; the type stays.</summary>
+        /// <summary>Takes the attributes (copies; nested data objects copied as configuration objects) of the object; the type stays.</summary>
         internal void TakeAttributes(IDataObject source)
         {
             foreach (uint tag in AttributeTags)
@@ -811,15 +753,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
             foreach (uint tag in source.AttributeTags)
             {
                 IDataAttribute attribute = source.GetAttribute(tag);
-                IDataAttributeValue value = attribute.Value;
-                if (value == null)
-                {
-                    SetAttributeNoValue(tag, attribute.PMSRepresentation, attribute.DICOMRepresentation);
-                    continue;
-                }
-                IDataAttributeValue copy = (IDataAttributeValue)Activator.CreateInstance(value.GetType());
-                copy.InitFrom(value);
-                SetAttributeValue(tag, attribute.PMSRepresentation, attribute.DICOMRepresentation, copy);
+                DataObjectToolkit.SetAttribute(this, tag, attribute.PMSRepresentation, attribute.DICOMRepresentation, attribute.Value, repository, repository.Dictionary);
             }
         }
 
@@ -835,7 +769,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
         #region IPersistentDataObject
 
         /// <summary>Writes the object to its repository (the whole configuration file); an object not in the hierarchy cannot be.</summary>
-        public new void Save()
+        public override void Save()
         {
             if (repository.Find(ROID) != this)
             {
@@ -940,7 +874,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
                         cached.Remove(dataObject);
                     }
                 }
-                if (children.Contains(dataObject as IHierarchicalDataObject) && !deletedChildren.Contains(dataObject))
+                if (Children.Contains(dataObject) && !deletedChildren.Contains(dataObject))
                 {
                     deletedChildren.Add(dataObject);
                 }

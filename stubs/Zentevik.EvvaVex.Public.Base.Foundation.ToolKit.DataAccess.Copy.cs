@@ -38,19 +38,28 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess
         /// <summary>Gives the copy the original's type, the dictionary (given, else the original's) and ROID.</summary>
         internal static void InitLike(IDataObject original, IDataObject copy, IDataDictionary dictionary)
         {
-            if (dictionary == null && original is IGetDataDictionary)
-            {
-                dictionary = ((IGetDataDictionary)original).Dictionary;
-            }
             IPkgDataObject pkg = copy as IPkgDataObject;
             if (pkg != null)
             {
-                pkg.Init(original.Type, dictionary);
+                pkg.Init(original.Type, DictionaryOf(original, dictionary));
             }
             else
             {
                 copy.Init(original.Type);
             }
+            CopyRoid(original, copy);
+        }
+
+        /// <summary>The dictionary given, else the original's (or null).</summary>
+        private static IDataDictionary DictionaryOf(IDataObject original, IDataDictionary dictionary)
+        {
+            IGetDataDictionary withDictionary = original as IGetDataDictionary;
+            return dictionary == null && withDictionary != null ? withDictionary.Dictionary : dictionary;
+        }
+
+        /// <summary>Gives the copy (if it takes one) the ROID of the original (if it has one).</summary>
+        private static void CopyRoid(IDataObject original, IDataObject copy)
+        {
             IPersistentDataObjectInit roid = copy as IPersistentDataObjectInit;
             if (roid != null && original is IPersistentDataObject)
             {
@@ -70,10 +79,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess
                 return null;
             }
             IDataObject copy = NewLike(dataObject, dictionary, brokerContext);
-            foreach (uint tag in dataObject.AttributeTags)
-            {
-                CopyDataObjectAttribute(dataObject, tag, Undefined, Undefined, copy, null, dictionary, brokerContext);
-            }
+            CopyAttributesDeep(dataObject, copy, dictionary, null, brokerContext);
             return copy;
         }
 
@@ -85,27 +91,26 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess
                 return null;
             }
             IDataObject copy = factory.CreateDataObject(dataObject.Type);
-            if (dictionary == null && dataObject is IGetDataDictionary)
-            {
-                dictionary = ((IGetDataDictionary)dataObject).Dictionary;
-            }
+            dictionary = DictionaryOf(dataObject, dictionary);
             if (copy is ISetDictionary && dictionary != null)
             {
                 ((ISetDictionary)copy).Dictionary = dictionary;
             }
-            IPersistentDataObjectInit roid = copy as IPersistentDataObjectInit;
-            if (roid != null && dataObject is IPersistentDataObject)
-            {
-                roid.ROID = ((IPersistentDataObject)dataObject).ROID;
-            }
-            foreach (uint tag in dataObject.AttributeTags)
+            CopyRoid(dataObject, copy);
+            CopyAttributesDeep(dataObject, copy, dictionary, factory, null);
+            return copy;
+        }
+
+        /// <summary>Copies every attribute with its stored representations, nested data objects deep (see <see cref="DeepValue"/>).</summary>
+        private static void CopyAttributesDeep(IDataObject from, IDataObject to, IDataDictionary dictionary, IDataObjectFactory factory, string brokerContext)
+        {
+            foreach (uint tag in from.AttributeTags)
             {
                 int pmsVR;
                 int dicomVR;
-                DataObjectToolkit.GetStoredVRInformation(dataObject, tag, out pmsVR, out dicomVR);
-                Set(copy, null, tag, pmsVR, dicomVR, DeepValue(dataObject.GetAttributeValue(tag), dictionary, factory, null));
+                DataObjectToolkit.GetStoredVRInformation(from, tag, out pmsVR, out dicomVR);
+                Set(to, null, tag, pmsVR, dicomVR, DeepValue(from.GetAttributeValue(tag), dictionary, factory, brokerContext));
             }
-            return copy;
         }
 
         /// <summary>Deep copy read through the original's read access and written through the copy's write access.</summary>

@@ -5,6 +5,9 @@
 // value representation. The dictionary an object is given (Init(type, dictionary)) supplies the
 // representations a writer leaves undefined (-1) and the super types for IsKindOfType; without one,
 // the object knows only what was stored in it.
+// A data object reports the changes of its attributes, of the nested objects it holds and of its
+// context objects through the events that change-notifying proxies listen to; between Enter and
+// Leave (a transient state) it reports them as transient changes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +18,7 @@ using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.Bulk;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
+using Zentevik.EvvaVex.Public.Interfaces.Miscellaneous;
 using Zentevik.EvvaVex.Public.Types;
 
 namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
@@ -27,7 +31,8 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
     /// </summary>
     public class InMemoryDataObject : IDataObject, IDataObjectReadAccess, IDataObjectWriteAccess,
         IDataObjectAttributeModify, IDataObjectModify, IDataObjectDictionaryAccess, IGetDataDictionary,
-        ISetDictionary, IPkgDataObject, IDataObjectCreate, IDataAttributeValue
+        ISetDictionary, IPkgDataObject, IDataObjectCreate, IDataAttributeValue,
+        IActiveDataObjectEvents, IContextEvents, IContextAccess, ITransientState
     {
         #region Fields
 
@@ -59,6 +64,10 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
         public void Init(string objectType)
         {
             type = objectType;
+            foreach (InMemoryDataAttribute attribute in attributes)
+            {
+                Unwatch(attribute.Value);
+            }
             attributes.Clear();
             byTag.Clear();
         }
@@ -174,6 +183,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
             {
                 byTag.Remove(tag);
                 attributes.Remove(attribute);
+                Report(Change.Removed, tag, attribute.Value, null);
             }
         }
 
@@ -214,26 +224,18 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
         private void Store(uint tag, int pmsVR, int dicomVR, IDataAttributeValue value)
         {
             IDataAttributeDefinition definition = AttributeDefinitionOf(tag);
-            if (definition != null)
-            {
-                if (pmsVR == Undefined)
-                {
-                    pmsVR = definition.Representation;
-                }
-                if (dicomVR == Undefined)
-                {
-                    dicomVR = definition.DICOMRepresentation;
-                }
-            }
             InMemoryDataAttribute attribute;
-            if (!byTag.TryGetValue(tag, out attribute))
+            bool added = !byTag.TryGetValue(tag, out attribute);
+            if (added)
             {
                 attribute = new InMemoryDataAttribute();
                 attribute.Init(tag);
                 byTag[tag] = attribute;
                 attributes.Add(attribute);
             }
-            attribute.Set(pmsVR, dicomVR, value, definition);
+            IDataAttributeValue old = attribute.Value;
+            attribute.SetDefined(pmsVR, dicomVR, value, definition);
+            Report(added ? Change.Added : Change.Changed, tag, old, value);
         }
 
         /// <summary>A copy of an in-memory value; a data object (or another kind of value) as it is.</summary>
@@ -244,7 +246,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
         }
 
         /// <summary>The PMS representation of a kind of value, -1 if unknown.</summary>
-        internal static int RepresentationOf(IDataAttributeValue value)
+        private static int RepresentationOf(IDataAttributeValue value)
         {
             InMemoryValue inMemory = value as InMemoryValue;
             if (inMemory != null)
@@ -333,17 +335,12 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
             {
                 return null;
             }
-            IDataObject nested = value as IDataObject;
-            if (nested != null)
-            {
-                return new IDataObject[] { nested };
-            }
-            InMemoryDataObjectArray array = value as InMemoryDataObjectArray;
-            if (array == null)
+            IDataObject[] nested = NestedObjectsOf(value);
+            if (nested == null)
             {
                 throw WrongKind(tag, value, "data objects");
             }
-            return (IDataObject[])array.Elements;
+            return nested;
         }
 
         /// <summary>The bulk data of the tag; null if absent or without value.</summary>
@@ -630,6 +627,222 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
 
         #endregion
 
+        #region Change events, transient state and context objects
+
+        /// <summary>What happened to an attribute, a nested object or a context object.</summary>
+        private enum Change
+        {
+            Added,
+            Removed,
+            Changed
+        }
+
+        public event DataAttributeEventHandler DataAttributeAdded;
+        public event DataAttributeEventHandler DataAttributeRemoved;
+        public event DataAttributeEventHandler DataAttributeChanged;
+        public event DataAttributeEventHandler DataAttributeTransientAdded;
+        public event DataAttributeEventHandler DataAttributeTransientRemoved;
+        public event DataAttributeEventHandler DataAttributeTransientChanged;
+        public event NestedDataObjectEventHandler NestedDataObjectAdded;
+        public event NestedDataObjectEventHandler NestedDataObjectRemoved;
+        public event NestedDataObjectEventHandler NestedDataObjectChanged;
+        public event NestedDataObjectEventHandler NestedDataObjectTransientAdded;
+        public event NestedDataObjectEventHandler NestedDataObjectTransientRemoved;
+        public event NestedDataObjectEventHandler NestedDataObjectTransientChanged;
+        public event ContextObjectEventHandler ContextObjectAdded;
+        public event ContextObjectEventHandler ContextObjectRemoved;
+        public event ContextObjectEventHandler ContextObjectChanged;
+
+        /// <summary>
+        /// Raised after any change of the attributes or of a nested object held (true: reported as transient);
+        /// the objects that hold this one listen to it.
+        /// </summary>
+        private event Action<InMemoryDataObject, bool> ContentChanged;
+
+        private int transientLevel;
+        private bool reporting;
+        private readonly List<object> contextObjects = new List<object>();
+
+        /// <summary>Enters a transient state: changes are reported as transient until the matching Leave.</summary>
+        public void Enter()
+        {
+            transientLevel++;
+        }
+
+        /// <summary>Leaves one level of transient state.</summary>
+        public void Leave()
+        {
+            if (transientLevel > 0)
+            {
+                transientLevel--;
+            }
+        }
+
+        /// <summary>The number of context slots (the highest slot set, plus one).</summary>
+        public int Count
+        {
+            get { return contextObjects.Count; }
+        }
+
+        /// <summary>The context object of the slot, null if none.</summary>
+        public object get_ContextObject(uint index)
+        {
+            return index < (uint)contextObjects.Count ? contextObjects[(int)index] : null;
+        }
+
+        /// <summary>Sets the context object of the slot (null: removes it) and reports the change.</summary>
+        public void set_ContextObject(uint index, object contextObject)
+        {
+            object old = get_ContextObject(index);
+            if (contextObject != null)
+            {
+                while ((uint)contextObjects.Count <= index)
+                {
+                    contextObjects.Add(null);
+                }
+            }
+            if (index < (uint)contextObjects.Count)
+            {
+                contextObjects[(int)index] = contextObject;
+            }
+            ContextObjectEventHandler handler = old == null
+                ? (contextObject == null ? null : ContextObjectAdded)
+                : (contextObject == null ? ContextObjectRemoved : (old == contextObject ? null : ContextObjectChanged));
+            if (handler != null)
+            {
+                handler(this, new uint[] { index }, new object[] { contextObject ?? old });
+            }
+        }
+
+        /// <summary>
+        /// Reports a change of the attribute: the attribute event, a nested-object event when the old or new
+        /// value holds data objects, then the holders of this object. Nested objects of the new value are
+        /// watched for their own changes, those of the old value no longer.
+        /// </summary>
+        private void Report(Change change, uint tag, IDataAttributeValue old, IDataAttributeValue value)
+        {
+            Unwatch(old);
+            Watch(value);
+            bool transient = transientLevel > 0;
+            DataAttributeEventHandler attributeHandler;
+            switch (change)
+            {
+                case Change.Added: attributeHandler = transient ? DataAttributeTransientAdded : DataAttributeAdded; break;
+                case Change.Removed: attributeHandler = transient ? DataAttributeTransientRemoved : DataAttributeRemoved; break;
+                default: attributeHandler = transient ? DataAttributeTransientChanged : DataAttributeChanged; break;
+            }
+            if (attributeHandler != null)
+            {
+                attributeHandler(this, new uint[] { tag }, new IDataAttributeValue[] { change == Change.Removed ? old : value });
+            }
+            IDataObject[] oldNested = NestedObjectsOf(old);
+            IDataObject[] newNested = NestedObjectsOf(value);
+            if (oldNested != null || newNested != null)
+            {
+                NestedDataObjectEventHandler nestedHandler;
+                if (oldNested == null)
+                {
+                    nestedHandler = transient ? NestedDataObjectTransientAdded : NestedDataObjectAdded;
+                }
+                else if (newNested == null)
+                {
+                    nestedHandler = transient ? NestedDataObjectTransientRemoved : NestedDataObjectRemoved;
+                }
+                else
+                {
+                    nestedHandler = transient ? NestedDataObjectTransientChanged : NestedDataObjectChanged;
+                }
+                if (nestedHandler != null)
+                {
+                    nestedHandler(this, new uint[] { tag }, new IDataObject[][] { newNested ?? oldNested });
+                }
+            }
+            ReportToHolders(transient);
+        }
+
+        /// <summary>Tells the objects that hold this one that its content changed.</summary>
+        private void ReportToHolders(bool transient)
+        {
+            Action<InMemoryDataObject, bool> holders = ContentChanged;
+            if (holders != null && !reporting)
+            {
+                reporting = true;
+                try
+                {
+                    holders(this, transient);
+                }
+                finally
+                {
+                    reporting = false;
+                }
+            }
+        }
+
+        /// <summary>The content of a nested object held here changed: a nested-object change of the tags holding it.</summary>
+        private void NestedContentChanged(InMemoryDataObject nested, bool transient)
+        {
+            List<uint> tags = new List<uint>();
+            List<IDataObject[]> held = new List<IDataObject[]>();
+            foreach (InMemoryDataAttribute attribute in attributes)
+            {
+                IDataObject[] objects = NestedObjectsOf(attribute.Value);
+                if (objects != null && Array.IndexOf(objects, nested) >= 0)
+                {
+                    tags.Add(attribute.Tag);
+                    held.Add(objects);
+                }
+            }
+            if (tags.Count == 0)
+            {
+                return;
+            }
+            transient = transient || transientLevel > 0;
+            NestedDataObjectEventHandler handler = transient ? NestedDataObjectTransientChanged : NestedDataObjectChanged;
+            if (handler != null)
+            {
+                handler(this, tags.ToArray(), held.ToArray());
+            }
+            ReportToHolders(transient);
+        }
+
+        /// <summary>The data objects a value holds, null if it holds none.</summary>
+        internal static IDataObject[] NestedObjectsOf(IDataAttributeValue value)
+        {
+            IDataObject nested = value as IDataObject;
+            if (nested != null)
+            {
+                return new IDataObject[] { nested };
+            }
+            InMemoryDataObjectArray array = value as InMemoryDataObjectArray;
+            return array != null ? (IDataObject[])array.Elements : null;
+        }
+
+        private void Watch(IDataAttributeValue value)
+        {
+            foreach (IDataObject nested in NestedObjectsOf(value) ?? new IDataObject[0])
+            {
+                InMemoryDataObject inMemory = nested as InMemoryDataObject;
+                if (inMemory != null)
+                {
+                    inMemory.ContentChanged += NestedContentChanged;
+                }
+            }
+        }
+
+        private void Unwatch(IDataAttributeValue value)
+        {
+            foreach (IDataObject nested in NestedObjectsOf(value) ?? new IDataObject[0])
+            {
+                InMemoryDataObject inMemory = nested as InMemoryDataObject;
+                if (inMemory != null)
+                {
+                    inMemory.ContentChanged -= NestedContentChanged;
+                }
+            }
+        }
+
+        #endregion
+
         #region Creation of the in-memory classes
 
         public IPersistentDataObject CreateIPersistentDataObject() { return new InMemoryPersistentDataObject(); }
@@ -696,6 +909,17 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
             }
         }
 
+        /// <summary>Removes the child; it has no parent any more.</summary>
+        internal void RemoveChild(IHierarchicalDataObject child)
+        {
+            children.Remove(child);
+            IHierarchicalDataObjectModify modify = child as IHierarchicalDataObjectModify;
+            if (modify != null)
+            {
+                modify.Parent = null;
+            }
+        }
+
         /// <summary>Takes type, dictionary and (copies of the) attributes of the data object.</summary>
         public void InitFrom(IDataObject dataObject)
         {
@@ -710,7 +934,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
         public string ROID { get; set; }
 
         /// <summary>An in-memory object belongs to no repository.</summary>
-        public void Save()
+        public virtual void Save()
         {
             throw new NotSupportedException("An in-memory data object (" + Type + ", ROID " + ROID + ") has no repository to be saved to.");
         }
@@ -779,16 +1003,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
         /// <summary>The nested data object(s); null for other values.</summary>
         public IDataObject[] DataObject
         {
-            get
-            {
-                IDataObject nested = value as IDataObject;
-                if (nested != null)
-                {
-                    return new IDataObject[] { nested };
-                }
-                IDataObjectArray array = value as IDataObjectArray;
-                return array != null ? array.GetElementsRange(0, array.NrOfElements - 1) : null;
-            }
+            get { return InMemoryDataObject.NestedObjectsOf(value); }
         }
 
         /// <summary>Sets the tag; representations undefined, no value.</summary>
@@ -801,8 +1016,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
         /// <summary>Sets the tag with the dictionary's definition and representations.</summary>
         public void Init(uint tag, IDataDictionary dictionary)
         {
-            IDataAttributeDefinition found = dictionary != null ? dictionary.GetAttributeDefinition(tag) : null;
-            Set(found != null ? found.Representation : -1, found != null ? found.DICOMRepresentation : -1, null, found);
+            SetDefined(-1, -1, null, dictionary != null ? dictionary.GetAttributeDefinition(tag) : null);
             this.tag = tag;
         }
 
@@ -814,7 +1028,24 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
             tag = source.Tag;
         }
 
-        internal void Set(int pmsVR, int dicomVR, IDataAttributeValue newValue, IDataAttributeDefinition newDefinition)
+        /// <summary>Sets representations, value and definition; representations left undefined (-1) are taken from the definition.</summary>
+        internal void SetDefined(int pmsVR, int dicomVR, IDataAttributeValue newValue, IDataAttributeDefinition newDefinition)
+        {
+            if (newDefinition != null)
+            {
+                if (pmsVR == -1)
+                {
+                    pmsVR = newDefinition.Representation;
+                }
+                if (dicomVR == -1)
+                {
+                    dicomVR = newDefinition.DICOMRepresentation;
+                }
+            }
+            Set(pmsVR, dicomVR, newValue, newDefinition);
+        }
+
+        private void Set(int pmsVR, int dicomVR, IDataAttributeValue newValue, IDataAttributeDefinition newDefinition)
         {
             pmsRepresentation = pmsVR;
             dicomRepresentation = dicomVR;

@@ -14,6 +14,7 @@ using System.Xml;
 using Zentevik.EvvaVex.Private.Interfaces.DataAccess.Bulk;
 using Zentevik.EvvaVex.Private.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Private.Interfaces.DataAccess.Streamer;
+using Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess;
 using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.Bulk;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
@@ -109,82 +110,37 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
     {
         #region Settings
 
-        private IDataDictionary dictionary;
-        private IDataObjectFactory factory;
-        private bool streamingBulk = true;
         private bool writingBulkValues = true;
-        private bool usingHexForBulk = true;
-        private bool writingNames;
-        private bool writingDicomVR = true;
-        private bool writingRepresentation = true;
-        private bool writingTagNumber = true;
-        private bool filtering;
 
         /// <summary>Text written instead of a string value while filtering is on.</summary>
-        public const string FilteredText = "{Filtered}";
+        private const string FilteredText = "{Filtered}";
 
         /// <summary>The dictionary: gives attribute names when writing and types when reading.</summary>
-        public IDataDictionary Dictionary
-        {
-            get { return dictionary; }
-            set { dictionary = value; }
-        }
+        public IDataDictionary Dictionary { internal get; set; }
 
         /// <summary>Creates the objects read; null: created by alias from the Broker's DEFAULT context.</summary>
-        public IDataObjectFactory DataObjectFactory
-        {
-            get { return factory; }
-            set { factory = value; }
-        }
+        public IDataObjectFactory DataObjectFactory { internal get; set; }
 
         /// <summary>Whether bulk data attributes are written and read.</summary>
-        public bool IsStreamingIBulkData
-        {
-            get { return streamingBulk; }
-            set { streamingBulk = value; }
-        }
+        public bool IsStreamingIBulkData { internal get; set; } = true;
 
         /// <summary>Whether byte values are written in hex (else base64).</summary>
-        public bool IsUsingHexForBulk
-        {
-            get { return usingHexForBulk; }
-            set { usingHexForBulk = value; }
-        }
+        public bool IsUsingHexForBulk { internal get; set; } = true;
 
         /// <summary>Whether attribute names (from the dictionary) are written.</summary>
-        public bool IsWritingAttributeNames
-        {
-            get { return writingNames; }
-            set { writingNames = value; }
-        }
+        public bool IsWritingAttributeNames { internal get; set; }
 
         /// <summary>Whether the DICOM value representation is written.</summary>
-        public bool IsWritingDICOMRepresentation
-        {
-            get { return writingDicomVR; }
-            set { writingDicomVR = value; }
-        }
+        public bool IsWritingDICOMRepresentation { internal get; set; } = true;
 
         /// <summary>Whether the PMS value representation is written.</summary>
-        public bool IsWritingRepresentation
-        {
-            get { return writingRepresentation; }
-            set { writingRepresentation = value; }
-        }
+        public bool IsWritingRepresentation { internal get; set; } = true;
 
         /// <summary>Whether the tag numbers are written.</summary>
-        public bool IsWritingTagNumber
-        {
-            get { return writingTagNumber; }
-            set { writingTagNumber = value; }
-        }
+        public bool IsWritingTagNumber { internal get; set; } = true;
 
         /// <summary>Whether string values are hidden (for log output).</summary>
-        public bool Filtering
-        {
-            get { return filtering; }
-            set { filtering = value; }
-        }
+        public bool Filtering { internal get; set; }
 
         /// <summary>Whether the values of bulk data attributes are written.</summary>
         public void WriteBulkValues(bool writeBulkValues)
@@ -271,7 +227,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             }
             foreach (IDataAttribute attribute in dataObject.Attributes)
             {
-                if (attribute.PMSRepresentation == (int)PmsRepresentation.BULK_DATA && !(streamingBulk && writingBulkValues))
+                if (attribute.PMSRepresentation == (int)PmsRepresentation.BULK_DATA && !(IsStreamingIBulkData && writingBulkValues))
                 {
                     continue;
                 }
@@ -294,9 +250,9 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             streamed.Tag = attribute.Tag;
             streamed.PmsVR = attribute.PMSRepresentation;
             streamed.DicomVR = attribute.DICOMRepresentation;
-            if (writingNames && dictionary != null && dictionary.HasAttributeDefinition(attribute.Tag))
+            if (IsWritingAttributeNames && Dictionary != null && Dictionary.HasAttributeDefinition(attribute.Tag))
             {
-                streamed.Name = dictionary.GetAttributeDefinition(attribute.Tag).Name;
+                streamed.Name = Dictionary.GetAttributeDefinition(attribute.Tag).Name;
             }
             IDataAttributeValue value = attribute.Value;
             streamed.HasValue = value != null;
@@ -337,16 +293,16 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
                     break;
                 case PmsRepresentation.SINGLE:
                 case PmsRepresentation.SINGLE_ARRAY:
-                    streamed.Elements = Array.ConvertAll(access.GetSingle(tag), v => v.ToString("R", CultureInfo.InvariantCulture));
+                    streamed.Elements = ToText(access.GetSingle(tag));
                     break;
                 case PmsRepresentation.DOUBLE:
                 case PmsRepresentation.DOUBLE_ARRAY:
-                    streamed.Elements = Array.ConvertAll(access.GetDouble(tag), v => v.ToString("R", CultureInfo.InvariantCulture));
+                    streamed.Elements = ToText(access.GetDouble(tag));
                     break;
                 case PmsRepresentation.STRING:
                 case PmsRepresentation.STRING_ARRAY:
                     streamed.Elements = (string[])access.GetString(tag).Clone();
-                    if (filtering)
+                    if (Filtering)
                     {
                         for (int i = 0; i < streamed.Elements.Length; i++)
                         {
@@ -372,43 +328,24 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             return streamed;
         }
 
+        /// <summary>Numbers as invariant text (floating point numbers in round-trip form).</summary>
         private static string[] ToText<T>(T[] values) where T : IFormattable
         {
-            return Array.ConvertAll(values, v => v.ToString(null, CultureInfo.InvariantCulture));
+            string format = typeof(T) == typeof(float) || typeof(T) == typeof(double) ? "R" : null;
+            return Array.ConvertAll(values, v => v.ToString(format, CultureInfo.InvariantCulture));
         }
 
-        /// <summary>The bytes of bulk data, through whichever access interface it offers.</summary>
+        /// <summary>The numbers of invariant text written by <see cref="ToText"/>.</summary>
+        private static T[] Parse<T>(string[] elements)
+        {
+            return Array.ConvertAll(elements, s => (T)System.Convert.ChangeType(s, typeof(T), CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The bytes of bulk data (all bulk data here is held in memory, with random access).</summary>
         private static byte[] GetBulkBytes(IBulkData bulkData)
         {
             byte[] bytes = new byte[bulkData.Size];
-            if (bulkData is IBulkDataRandomAccess)
-            {
-                ((IBulkDataRandomAccess)bulkData).GetBulkSegment(0, bulkData.Size, ref bytes, 0);
-            }
-            else if (bulkData is IBulkDataAccess)
-            {
-                ((IBulkDataAccess)bulkData).GetBulk(bulkData.Size, ref bytes);
-            }
-            else if (bulkData is IBulkDataStreamAccess)
-            {
-                long total = 0;
-                bool end = false;
-                while (total < bytes.Length && !end)
-                {
-                    byte[] segment = new byte[bytes.Length - total];
-                    long count = ((IBulkDataStreamAccess)bulkData).ReadNext(segment.Length, segment.Length, ref segment, total, out end);
-                    if (count <= 0)
-                    {
-                        break;
-                    }
-                    Array.Copy(segment, 0, bytes, total, count);
-                    total += count;
-                }
-            }
-            else
-            {
-                throw new FailException("No access interface on bulk data");
-            }
+            ((IBulkDataRandomAccess)bulkData).GetBulkSegment(0, bulkData.Size, ref bytes, 0);
             return bytes;
         }
 
@@ -435,7 +372,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             }
             foreach (StreamedAttribute attribute in streamed.Attributes)
             {
-                if (attribute.PmsVR == (int)PmsRepresentation.BULK_DATA && !streamingBulk)
+                if (attribute.PmsVR == (int)PmsRepresentation.BULK_DATA && !IsStreamingIBulkData)
                 {
                     continue;
                 }
@@ -456,9 +393,9 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
         /// <summary>A new, empty data object of the streamed kind and type.</summary>
         private IDataObject Create(StreamedObject streamed)
         {
-            if (factory != null)
+            if (DataObjectFactory != null)
             {
-                return factory.CreateDataObject(streamed.Type);
+                return DataObjectFactory.CreateDataObject(streamed.Type);
             }
             string alias = streamed.Kind == StreamedObject.PlainKind ? "IDataObject"
                 : streamed.Kind == StreamedObject.HierarchicalKind ? "IHierarchicalDataObjectModify" : "IPersistentDataObject";
@@ -466,7 +403,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             IPkgDataObject pkgDataObject = dataObject as IPkgDataObject;
             if (pkgDataObject != null)
             {
-                pkgDataObject.Init(streamed.Type, dictionary);
+                pkgDataObject.Init(streamed.Type, Dictionary);
             }
             else
             {
@@ -492,7 +429,6 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             }
             IDataObjectWriteAccess access = (IDataObjectWriteAccess)dataObject;
             string[] e = attribute.Elements;
-            CultureInfo inv = CultureInfo.InvariantCulture;
             switch ((PmsRepresentation)pms)
             {
                 case PmsRepresentation.BYTE_ARRAY:
@@ -506,31 +442,31 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
                     break;
                 case PmsRepresentation.INT16:
                 case PmsRepresentation.INT16_ARRAY:
-                    access.SetInt16(tag, pms, dicom, Array.ConvertAll(e, s => short.Parse(s, inv)));
+                    access.SetInt16(tag, pms, dicom, Parse<short>(e));
                     break;
                 case PmsRepresentation.UINT16:
                 case PmsRepresentation.UINT16_ARRAY:
-                    access.SetUInt16(tag, pms, dicom, Array.ConvertAll(e, s => ushort.Parse(s, inv)));
+                    access.SetUInt16(tag, pms, dicom, Parse<ushort>(e));
                     break;
                 case PmsRepresentation.INT32:
                 case PmsRepresentation.INT32_ARRAY:
-                    access.SetInt32(tag, pms, dicom, Array.ConvertAll(e, s => int.Parse(s, inv)));
+                    access.SetInt32(tag, pms, dicom, Parse<int>(e));
                     break;
                 case PmsRepresentation.UINT32:
                 case PmsRepresentation.UINT32_ARRAY:
-                    access.SetUInt32(tag, pms, dicom, Array.ConvertAll(e, s => uint.Parse(s, inv)));
+                    access.SetUInt32(tag, pms, dicom, Parse<uint>(e));
                     break;
                 case PmsRepresentation.INT64:
                 case PmsRepresentation.INT64_ARRAY:
-                    access.SetInt64(tag, pms, dicom, Array.ConvertAll(e, s => long.Parse(s, inv)));
+                    access.SetInt64(tag, pms, dicom, Parse<long>(e));
                     break;
                 case PmsRepresentation.SINGLE:
                 case PmsRepresentation.SINGLE_ARRAY:
-                    access.SetSingle(tag, pms, dicom, Array.ConvertAll(e, s => float.Parse(s, inv)));
+                    access.SetSingle(tag, pms, dicom, Parse<float>(e));
                     break;
                 case PmsRepresentation.DOUBLE:
                 case PmsRepresentation.DOUBLE_ARRAY:
-                    access.SetDouble(tag, pms, dicom, Array.ConvertAll(e, s => double.Parse(s, inv)));
+                    access.SetDouble(tag, pms, dicom, Parse<double>(e));
                     break;
                 case PmsRepresentation.STRING:
                 case PmsRepresentation.STRING_ARRAY:
@@ -580,15 +516,15 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
                 return;
             }
             IDataAttributeDefinition definition = null;
-            if (dictionary != null)
+            if (Dictionary != null)
             {
                 if (hasTag)
                 {
-                    definition = dictionary.GetAttributeDefinition(attribute.Tag);
+                    definition = Dictionary.GetAttributeDefinition(attribute.Tag);
                 }
                 else
                 {
-                    foreach (IDataAttributeDefinition candidate in dictionary.AllAttributeDefinitions)
+                    foreach (IDataAttributeDefinition candidate in Dictionary.AllAttributeDefinitions)
                     {
                         if (candidate.Name == attribute.Name)
                         {
@@ -617,7 +553,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
         /// <summary>Bytes as text: hex or, without <see cref="IsUsingHexForBulk"/>, base64 (marked "base64:").</summary>
         internal string BytesToText(byte[] bytes)
         {
-            if (!usingHexForBulk)
+            if (!IsUsingHexForBulk)
             {
                 return "base64:" + System.Convert.ToBase64String(bytes);
             }
@@ -688,21 +624,24 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
         /// <summary>Writes the objects as one array.</summary>
         public void WriteDataObjectArray(Stream outStream, IDataObjectArray dataObjects)
         {
-            using (StreamWriter writer = new StreamWriter(outStream, Utf8, 4096, true))
-            {
-                WriteDataObjectArray(writer, dataObjects);
-            }
+            Write(outStream, ToStreamed(dataObjects), true);
         }
 
         /// <summary>Writes the objects as one array.</summary>
         public void WriteDataObjectArray(TextWriter writer, IDataObjectArray dataObjects)
+        {
+            Write(writer, ToStreamed(dataObjects), true);
+        }
+
+        /// <summary>The streamed forms of the objects of the array.</summary>
+        private List<StreamedObject> ToStreamed(IDataObjectArray dataObjects)
         {
             List<StreamedObject> objects = new List<StreamedObject>();
             for (int i = 0; i < dataObjects.NrOfElements; i++)
             {
                 objects.Add(ToStreamed(dataObjects.get_Element(i), false));
             }
-            Write(writer, objects, true);
+            return objects;
         }
 
         /// <summary>Reads an array written by <see cref="WriteDataObjectArray(Stream, IDataObjectArray)"/>.</summary>
@@ -809,7 +748,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
         private void WriteAttribute(TextWriter writer, StreamedAttribute attribute, int depth)
         {
             string indent = new string(' ', 4 * depth);
-            writer.Write(indent + "(" + (attribute.Tag >> 16).ToString("X4") + "," + (attribute.Tag & 0xFFFF).ToString("X4") + ") "
+            writer.Write(indent + Tag.ToString(attribute.Tag) + " "
                 + (attribute.Name ?? None) + " " + StreamedAttribute.PmsName(attribute.PmsVR) + " "
                 + attribute.DicomVR.ToString(CultureInfo.InvariantCulture));
             if (!attribute.HasValue)
@@ -1130,22 +1069,11 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             "<!ELEMENT Value (#PCDATA)>" +
             "<!ELEMENT Children (DataObject*)>";
 
-        private string styleSheet;
-        private bool writingDtd;
-
         /// <summary>The stylesheet named in an xml-stylesheet instruction, or null for none.</summary>
-        public string StyleSheet
-        {
-            get { return styleSheet; }
-            set { styleSheet = value; }
-        }
+        public string StyleSheet { internal get; set; }
 
         /// <summary>Whether an internal DTD is written.</summary>
-        public bool IsWritingDTD
-        {
-            get { return writingDtd; }
-            set { writingDtd = value; }
-        }
+        public bool IsWritingDTD { internal get; set; }
 
         #region Writing
 
@@ -1158,11 +1086,11 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             using (XmlWriter xml = XmlWriter.Create(writer, settings))
             {
                 xml.WriteStartDocument();
-                if (styleSheet != null)
+                if (StyleSheet != null)
                 {
-                    xml.WriteProcessingInstruction("xml-stylesheet", "type=\"text/xsl\" href=\"" + styleSheet + "\"");
+                    xml.WriteProcessingInstruction("xml-stylesheet", "type=\"text/xsl\" href=\"" + StyleSheet + "\"");
                 }
-                if (writingDtd)
+                if (IsWritingDTD)
                 {
                     xml.WriteDocType(asArray ? ArrayElement : ObjectElement, null, null, Dtd);
                 }
@@ -1426,7 +1354,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             string indent = new string('>', depth);
             foreach (StreamedAttribute attribute in streamed.Attributes)
             {
-                text.Append(indent + "(" + (attribute.Tag >> 16).ToString("X4") + "," + (attribute.Tag & 0xFFFF).ToString("X4") + ") ");
+                text.Append(indent + Tag.ToString(attribute.Tag) + " ");
                 if (!attribute.HasValue)
                 {
                     text.AppendLine("(no value)");

@@ -53,6 +53,25 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         }
 
         [Fact]
+        public void DAISortUtil_GroupsTheChildrenOfAHierarchyLevelByTheirTags()
+        {
+            IDataObject ct1 = Series("CT", 1), mr2 = Series("MR", 2), ct1b = Series("CT", 1), mr1 = Series("MR", 1);
+            IHierarchicalDataObject examination = (IHierarchicalDataObject)DataObjectSteps.Adopt(
+                DataItemsFactoryUtil.CreateDataObject("Examination", DAIDictionaryUtil.PIIMDictionary, "DEFAULT"), ct1, mr2, ct1b, mr1);
+
+            ArrayList groups = new ArrayList(DAISortUtil.GroupChildrenByTag(examination, null, new uint[] { SeriesNumber, Modality }));
+
+            Assert.Equal(3, groups.Count);
+            Assert.Equal(2, ((ArrayList)groups[0]).Count);
+            Assert.Contains((object)ct1, ((ArrayList)groups[0]).ToArray());
+            Assert.Contains((object)ct1b, ((ArrayList)groups[0]).ToArray());
+            Assert.Equal(new object[] { mr1 }, ((ArrayList)groups[1]).ToArray());
+            Assert.Equal(new object[] { mr2 }, ((ArrayList)groups[2]).ToArray());
+            Assert.Null(DAISortUtil.GroupChildrenByTag(examination, null, new uint[0]));
+            Assert.Null(DAISortUtil.GroupChildrenByTag((IHierarchicalDataObject)ct1, null, new uint[] { Modality }));
+        }
+
+        [Fact]
         public void DataDefinitionComparers_SortDictionaryDefinitionsByNameAndByTag()
         {
             IDataDictionary piim = DAIDictionaryUtil.PIIMDictionary;

@@ -15,6 +15,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         private const uint PmsNestedType = 0x200110C1;
         private const uint PrivateA = 0x00191001;
         private const uint PrivateB = 0x00191002;
+        private const uint LightSequence = 0x2001F023;
 
         [Fact]
         public void Update_RenamesMovesExtendsAndStripsNonDicomAttributesInPlace()
@@ -61,6 +62,25 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             DAIUtil.SetDataObjectArrayValue(to, ModalityLutSequence, new[] { Item(dictionary) });
             DAIUpdateUtil.CheckForAddingNestedTypeAttribute(to.GetAttribute(ModalityLutSequence), dictionary);
             Assert.False(DAIUtil.GetDataObjectArrayValue(to, ModalityLutSequence)[0].HasAttribute(PmsNestedType));
+        }
+
+        [Fact]
+        public void CheckForAddingNestedTypeAttribute_WritesTheItemTypeWhereTheSequenceAllowsSeveralTypes()
+        {
+            IDataDictionary dictionary = DAIDictionaryUtil.PIIMDictionary;
+            IDataObject state = DataItemsFactoryUtil.CreateDataObject("PresentationState", dictionary, "DEFAULT");
+            IDataObject parallel = DataItemsFactoryUtil.CreateDataObject("ParallelLight", dictionary, "DEFAULT");
+            IDataObject ambient = DataItemsFactoryUtil.CreateDataObject("AmbientLight", dictionary, "DEFAULT");
+            IDataObject diverging = DataItemsFactoryUtil.CreateDataObject("DivergingLight", dictionary, "DEFAULT");
+            DAIUtil.SetStringValue(ambient, PmsNestedType, "Kept");
+            DAIUtil.SetDataObjectArrayValue(ambient, LightSequence, new[] { diverging });
+            DAIUtil.SetDataObjectArrayValue(state, LightSequence, new[] { parallel, ambient });
+
+            DAIUpdateUtil.CheckForAddingNestedTypeAttribute(state.GetAttribute(LightSequence), dictionary);
+
+            Assert.Equal("ParallelLight", DAIUtil.GetStringValue(parallel, PmsNestedType));
+            Assert.Equal("Kept", DAIUtil.GetStringValue(ambient, PmsNestedType));   // an item that names its type keeps it
+            Assert.Equal("DivergingLight", DAIUtil.GetStringValue(diverging, PmsNestedType));   // also in the items' sequences
         }
 
         private static IDataObject Item(IDataDictionary dictionary)

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
@@ -39,6 +41,101 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 
             Assert.Equal(new[] { item2 }, proxy.GetDataObjectArray(0x1001100F));
             Assert.False(proxy.HasAttribute(0x00280030) || proxy.HasAttribute(0x00200013));
+        }
+            /// <summary>"Transition tag,tag..." of a proxy event.</summary>
+        private static string Seen(DataObjectProxy p) =>
+            p.Transition + " " + string.Join(",", (p.Tags ?? new uint[0]).Select(t => t.ToString("X8")));
+
+        [Fact]
+        public void DataObjectProxy_ReportsAttributeContextAndTransientChangesOfItsSourceOnce()
+        {
+            IDataObject image = New("MRMFImage");
+            var proxy = new DataObjectProxy(image);
+            var seen = new List<string>();
+            proxy.AttributeChangedEvent += p =>
+            {
+                seen.Add(Seen(p));
+                if (p.Transition == DataObjectProxy.StateTransition.AttributeAdded && p.Affected(0x00280010))
+                {
+                    p.SetInt(0x00280011, 512);   // a change made by a listener is not reported again
+                    seen.Add("rebounded " + p.Rebounded);
+                }
+            };
+            proxy.ContextChangedEvent += p => seen.Add("context " + Seen(p));
+            proxy.AttributeTransientChangedEvent += p => seen.Add("transient " + Seen(p));
+
+            proxy.SetInt(0x00280010, 512);
+            proxy.SetInt(0x00280010, 256);
+            proxy.Enter();
+            proxy.SetInt(0x00280008, 3);
+            proxy.Leave();
+            proxy.Context.set_ContextObject(0, "note");
+            proxy.RemoveAttribute(0x00280010);
+
+            Assert.Equal(new[]
+            {
+                "AttributeAdded 00280010", "rebounded True", "AttributeChanged 00280010",
+                "transient AttributeTransientAdded 00280008", "context ContextAdded 00000000", "AttributeRemoved 00280010",
+            }, seen);
+            Assert.Equal(512, proxy.GetInt(0x00280011));
+        }
+
+        [Fact]
+        public void NestedDataObjectProxy_ReportsNestedObjectsAddedChangedInsideAndRemoved()
+        {
+            IDataObject item = New("MFImageObject", (0x00080018u, "1"));
+            IDataObject image = New("MRMFImage");
+            var proxy = new NestedDataObjectProxy(image);
+            var seen = new List<string>();
+            proxy.NestedObjectChangedEvent += p => seen.Add(Seen(p));
+
+            proxy.SetDataObjectArray(0x1001100F, item);
+            DataObjectProxy.SetString(item, 0x00080018, "2");
+            proxy.SetInt(0x00280010, 512);
+            proxy.RemoveAttribute(0x1001100F);
+            DataObjectProxy.SetString(item, 0x00080018, "3");
+
+            Assert.Equal(new[] { "NestedObjectAdded 1001100F", "NestedObjectChanged 1001100F", "NestedObjectRemoved 1001100F" }, seen);
+        }
+
+        [Fact]
+        public void CascadedDataObjectProxy_BubblesChangesOfNestedObjectsToTheRootWithTheirOrigin()
+        {
+            IDataObject item1 = New("MFImageObject", (0x00080018u, "1"));
+            IDataObject item2 = New("MFImageObject", (0x00080018u, "2"));
+            IDataObject image = New("MRMFImage", (0x1001100Fu, new[] { item1 }));
+            var proxy = new CascadedDataObjectProxy(image);
+            var seen = new List<string>();
+            proxy.AttributeChangedEvent += p => seen.Add(Seen(p) + " in " + DataObjectProxy.GetString(p.Origin, 0x00080018, "root"));
+
+            DataObjectProxy.SetInt(item1, 0x00280010, 512);
+            proxy.AddDataObjectArray(0x1001100F, item2);
+            DataObjectProxy.SetInt(item2, 0x00280010, 256);
+            proxy.RemoveDataObjectArray(0x1001100F, item1);
+            DataObjectProxy.SetInt(item1, 0x00280010, 128);
+
+            Assert.Equal(new[]
+            {
+                "AttributeAdded 00280010 in 1", "AttributeChanged 1001100F in root", "AttributeAdded 00280010 in 2", "AttributeChanged 1001100F in root",
+            }, seen);
+        }
+
+        [Fact]
+        public void DataObjectProxySet_ProxiesEachObjectOnceAndStopsReportingWhenRemoved()
+        {
+            IDataObject a = New("MFImageObject");
+            IDataObject b = New("MFImageObject");
+            var seen = new List<string>();
+            var set = new DataObjectProxySet(p => seen.Add(Seen(p) + (p.Source == a ? " a" : p.Source == b ? " b" : "")));
+
+            set.Set(new[] { a, b, a });
+            DataObjectProxy.SetInt(b, 0x00280010, 512);
+            set.Remove(b);
+            DataObjectProxy.SetInt(b, 0x00280010, 256);
+
+            Assert.Equal(1, set.Count);
+            Assert.Same(a, ((DataObjectProxy)set.GetMember(a)).Source);
+            Assert.Equal(new[] { "Stable  a", "Stable  b", "AttributeAdded 00280010 b", "SourceCleared " }, seen);
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Xml;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
+using Zentevik.EvvaVex.Public.Interfaces.Miscellaneous;
 using static Zentevik.EvvaVex.Private.Base.Utilities.Tests.DataObjectSteps;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
@@ -47,6 +48,32 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("0.5 0.25", root["PixelSpacing"].InnerText);
             Assert.Equal("1.2.3.4", root.SelectSingleNode("MRMultiFrameSequence/MFImageObject/SOPInstanceUID").InnerText);
             Assert.Equal("512", root.SelectSingleNode("MRMultiFrameSequence/MFImageObject[2]/Rows").InnerText);
+        }
+            /// <summary>An MR image of 512 rows in concise XML, with extra root attributes and a prologue.</summary>
+        private static string Image(string rootAttributes, string prologue) =>
+            "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + prologue +
+            "<MRMFImage TagType=\"DataObject\"" + rootAttributes + ">" +
+            "<Rows TagType=\"Attribute\" Group=\"0028\" Element=\"0010\" PMSVR=\"UInt16\">512</Rows></MRMFImage>";
+
+        [Fact]
+        public void ConciseXml_RunsTheNamespaceAndHexConversionExecutorsTheObjectCarriesInItsContext()
+        {
+            var reader = new ConciseXMLToDataObjectStreamer { Dictionary = Dictionary };
+            IDataObject withNamespace = reader.ReadDataObject(Image(" xmlns:PIIM=\"urn:piim\"", ""));
+            IDataObject withHex = reader.ReadDataObject(Image("", "<?OpenEyeDataObjectStreamer Name=\"Rows\" Precision=\"4\"?>"));
+            var context = (IContextAccess)withHex;
+            context.set_ContextObject((uint)context.Count, new NamespaceExecutor("Origin", "test"));
+
+            var plain = new XmlDocument();
+            plain.LoadXml(StreamerUtil.WriteDataObjectToConciseXMLString(withNamespace, Dictionary));
+            var hex = new XmlDocument();
+            hex.LoadXml(StreamerUtil.WriteDataObjectToConciseXMLString(withHex, Dictionary));
+
+            Assert.Equal("urn:piim", plain.DocumentElement.GetAttribute("xmlns:PIIM"));
+            Assert.Equal("512", plain.DocumentElement["Rows"].InnerText);
+            Assert.Equal("0x0200", hex.DocumentElement["Rows"].InnerText);
+            Assert.Equal("test", hex.DocumentElement.GetAttribute("Origin"));
+            Assert.Equal("Name=\"Rows\" Precision=\"4\"", ((XmlProcessingInstruction)hex.DocumentElement.PreviousSibling).Data);
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
+using System.Reflection;
 using System.Threading;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Threading;
@@ -27,7 +29,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.True(received.TryTake(out string first, 5000));
             Assert.Equal("one", first);
             Assert.True(SpinWait.SpinUntil(() => failures == 1, 5000));
-            Thread.Sleep(50);
+            // the failing subscriber is dropped on its worker thread after it threw: wait until it is gone
+            var subscribers = (IDictionary)typeof(EventsHelper).GetField("mapListenerVsActiveEventsQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(helper);
+            Assert.True(SpinWait.SpinUntil(() => { lock (subscribers) { return !subscribers.Contains(bad); } }, 5000));
 
             helper.FireAndForget("two");
             Assert.True(received.TryTake(out string second, 5000));

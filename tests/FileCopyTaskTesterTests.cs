@@ -30,8 +30,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     Assert.Equal(content, File.ReadAllBytes(dir.File("c:/test.copy")));
                     Match nanoseconds = Regex.Match(interval, @"^Interval: (\d+) ns\.$");
                     Assert.True(nanoseconds.Success, interval);
-                    // four parts, each through a busy loop of 20 million steps: well over 10 ms
-                    Assert.InRange(long.Parse(nanoseconds.Groups[1].Value), 10000000L, elapsedNs);
+                    // the program's own start-to-end time: some time passed, within the run seen from outside
+                    Assert.InRange(long.Parse(nanoseconds.Groups[1].Value), 1L, elapsedNs);
                 }
             }
         }

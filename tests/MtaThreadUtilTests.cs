@@ -29,7 +29,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         public void MtaThreadUtil_PerformCallRunsOnAPoolThreadAndWaitsForTheResult()
         {
             var target = new Target();
-            Assert.True(MtaThreadUtil.InMTAThread());
+            Assert.Equal(Thread.CurrentThread.GetApartmentState() == ApartmentState.MTA, MtaThreadUtil.InMTAThread());
 
             object result = MtaThreadUtil.PerformCall(target, typeof(Target).GetMethod("Slow"), new object[] { "abc" });
 

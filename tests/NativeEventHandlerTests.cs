@@ -33,9 +33,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 bool woken = false;
                 var thread = new Thread(() => woken = handler.WaitOne(auto)) { IsBackground = true };
                 thread.Start();
-                Thread.Sleep(100);
-                handler.PulseEvent(auto);
-                Assert.True(thread.Join(5000));
+                // a pulse before the thread waits is lost: pulse until it has freed the thread
+                Assert.True(SpinWait.SpinUntil(() => { handler.PulseEvent(auto); return thread.Join(50); }, 5000));
                 Assert.True(woken);
 
                 handler.ResetEvent(first);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Config;
@@ -42,7 +43,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             bool cancelled = false;
             var thread = new Thread(() => cancelled = ev.WaitOneCancellable()) { IsBackground = true };
             thread.Start();
-            Thread.Sleep(100);
+            // dispose once the wait has made its cancel event (before that, the wait would not start at all)
+            FieldInfo cancelHandle = typeof(NativeEvent).GetField("cancelHandle", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(SpinWait.SpinUntil(() => (IntPtr)cancelHandle.GetValue(ev) != IntPtr.Zero, 5000));
             ev.Dispose();
             Assert.True(thread.Join(5000));
             Assert.True(cancelled);

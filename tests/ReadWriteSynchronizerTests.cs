@@ -11,6 +11,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         {
             var sync = new ReadWriteSynchronizer();
             var writing = new ManualResetEvent(false);
+            var finish = new ManualResetEvent(false);
             sync.BeginRead();
             sync.BeginRead();
             var writer = new Thread(() =>
@@ -21,7 +22,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 sync.BeginRead();
                 sync.EndRead();
                 sync.EndWrite();
-                Thread.Sleep(100);
+                finish.WaitOne();
                 sync.EndWrite();
             });
             writer.Start();
@@ -37,6 +38,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             });
             reader.Start();
             Assert.False(reader.Join(50));
+            finish.Set();
             Assert.True(writer.Join(2000));
             Assert.True(reader.Join(2000));
         }

@@ -23,7 +23,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal(0, stream.CurrentRateInKbps);
             watch.Restart();
             stream.Write(new byte[4096], 0, 4096);
-            Assert.InRange(watch.ElapsedMilliseconds, 0, 200);
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 299);   // a throttled write would sleep MaxThrottleDelay
             Assert.Equal(8192, target.Length);
         }
     }

@@ -47,8 +47,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     @"70060\.2 \s+Samples,Elapsed,CPU,kernel,minElapsed, maxElapsed, avgElapsed,minCPU,maxCPU,avgCPU,minKernel,maxKernel,avgKernel\s+2," + total + @",(\d+),\d+,(\d+),(\d+)," + total / 2 + ",");
                 Assert.True(statistics.Success);
                 Assert.InRange(long.Parse(statistics.Groups[1].Value), 30, 5000);
-                Assert.InRange(long.Parse(statistics.Groups[2].Value), 38, 79);
-                Assert.InRange(long.Parse(statistics.Groups[3].Value), 79, 5000);
+                // the shorter and the longer of the two samples (40 and 80 ms at least), which make up the total
+                long min = long.Parse(statistics.Groups[2].Value), max = long.Parse(statistics.Groups[3].Value);
+                Assert.Equal(total, min + max);
+                Assert.InRange(min, 38, max);
+                Assert.InRange(max, 79, 5000);
             }
             finally
             {

@@ -41,8 +41,10 @@
 #include <string.h>
 #include <sys/mman.h>
 #include <sys/resource.h>
+#include <sys/socket.h>
 #include <sys/stat.h>
 #include <sys/sysinfo.h>
+#include <sys/un.h>
 #include <time.h>
 #include <unistd.h>
 
@@ -171,6 +173,13 @@ static void lock_table(void)
     pthread_mutex_lock(&lock);
 }
 
+/* Unlocks, leaving errno at the error set under the lock (Mono reads errno after the call). */
+static void unlock_table(void)
+{
+    pthread_mutex_unlock(&lock);
+    errno = (int)last_error;
+}
+
 /* The code passes handles as IntPtr or as int: only the low 32 bits are read. */
 static struct object *lookup(HANDLE h)
 {
@@ -178,6 +187,13 @@ static struct object *lookup(HANDLE h)
     if (v < HANDLE_BASE || v >= HANDLE_BASE + MAX_HANDLES)
         return NULL;
     return handles[v - HANDLE_BASE];
+}
+
+/* The object of handle h when it is of that kind, else NULL. */
+static struct object *lookup_kind(HANDLE h, enum kind kind)
+{
+    struct object *o = lookup(h);
+    return o && o->kind == kind ? o : NULL;
 }
 
 static HANDLE new_handle(struct object *o)
@@ -233,26 +249,27 @@ static struct object *find_named(const char *name)
     return NULL;
 }
 
+/* A new handle to the existing object o if it is of that kind; the caller holds the lock. */
+static HANDLE open_object(struct object *o, enum kind kind, DWORD success)
+{
+    if (o->kind != kind)
+    {
+        set_error(ERROR_INVALID_HANDLE);
+        return NULL;
+    }
+    HANDLE h = new_handle(o);
+    set_error(h ? success : ERROR_NOT_ENOUGH_MEMORY);
+    return h;
+}
+
 /* Creates a (named) object or opens the existing one of that name; the caller holds the lock. */
 static HANDLE create_object(enum kind kind, const char *name, struct object **created)
 {
     *created = NULL;
     name = object_name(name);
-    if (name)
-    {
-        struct object *o = find_named(name);
-        if (o)
-        {
-            if (o->kind != kind)
-            {
-                set_error(ERROR_INVALID_HANDLE);
-                return NULL;
-            }
-            HANDLE h = new_handle(o);
-            set_error(h ? ERROR_ALREADY_EXISTS : ERROR_NOT_ENOUGH_MEMORY);
-            return h;
-        }
-    }
+    struct object *existing = name ? find_named(name) : NULL;
+    if (existing)
+        return open_object(existing, kind, ERROR_ALREADY_EXISTS);
     struct object *o = calloc(1, sizeof *o);
     if (!o)
     {
@@ -293,14 +310,7 @@ static HANDLE open_named(enum kind kind, const char *name)
         set_error(ERROR_FILE_NOT_FOUND);
         return NULL;
     }
-    if (o->kind != kind)
-    {
-        set_error(ERROR_INVALID_HANDLE);
-        return NULL;
-    }
-    HANDLE h = new_handle(o);
-    set_error(h ? ERROR_SUCCESS : ERROR_NOT_ENOUGH_MEMORY);
-    return h;
+    return open_object(o, kind, ERROR_SUCCESS);
 }
 
 /* ------------------------------------------------------------------------------------------------ */
@@ -362,9 +372,7 @@ EXPORT HANDLE CreateEventA(void *attributes, BOOL manualReset, BOOL initialState
         o->manual = manualReset != 0;
         o->signaled = initialState != 0;
     }
-    DWORD e = last_error;
-    pthread_mutex_unlock(&lock);
-    set_error(e);
+    unlock_table();
     return h;
 }
 
@@ -380,9 +388,7 @@ EXPORT HANDLE CreateMutexA(void *attributes, BOOL initialOwner, const char *name
         o->owner_set = 1;
         o->count = 1;
     }
-    DWORD e = last_error;
-    pthread_mutex_unlock(&lock);
-    set_error(e);
+    unlock_table();
     return h;
 }
 
@@ -391,9 +397,7 @@ EXPORT HANDLE OpenMutexA(DWORD desiredAccess, BOOL inheritHandle, const char *na
     (void)desiredAccess; (void)inheritHandle;
     lock_table();
     HANDLE h = open_named(K_MUTEX, name);
-    DWORD e = last_error;
-    pthread_mutex_unlock(&lock);
-    set_error(e);
+    unlock_table();
     return h;
 }
 
@@ -401,8 +405,8 @@ EXPORT HANDLE OpenMutexA(DWORD desiredAccess, BOOL inheritHandle, const char *na
 static BOOL with_event(HANDLE h, void (*fn)(struct object *))
 {
     lock_table();
-    struct object *o = lookup(h);
-    if (!o || o->kind != K_EVENT)
+    struct object *o = lookup_kind(h, K_EVENT);
+    if (!o)
     {
         pthread_mutex_unlock(&lock);
         set_error(ERROR_INVALID_HANDLE);
@@ -438,9 +442,9 @@ EXPORT BOOL PulseEvent(HANDLE h) { return with_event(h, do_pulse); }
 EXPORT BOOL ReleaseMutex(HANDLE h)
 {
     lock_table();
-    struct object *o = lookup(h);
+    struct object *o = lookup_kind(h, K_MUTEX);
     DWORD e = ERROR_SUCCESS;
-    if (!o || o->kind != K_MUTEX)
+    if (!o)
         e = ERROR_INVALID_HANDLE;
     else if (!o->owner_set || !pthread_equal(o->owner, pthread_self()))
         e = ERROR_NOT_OWNER;
@@ -695,7 +699,7 @@ EXPORT int32_t CoWaitForMultipleHandles(DWORD flags, DWORD timeout, DWORD count,
 #define FILE_FLAG_OVERLAPPED 0x40000000u
 #define FILE_FLAG_WRITE_THROUGH 0x80000000u
 
-/* A Windows path here: '\' separates like '/', and \\.\pipe\NAME is a FIFO in $TMPDIR/evvavex-pipes. */
+/* A Windows path here: '\' separates like '/', and \\.\pipe\NAME is $TMPDIR/NAME (/tmp/NAME), where Mono's IpcChannel puts its port NAME. */
 static char *unix_path(const char *path)
 {
     static const char pipe_prefix[] = "\\\\.\\pipe\\";
@@ -703,7 +707,7 @@ static char *unix_path(const char *path)
     if (strncasecmp(path, pipe_prefix, sizeof pipe_prefix - 1) == 0)
     {
         const char *tmp = getenv("TMPDIR");
-        if (asprintf(&p, "%s/evvavex-pipes/%s", tmp && *tmp ? tmp : "/tmp", path + sizeof pipe_prefix - 1) < 0)
+        if (asprintf(&p, "%s/%s", tmp && *tmp ? tmp : "/tmp", path + sizeof pipe_prefix - 1) < 0)
             return NULL;
     }
     else if (!(p = strdup(path)))
@@ -714,8 +718,11 @@ static char *unix_path(const char *path)
     return p;
 }
 
+/* NULL for NULL (no name) */
 static char *utf8_from_utf16(const WCHAR *w)
 {
+    if (!w)
+        return NULL;
     size_t n = 0;
     while (w[n])
         n++;
@@ -750,6 +757,27 @@ static char *utf8_from_utf16(const WCHAR *w)
     }
     *d = 0;
     return s;
+}
+
+/* The client end of a Unix socket (a pipe's server end here, e.g. a Mono IpcChannel's port), or -1 (errno). */
+static int connect_unix(const char *path)
+{
+    struct sockaddr_un addr = { .sun_family = AF_UNIX };
+    if (strlen(path) >= sizeof addr.sun_path)
+    {
+        errno = ENAMETOOLONG;
+        return -1;
+    }
+    strcpy(addr.sun_path, path);
+    int fd = socket(AF_UNIX, SOCK_STREAM | SOCK_CLOEXEC, 0);
+    if (fd >= 0 && connect(fd, (struct sockaddr *)&addr, sizeof addr) != 0)
+    {
+        int e = errno;
+        close(fd);
+        errno = e;
+        return -1;
+    }
+    return fd;
 }
 
 static HANDLE create_file(const char *name, DWORD access, DWORD disposition, DWORD flags)
@@ -787,6 +815,8 @@ static HANDLE create_file(const char *name, DWORD access, DWORD disposition, DWO
         return INVALID_HANDLE_VALUE;
     }
     int fd = open(path, oflags, 0666);
+    if (fd < 0 && errno == ENXIO)
+        fd = connect_unix(path);
     int open_errno = errno;
     if (fd < 0 && open_errno == ENOENT)
     {
@@ -834,7 +864,7 @@ EXPORT HANDLE CreateFileA(const char *name, DWORD access, DWORD share, void *sec
 EXPORT HANDLE CreateFileW(const WCHAR *name, DWORD access, DWORD share, void *security, DWORD disposition, DWORD flags, HANDLE tmpl)
 {
     (void)share; (void)security; (void)tmpl;
-    char *s = name ? utf8_from_utf16(name) : NULL;
+    char *s = utf8_from_utf16(name);
     HANDLE h = create_file(s, access, disposition, flags);
     DWORD e = last_error;
     free(s);
@@ -843,13 +873,11 @@ EXPORT HANDLE CreateFileW(const WCHAR *name, DWORD access, DWORD share, void *se
 }
 
 /* The file descriptor of a file handle, or -1 (error set). */
-static int file_fd(HANDLE h, int *overlapped)
+static int file_fd(HANDLE h)
 {
     lock_table();
-    struct object *o = lookup(h);
-    int fd = (o && o->kind == K_FILE) ? o->fd : -1;
-    if (overlapped && fd >= 0)
-        *overlapped = o->overlapped;
+    struct object *o = lookup_kind(h, K_FILE);
+    int fd = o ? o->fd : -1;
     pthread_mutex_unlock(&lock);
     if (fd < 0)
         set_error(ERROR_INVALID_HANDLE);
@@ -905,7 +933,7 @@ static BOOL read_write(HANDLE h, void *buf, DWORD n, DWORD *count, void *ovp, in
     struct overlapped *ov = overlapped_arg(ovp);
     if (count)
         *count = 0;
-    int fd = file_fd(h, NULL);
+    int fd = file_fd(h);
     if (fd < 0)
         return 0;
     if (n > 0 && buf == NULL)
@@ -942,7 +970,7 @@ EXPORT BOOL WriteFile(HANDLE h, const void *buf, DWORD n, DWORD *count, void *ov
 
 EXPORT BOOL SetFilePointerEx(HANDLE h, int64_t distance, int64_t *newPosition, DWORD method)
 {
-    int fd = file_fd(h, NULL);
+    int fd = file_fd(h);
     if (fd < 0)
         return 0;
     if (method > 2)
@@ -975,7 +1003,7 @@ EXPORT BOOL SetFilePointerEx(HANDLE h, int64_t distance, int64_t *newPosition, D
 
 EXPORT DWORD GetFileSize(HANDLE h, DWORD *high)
 {
-    int fd = file_fd(h, NULL);
+    int fd = file_fd(h);
     struct stat st;
     if (fd < 0)
         return 0xFFFFFFFFu;
@@ -992,7 +1020,7 @@ EXPORT DWORD GetFileSize(HANDLE h, DWORD *high)
 
 EXPORT BOOL FlushFileBuffers(HANDLE h)
 {
-    int fd = file_fd(h, NULL);
+    int fd = file_fd(h);
     if (fd < 0)
         return 0;
     if (fsync(fd) != 0 && errno != EINVAL && errno != EROFS)   /* pipes and special files: nothing to flush */
@@ -1055,15 +1083,6 @@ static void *read_worker(void *arg)
 
 EXPORT BOOL ReadFileEx(HANDLE h, void *buf, DWORD n, struct overlapped *ov, completion_routine done)
 {
-    int overlapped = 0;
-    int fd = file_fd(h, &overlapped);
-    if (fd < 0)
-        return 0;
-    if (!overlapped || ov == NULL || done == NULL || (n > 0 && buf == NULL))
-    {
-        set_error(ERROR_INVALID_PARAMETER);
-        return 0;
-    }
     struct pending_read *r = calloc(1, sizeof *r);
     if (!r)
     {
@@ -1071,10 +1090,23 @@ EXPORT BOOL ReadFileEx(HANDLE h, void *buf, DWORD n, struct overlapped *ov, comp
         return 0;
     }
     lock_table();
-    r->file = lookup(h);
-    r->file->refs++;
-    r->cancel_gen = r->file->cancel_gen;
+    struct object *o = lookup_kind(h, K_FILE);
+    DWORD e = !o ? ERROR_INVALID_HANDLE
+            : !o->overlapped || ov == NULL || done == NULL || (n > 0 && buf == NULL) ? ERROR_INVALID_PARAMETER
+            : ERROR_SUCCESS;
+    if (e == ERROR_SUCCESS)
+    {
+        r->file = o;
+        o->refs++;
+        r->cancel_gen = o->cancel_gen;
+    }
     pthread_mutex_unlock(&lock);
+    if (e != ERROR_SUCCESS)
+    {
+        free(r);
+        set_error(e);
+        return 0;
+    }
     r->buf = buf;
     r->n = n;
     r->ov = ov;
@@ -1103,12 +1135,12 @@ EXPORT BOOL ReadFileEx(HANDLE h, void *buf, DWORD n, struct overlapped *ov, comp
 EXPORT BOOL CancelIo(HANDLE h)
 {
     lock_table();
-    struct object *o = lookup(h);
-    if (o && o->kind == K_FILE)
+    struct object *o = lookup_kind(h, K_FILE);
+    if (o)
         o->cancel_gen++;
     pthread_mutex_unlock(&lock);
-    set_error(o && o->kind == K_FILE ? ERROR_SUCCESS : ERROR_INVALID_HANDLE);
-    return o && o->kind == K_FILE;
+    set_error(o ? ERROR_SUCCESS : ERROR_INVALID_HANDLE);
+    return o != NULL;
 }
 
 /* ------------------------------------------------------------------------------------------------ */
@@ -1159,7 +1191,7 @@ EXPORT HANDLE CreateFileMappingW(HANDLE file, void *attributes, DWORD protect, D
     }
     else
     {
-        int src = file_fd(file, NULL);
+        int src = file_fd(file);
         if (src < 0)
             return NULL;
         struct stat st;
@@ -1187,45 +1219,41 @@ EXPORT HANDLE CreateFileMappingW(HANDLE file, void *attributes, DWORD protect, D
             return NULL;
         }
     }
-    char *name = wname ? utf8_from_utf16(wname) : NULL;
+    char *name = utf8_from_utf16(wname);
     lock_table();
     struct object *o;
     HANDLE h = create_object(K_MAPPING, name, &o);
-    DWORD e = last_error;
     if (o)
     {
         o->map_fd = fd;
         o->map_size = size;
         o->map_prot = writable ? PROT_READ | PROT_WRITE : PROT_READ;
     }
-    pthread_mutex_unlock(&lock);
-    free(name);
-    if (!o)
+    else
         close(fd);   /* an existing mapping of that name was opened (or none could be) */
-    set_error(e);
+    free(name);
+    unlock_table();
     return h;
 }
 
 EXPORT HANDLE OpenFileMappingW(DWORD access, BOOL inherit, const WCHAR *wname)
 {
     (void)access; (void)inherit;
-    char *name = wname ? utf8_from_utf16(wname) : NULL;
+    char *name = utf8_from_utf16(wname);
     lock_table();
     HANDLE h = open_named(K_MAPPING, name);
-    DWORD e = last_error;
-    pthread_mutex_unlock(&lock);
     free(name);
-    set_error(e);
+    unlock_table();
     return h;
 }
 
 EXPORT void *MapViewOfFile(HANDLE mapping, DWORD access, DWORD offsetHigh, DWORD offsetLow, size_t bytes)
 {
     lock_table();
-    struct object *o = lookup(mapping);
+    struct object *o = lookup_kind(mapping, K_MAPPING);
     int fd = -1, prot = 0;
     off_t size = 0;
-    if (o && o->kind == K_MAPPING)
+    if (o)
     {
         fd = o->map_fd;
         prot = o->map_prot;
@@ -1337,6 +1365,16 @@ static uint64_t user_address_space(void)
     return sizeof(void *) == 4 ? (1ULL << 31) : space;
 }
 
+/* The processors of a CPU set as a Windows affinity mask */
+static uintptr_t mask_of(const cpu_set_t *set)
+{
+    uintptr_t mask = 0;
+    for (int i = 0; i < (int)(8 * sizeof mask); i++)
+        if (CPU_ISSET(i, set))
+            mask |= (uintptr_t)1 << i;
+    return mask;
+}
+
 EXPORT void GetSystemInfo(struct system_info *si)
 {
     long page = sysconf(_SC_PAGESIZE);
@@ -1358,11 +1396,7 @@ EXPORT void GetSystemInfo(struct system_info *si)
     cpu_set_t set;
     CPU_ZERO(&set);
     if (sched_getaffinity(0, sizeof set, &set) == 0)
-    {
-        for (int i = 0; i < (int)(8 * sizeof(uintptr_t)); i++)
-            if (CPU_ISSET(i, &set))
-                si->active_processor_mask |= (uintptr_t)1 << i;
-    }
+        si->active_processor_mask = mask_of(&set);
     si->number_of_processors = (DWORD)cpus;
     si->allocation_granularity = page > 0x10000 ? (DWORD)page : 0x10000;
     si->processor_level = 0;
@@ -1376,25 +1410,25 @@ struct memory_status_ex
         avail_extended_virtual;
 };
 
-/* A "Name:   N kB" value of a /proc file, in bytes; -1 when absent. */
-static int64_t proc_kb(const char *file, const char *key)
+/* The "Name:   N kB" values of a /proc file, in bytes, read in one pass; -1 for each one absent. */
+static void proc_kb(const char *file, int count, const char *const keys[], int64_t values[])
 {
-    int64_t value = -1;
-    size_t keylen = strlen(key);
+    for (int i = 0; i < count; i++)
+        values[i] = -1;
     FILE *f = fopen(file, "r");
     if (!f)
-        return -1;
+        return;
     char line[256];
     while (fgets(line, sizeof line, f))
     {
-        if (strncmp(line, key, keylen) == 0 && line[keylen] == ':')
+        for (int i = 0; i < count; i++)
         {
-            value = strtoll(line + keylen + 1, NULL, 10) * 1024;
-            break;
+            size_t keylen = strlen(keys[i]);
+            if (values[i] < 0 && strncmp(line, keys[i], keylen) == 0 && line[keylen] == ':')
+                values[i] = strtoll(line + keylen + 1, NULL, 10) * 1024;
         }
     }
     fclose(f);
-    return value;
 }
 
 EXPORT BOOL GlobalMemoryStatusEx(struct memory_status_ex *ms)
@@ -1404,11 +1438,12 @@ EXPORT BOOL GlobalMemoryStatusEx(struct memory_status_ex *ms)
         set_error(ERROR_INVALID_PARAMETER);
         return 0;
     }
-    int64_t total = proc_kb("/proc/meminfo", "MemTotal");
-    int64_t avail = proc_kb("/proc/meminfo", "MemAvailable");
-    int64_t swap_total = proc_kb("/proc/meminfo", "SwapTotal");
-    int64_t swap_free = proc_kb("/proc/meminfo", "SwapFree");
-    int64_t vm_size = proc_kb("/proc/self/status", "VmSize");
+    static const char *const mem_keys[] = { "MemTotal", "MemAvailable", "SwapTotal", "SwapFree" };
+    static const char *const vm_key[] = { "VmSize" };
+    int64_t mem[4], vm_size;
+    proc_kb("/proc/meminfo", 4, mem_keys, mem);
+    proc_kb("/proc/self/status", 1, vm_key, &vm_size);
+    int64_t total = mem[0], avail = mem[1], swap_total = mem[2], swap_free = mem[3];
     if (total < 0)
     {
         struct sysinfo s;
@@ -1475,12 +1510,8 @@ EXPORT uintptr_t SetThreadAffinityMask(HANDLE thread, uintptr_t mask)
         set_error(ERROR_INVALID_PARAMETER);
         return 0;
     }
-    uintptr_t previous = 0;
-    for (int i = 0; i < (int)(8 * sizeof previous); i++)
-        if (CPU_ISSET(i, &old))
-            previous |= (uintptr_t)1 << i;
     set_error(ERROR_SUCCESS);
-    return previous;
+    return mask_of(&old);
 }
 
 /* ------------------------------------------------------------------------------------------------ */

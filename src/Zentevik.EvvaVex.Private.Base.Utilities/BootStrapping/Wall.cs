@@ -642,7 +642,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping
         {
             Object o;
             Wall w;
-            foreach (KeyValuePair<string, object> e in table)
+            lock (this) foreach (KeyValuePair<string, object> e in table)
             {
                 o = e.Value;
                 w = o as Wall;

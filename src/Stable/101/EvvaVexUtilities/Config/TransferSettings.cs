@@ -863,7 +863,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                         {
                             rows = max;
                         }
-                        else
+                        else if (!exactSizeMatch)
                         {
                             rows = next;
                         }
