@@ -2,11 +2,13 @@ using System;
 using System.Linq;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Audit;
+using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 {
+    [Collection("Configuration")]
     public class AuditTrailRecordGeneratorTests
     {
         private const uint PatientId = 0x00100020, PatientName = 0x00100010, StudyUid = 0x0020000D, Accession = 0x00080050, SopClass = 0x00080016;
@@ -14,7 +16,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         private const uint ProcessId = 0x30016038, StudyDeletedObject = 0x30016057, PatientType = 0x30016018, UserInfo = 0x30016011, UserName = 0x30016012,
             ObjectAction = 0x30016013, AuditPatientId = 0x30016020, ParticipantId = 0x30016015, PatientInstancesAction = 0x3001605F,
             InstancesSuid = 0x30016015, Cuid = 0x30016006, InstancesNumberArray = 0x3001605E, InstancesAccessionNumber = 0x3001605D,
-            ExportObject = 0x30016048, MediaId = 0x30016029, MediaType = 0x30016030, EventOutcomeIndicator = 0x3001605A;
+            ExportObject = 0x30016048, InstancesStoredObject = 0x30016051, SourceNetwork = 0x30016022, RemoteIp = 0x30016003, RemoteAe = 0x30016001, MediaId = 0x30016029, MediaType = 0x30016030, EventOutcomeIndicator = 0x3001605A;
         private const string CT = "1.2.840.10008.5.1.4.1.1.2", MR = "1.2.840.10008.5.1.4.1.1.4", US = "1.2.840.10008.5.1.4.1.1.6.1";
 
         /// <summary>A data object of the type made by the library, with string attributes, and the children given.</summary>
@@ -43,9 +45,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         private static IDataObject One(IDataObject obj, uint tag) => ((IDataObjectReadAccess)obj).GetDataObject(tag)[0];
 
         /// <summary>The per-study InstancesAction objects of a record as "study: SOP class=count ... (accession numbers)".</summary>
-        private static string[] Studies(IDataObject record)
+        private static string[] Studies(IDataObject record) => StudiesOf(One(One(record, StudyDeletedObject), PatientType));
+
+        private static string[] StudiesOf(IDataObject patientType)
         {
-            IDataObject patientType = One(One(record, StudyDeletedObject), PatientType);
             return ((IDataObjectReadAccess)patientType).GetDataObject(PatientInstancesAction).Select(a => a == null ? null :
                 DAIUtil.GetStringArrayValue(a, InstancesSuid)[0] + ":"
                 + string.Concat(DAIUtil.GetStringArrayValue(a, Cuid).Zip(DAIUtil.GetStringArrayValue(a, InstancesNumberArray), (c, n) => " " + c + "=" + n))
@@ -124,6 +127,49 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 generator.ExtractAttributesInHierarchy((IHierarchicalDataObject)Patient(a, Study(suid, "ACC", Image(sopClass))));
 
                 Assert.Equal(new[] { suid + ": " + sopClass + "=1 (ACC)" }, Studies(generator.ConstructAuditTrailRecords().Single()));
+            }
+        }
+
+        [Fact]
+        public void ConstructAuditTrailRecords_AStoreRecordNamesItsSourceNodeAndUnderATNAHoldsThePatientType()
+        {
+            // an ATNA audit configuration with the node the instances came from
+            string configuration =
+                "<DataObject Kind='PersistentDataObject' Type='Configuration'><Children>" +
+                "<DataObject Kind='PersistentDataObject' Type='LocalDefaults'><Attribute Name='LocalSystemID'><Value>Sys1</Value></Attribute></DataObject>" +
+                "<DataObject Kind='PersistentDataObject' Type='System'><Attribute Name='SystemID'><Value>Sys1</Value></Attribute>" +
+                "<Attribute Name='AuditTrailEnabled'><Value>TRUE</Value></Attribute><Attribute Name='AuditTrailType'><Value>ATNA</Value></Attribute><Children>" +
+                "<DataObject Kind='PersistentDataObject' Type='DICOMNetworkRepository'><Attribute Name='RepositoryID'><Value>There</Value></Attribute>" +
+                "<Attribute Name='AETitle'><Value>THERE_AE</Value></Attribute><Attribute Name='IPAddress'><Value>127.0.0.1</Value></Attribute></DataObject>" +
+                "</Children></DataObject></Children></DataObject>";
+            using (var dir = new TempFolder())
+            {
+                try
+                {
+                    Factory.ConfigurationAccessLayer.ConfigurationRepositoryFile = dir.File("atna.xml", configuration);
+                    AuditTrailUtil.InitAuditTrailConfig(true);
+                    Assert.False(AuditTrailUtil.IsAuditTypeBSD);
+
+                    string a = "A" + Guid.NewGuid().ToString("N");
+                    var generator = new AuditTrailRecordGenerator("InstancesStoredObject");
+                    generator.RNodeConfigParameters = Factory.ConfigurationAccessLayer.GetDICOMNetworkRepository("THERE_AE");
+                    generator.EventOutcomeIndicator = 4;
+                    generator.ExtractAttributesInHierarchy((IHierarchicalDataObject)Patient(a, Study("1.1", "ACC1", Image(CT), Image(CT))));
+
+                    IDataObject record = generator.ConstructAuditTrailRecords().Single();
+                    Assert.Equal(4, DAIUtil.GetInt32Value(record, EventOutcomeIndicator));
+                    IDataObject stored = One(record, InstancesStoredObject);
+                    Assert.Equal("InstancesStoredObject", stored.Type);
+                    IDataObject source = One(stored, SourceNetwork);
+                    Assert.Equal(new[] { "127.0.0.1", "THERE_AE" }, new[] { DAIUtil.GetStringValue(source, RemoteIp), DAIUtil.GetStringValue(source, RemoteAe) });
+                    IDataObject patient = One(stored, PatientType);
+                    Assert.Equal(a, DAIUtil.GetStringValue(patient, AuditPatientId));
+                    Assert.Equal(new[] { "1.1: " + CT + "=2 (ACC1)" }, StudiesOf(patient));
+                }
+                finally
+                {
+                    Factory.ConfigurationAccessLayer.ConfigurationRepositoryFile = "SetupRegistry.xml";
+                }
             }
         }
     }

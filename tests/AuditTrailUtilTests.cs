@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using Xunit;
@@ -6,9 +8,11 @@ using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
 using Zentevik.EvvaVex.Private.Base.Utilities.Config;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
 using Zentevik.EvvaVex.Private.Interfaces;
+using Zentevik.EvvaVex.Private.Interfaces.Utilities;
 using Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Audit;
 using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.Repository;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 {
@@ -16,6 +20,28 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
     public class AuditTrailUtilTests
     {
         private const uint RemoteIp = 0x30016003, RemoteHost = 0x30016002, RemoteAe = 0x30016001, EventOutcomeIndicator = 0x3001605A;
+
+        private const uint RepositoryId = 0x30011059;
+
+        /// <summary>What the platform hands in for a removable medium: a repository that tells its volume label and carries its configuration.</summary>
+        private sealed class MediaRepository : IDataRepository, IGetVolumeLabel, IConfiguration
+        {
+            private readonly Func<string> volumeLabel;
+
+            public MediaRepository(Func<string> volumeLabel, IDataObject configuration)
+            {
+                this.volumeLabel = volumeLabel;
+                ConfigurationData = configuration;
+            }
+
+            public string VolumeLabel => volumeLabel();
+
+            public IDataObject ConfigurationData { get; private set; }
+
+            public void Init(IDataObject configuration) => ConfigurationData = configuration;
+
+            public IDataRepositoryConnection ConnectToRepository() => throw new NotSupportedException();
+        }
 
         /// <summary>A configuration with one system (its audit settings) and two DICOM nodes, this one an archive.</summary>
         private static string Configuration(string enabled, string type) =>
@@ -126,6 +152,22 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     Use(dir, "SetupRegistry.xml", null);
                 }
             }
+        }
+
+        [Fact]
+        public void GetMediaID_GivesTheVolumeLabelElseTheConfiguredRepositoryID()
+        {
+            IDataObject usb = DataItemsFactoryUtil.CreateDataObject("DICOMUSBRepository", DAIDictionaryUtil.ConfigDictionary, DataItemsFactoryUtil.DefaultContext);
+            DataItemsFactoryUtil.SetIString((IDataObjectWriteAccess)usb, RepositoryId, "USB_1");
+            Assert.Equal("Media", AuditTrailUtil.GetMediaType(usb));
+
+            Assert.Equal("VOL1", AuditTrailUtil.GetMediaID(new MediaRepository(() => "VOL1", usb)));
+            // no label, or a volume that cannot be read: the repository's configured ID
+            Assert.Equal("USB_1", AuditTrailUtil.GetMediaID(new MediaRepository(() => "", usb)));
+            Assert.Equal("USB_1", AuditTrailUtil.GetMediaID(new MediaRepository(() => throw new IOException("no medium"), usb)));
+            // neither
+            IDataObject unnamed = DataItemsFactoryUtil.CreateDataObject("DICOMUSBRepository", DAIDictionaryUtil.ConfigDictionary, DataItemsFactoryUtil.DefaultContext);
+            Assert.Null(AuditTrailUtil.GetMediaID(new MediaRepository(() => null, unnamed)));
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
@@ -9,7 +10,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
     public class BrokerTestTests
     {
         [Fact]
-        public void Main_CreatesTheStringOfTheDicomContextAndReportsTheUnknownAlias()
+        public void Main_CreatesTheStringOfTheDicomContextReportsTheUnknownAliasAndTheTrustCheckEndsIt()
         {
             using (var dir = new TempFolder())
             {
@@ -26,6 +27,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 {
                     try
                     {
+                        Task<string> errors = Task.Run(() => process.StandardError.ReadToEnd());
                         var output = new StringBuilder();
                         string line;
                         while ((line = process.StandardOutput.ReadLine()) != null)
@@ -42,10 +44,17 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                         Assert.True(line != null, output.ToString());
                         Assert.StartsWith("Alias Nonexisting is not defined in broker context DICOM" + Environment.NewLine, output.ToString());
                         Assert.DoesNotContain("IString", output.ToString());
+
+                        // after Main the process waits for the trust check (DESIGN.md §3): it reports the rebuilt,
+                        // unsigned library untrusted and ends the process by Environment.FailFast 30 s after start
+                        Task<string> rest = Task.Run(() => process.StandardOutput.ReadToEnd());
+                        Assert.True(process.WaitForExit(40000), "BrokerTest still runs 40 s after Main");
+                        Assert.True(Task.WaitAll(new Task[] { rest, errors }, 5000));
+                        Assert.Equal(134, process.ExitCode);
+                        Assert.Contains("Fatal Error, Untrusted Assembly", rest.Result + errors.Result);
                     }
                     finally
                     {
-                        // after Main the process waits for the trust check (DESIGN.md §3), which ends it 30 s after start
                         if (!process.WaitForExit(1000))
                         {
                             process.Kill();

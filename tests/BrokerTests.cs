@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
 using Zentevik.EvvaVex.Private.Base.Utilities.Stream;
@@ -38,6 +41,27 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.False(dicom.HasAlias("Nonexisting"));
             Assert.Throws<BrokerObjectCreationException>(() => dicom.CreateInstanceFromCache("Nonexisting"));
             Assert.Throws<BrokerObjectCreationException>(() => Broker.CreateInstance("Nonexisting", "PMS_ACRNEMA_MOD"));
+        }
+
+        [Fact]
+        public void Broker_ServesEveryContextThatBrokerConstantsNamesFromTheShippedDefinitions()
+        {
+            var shipped = new Dictionary<string, Broker>();
+            BrokerStreamUtil.LoadBrokerDefinitions(Broker.BrokerDefinitionsIndex, shipped, typeof(Broker).Assembly);
+            List<string> contexts = typeof(BrokerConstants).GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(field => field.IsLiteral && field.Name != nameof(BrokerConstants.pmsPrefix))
+                .Select(field => (string)field.GetRawConstantValue()).ToList();
+
+            Assert.Equal(67, contexts.Count);
+            foreach (string name in contexts)
+            {
+                Assert.True(shipped.ContainsKey(name), name + " is not defined");
+                Broker broker = Broker.GetBroker(name);
+                Assert.Equal(name, broker.ContextName);
+                Assert.Equal(shipped[name].Context.ParentContextName, broker.Context.ParentContextName);
+                // every chain of parents ends in DEFAULT
+                Assert.True(broker.HasAlias("TextStream"), name);
+            }
         }
     }
 }

@@ -32,5 +32,68 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 ConfigurationAccessLayerTests.UseConfiguration("SetupRegistry.xml");
             }
         }
+        private static string Pairs(string pairsTag, string sopsTag, string txsTag, params (string[] Sops, string[] Txs)[] pairs)
+        {
+            var text = new System.Text.StringBuilder("<Attribute Tag='" + pairsTag + "' PMSVR='DATA_OBJECT_ARRAY'>");
+            foreach (var pair in pairs)
+            {
+                text.Append("<DataObject Kind='DataObject' Type='SopTxPair'>")
+                    .Append("<Attribute Tag='" + sopsTag + "' PMSVR='STRING_ARRAY'>").Append(string.Concat(System.Array.ConvertAll(pair.Sops, v => "<Value>" + v + "</Value>"))).Append("</Attribute>")
+                    .Append("<Attribute Tag='" + txsTag + "' PMSVR='STRING_ARRAY'>").Append(string.Concat(System.Array.ConvertAll(pair.Txs, v => "<Value>" + v + "</Value>"))).Append("</Attribute>")
+                    .Append("</DataObject>");
+            }
+            return text.Append("</Attribute>").ToString();
+        }
+
+        [Fact]
+        public void ComposeConfigSettings_ScpComposeIntersectsTheLocalScpPairsWithTheRemoteScuPairs()
+        {
+            using (var dir = new TempFolder())
+            {
+                try
+                {
+                    // the local node as SCP: two pairs; the remote node as SCU asks for S1, S3 and S9 in T2 or T3
+                    ConfigurationAccessLayer cal = ConfigurationAccessLayerTests.UseConfiguration(dir.File("SetupRegistry.xml",
+                        "<DataObject Kind='PersistentDataObject' Type='Configuration'><Children>" +
+                        "<DataObject Kind='PersistentDataObject' Type='System'><Children>" +
+                        "<DataObject Kind='PersistentDataObject' Type='DICOMNetworkRepository'>" +
+                        "<Attribute Name='RepositoryID'><Value>Here</Value></Attribute>" +
+                        Pairs("300110B9", "30011022", "30011020", (new[] { "S1", "S2" }, new[] { "T1", "T2" }), (new[] { "S3" }, new[] { "T3" })) +
+                        "</DataObject>" +
+                        "<DataObject Kind='PersistentDataObject' Type='DICOMNetworkRepository'>" +
+                        "<Attribute Name='RepositoryID'><Value>There</Value></Attribute>" +
+                        Pairs("300110B8", "30011021", "30011019", (new[] { "S1", "S3", "S9" }, new[] { "T2", "T3" })) +
+                        "</DataObject></Children></DataObject></Children></DataObject>"));
+                    var compose = new ComposeConfigSettings();
+                    compose.Init(cal.Dictionary);
+
+                    IDataObject settings = compose.ComposeDICOMNetworkSCPRepositories(
+                        cal.GetRepositoryDefinition("Here"), cal.GetRepositoryDefinition("There"), null);
+                    var tuples = (IDataObjectArray)settings.GetAttributeValue(DICOMTags.PREFERRED_SOP_TX_TUPLE);
+                    Assert.Equal(2, tuples.NrOfElements);
+                    Assert.Equal(new[] { "S1" }, DAIUtil.GetStringArrayValue(tuples[0], DICOMTags.SOP_CLASS_UID));
+                    Assert.Equal(new[] { "T2" }, DAIUtil.GetStringArrayValue(tuples[0], DICOMTags.TRANSFER_SYNTAX_UID));
+                    Assert.Equal(new[] { "S3" }, DAIUtil.GetStringArrayValue(tuples[1], DICOMTags.SOP_CLASS_UID));
+                    Assert.Equal(new[] { "T3" }, DAIUtil.GetStringArrayValue(tuples[1], DICOMTags.TRANSFER_SYNTAX_UID));
+
+                    string[][] localSops = { new[] { "S1", "S2" }, new[] { "S3" } };
+                    string[][] localTxs = { new[] { "T1", "T2" }, new[] { "T3" } };
+                    // remote pairs the local ones allow as they are are taken unchanged
+                    string[][] remoteSops = { new[] { "S2" } };
+                    string[][] remoteTxs = { new[] { "T1" } };
+                    compose.IntersectCapabilities(localSops, localTxs, remoteSops, remoteTxs, out string[][] sops, out string[][] txs);
+                    Assert.Same(remoteSops, sops);
+                    Assert.Same(remoteTxs, txs);
+                    // a remote pair without SOPs offers its transfer syntaxes for every local SOP
+                    compose.IntersectCapabilities(localSops, localTxs, new string[][] { null }, new[] { new[] { "T1" } }, out sops, out txs);
+                    Assert.Equal(new[] { new[] { "S1" }, new[] { "S2" } }, sops);
+                    Assert.Equal(new[] { new[] { "T1" }, new[] { "T1" } }, txs);
+                }
+                finally
+                {
+                    ConfigurationAccessLayerTests.UseConfiguration("SetupRegistry.xml");
+                }
+            }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.IO;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
@@ -80,6 +81,64 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Null(cal.GetRepositoryDefinition("Added"));
 
                 UseConfiguration("SetupRegistry.xml");
+            }
+        }
+        [Fact]
+        public void ConfigurationAccessLayer_FindsPerformersAndStoresAndDeletesSeveralObjects()
+        {
+            using (var dir = new TempFolder())
+            {
+                string file = dir.File("SetupRegistry.xml",
+                    "<DataObject Kind='PersistentDataObject' Type='Configuration'><Children>" +
+                    "<DataObject Kind='PersistentDataObject' Type='System'>" +
+                    "<Attribute Name='SystemID'><Value>Sys1</Value></Attribute><Children>" +
+                    "<DataObject Kind='PersistentDataObject' Type='Performer'>" +
+                    "<Attribute Name='PerformerID'><Value>P1</Value></Attribute>" +
+                    "<Attribute Name='PerformerType'><Value>Printer</Value></Attribute></DataObject>" +
+                    "<DataObject Kind='PersistentDataObject' Type='DICOMSCPPerformer'>" +
+                    "<Attribute Name='PerformerID'><Value>SCP1</Value></Attribute>" +
+                    "<Attribute Name='PerformerType'><Value>DICOMSCP</Value></Attribute></DataObject>" +
+                    "</Children></DataObject></Children></DataObject>");
+                try
+                {
+                    UseConfiguration(file);
+                    // the Broker's singleton access layer, the one the configuration was switched through
+                    ConfigurationAccessLayer cal = ConfigurationAccessLayer.NewInstance();
+                    Assert.Same(cal, ConfigurationAccessLayer.NewInstance());
+
+                    Assert.Equal("DICOMSCPPerformer", cal.GetPerformerObjectType("SCP1").Type);
+                    Assert.Null(cal.GetPerformerObjectType("Nobody"));
+                    Assert.Equal("P1", DAIUtil.GetStringValue(cal.GetPerformerOfType("Printer"), PerformerID.Value));
+                    Assert.Null(cal.GetPerformerOfType("Scanner"));
+                    Assert.Equal(2, cal.PerformerObjectTypes.Count);
+
+                    IHierarchicalDataObject root = cal.Root;
+                    Assert.Equal("Configuration", root.Type);
+                    IPersistentDataObject system = (IPersistentDataObject)root.GetChildrenOfType("System")[0];
+
+                    // several objects stored at once land in the file; deleting them removes them again
+                    var added = new ArrayList();
+                    foreach (string id in new[] { "Added1", "Added2" })
+                    {
+                        IDataObject repository = DataItemsFactoryUtil.CreateDataObject("DICOMNetworkRepository");
+                        DataItemsFactoryUtil.SetIString((IDataObjectWriteAccess)repository, RepositoryID.Value, id);
+                        added.Add(repository);
+                    }
+                    cal.StoreObjects(added, system, out IList stored);
+                    Assert.Equal(2, stored.Count);
+                    Assert.Contains("Added2", File.ReadAllText(file));
+                    Assert.Equal(((IPersistentDataObject)stored[0]).ROID, ((IPersistentDataObject)cal.GetRepositoryDefinition("Added1")).ROID);
+
+                    cal.DeleteObjects(stored, out IList deleted);
+                    Assert.Equal(2, deleted.Count);
+                    Assert.DoesNotContain("Added", File.ReadAllText(file));
+                    Assert.Null(cal.GetRepositoryDefinition("Added1"));
+                    Assert.Single(cal.Root.GetChildrenOfType("System"));
+                }
+                finally
+                {
+                    UseConfiguration("SetupRegistry.xml");
+                }
             }
         }
     }

@@ -1,6 +1,7 @@
 using System.IO;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
+using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Public.Types.DataAccess.DataObject;
 using static Zentevik.EvvaVex.Private.Base.Utilities.Tests.DataObjectSteps;
@@ -33,6 +34,17 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Contains("PatientName", filtered);
             Assert.Contains("Müller", xml);
             Assert.Equal("null", DAIStreamUtil.StreamDataObject(null));
+        }
+
+        [Fact]
+        public void ReadFromFile_ReadsAnEmbeddedResourceOfTheFallbackAssemblyWhenNoSuchFileExists()
+        {
+            // the configuration the stand-in configuration repository embeds in the stubs assembly
+            IPersistentDataObject setup = DAIStreamUtil.ReadFromFile("SetupRegistry.xml", DAIDictionaryUtil.ConfigDictionary, null, typeof(IDataObject).Assembly);
+
+            Assert.Equal("Configuration", setup.Type);
+            Assert.Equal("DICOMSCPPerformer", ((IDataObject)((IHierarchicalDataObject)setup.Children[1]).Children[3]).Type);
+            Assert.Throws<FailException>(() => DAIStreamUtil.ReadFromFile("NoSuchResource.xml", DAIDictionaryUtil.ConfigDictionary, null, typeof(IDataObject).Assembly));
         }
     }
 }

@@ -144,6 +144,17 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("MR", DAIUtil.GetStringValue(target, Modality));
             Assert.NotSame(item, DAIUtil.GetDataObjectValue(target, Sequence));
             Assert.Equal("changed", DAIUtil.GetStringValue(DAIUtil.GetDataObjectValue(target, Sequence), 0x00080018));
+
+            // only the tags asked for: one without value stays without value, one the source lacks is skipped
+            series.SetAttributeNoValue(0x0008103E, PMSValueRep.String, DICOMValueRep.LO);
+            IDataObject some = DataItemsFactoryUtil.CreateDataObject("Series", dictionary, "DEFAULT");
+            DataItemsFactoryUtil.CopyAttributesViaReadAccess((IDataObjectReadAccess)series, (IDataObjectWriteAccess)some,
+                (IDataObjectAttributeModify)some, new uint[] { Sequence, 0x0008103E, PatientName }, null, null);
+            Assert.False(some.HasAttribute(Modality) || some.HasAttribute(PatientName));
+            Assert.True(some.HasAttribute(0x0008103E) && some.GetAttributeValue(0x0008103E) == null);
+            Assert.Equal(DICOMValueRep.LO, DAIUtil.GetDicomValueRepresentation(some, 0x0008103E));
+            Assert.NotSame(item, DAIUtil.GetDataObjectValue(some, Sequence));
+            Assert.Equal("changed", DAIUtil.GetStringValue(DAIUtil.GetDataObjectValue(some, Sequence), 0x00080018));
         }
     }
 }

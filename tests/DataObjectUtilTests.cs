@@ -1,7 +1,10 @@
 using System.Linq;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
+using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
+using Zentevik.EvvaVex.Private.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
 using static Zentevik.EvvaVex.Private.Base.Utilities.Tests.DataObjectSteps;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
@@ -60,6 +63,41 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("3", Uids(new[] { DataObjectUtil.SelectSingleObject(study, "MRMultiFrameSequence[@]",
                 o => ((IDataObjectReadAccess)o).GetUInt16(0x00280010)[0] == 256) })[0]);
             Assert.Null(DataObjectUtil.SelectSingleObject(study, "MRMultiFrameSequence.Frame"));
+        }
+
+        [Fact]
+        public void InitializeDataObject_AddsTheTypesAttributesWithoutValueAndOneEmptyItemPerSequence()
+        {
+            IDataDictionary piim = DAIDictionaryUtil.PIIMDictionary;
+            IDataObjectTypeDefinition seriesType = piim.GetObjectTypeDefinition("Series");
+            IDataObject some = DataItemsFactoryUtil.CreateIDataObject((Broker)null);
+            IDataObject all = DataItemsFactoryUtil.CreateIDataObject((Broker)null);
+            IDataObject flat = DataItemsFactoryUtil.CreateIDataObject((Broker)null);
+
+            DataObjectUtil.InitializeDataObject((IPkgDataObject)some, seriesType, piim, 1, null, false);
+            DataObjectUtil.InitializeDataObject((IPkgDataObject)all, seriesType, piim, 1, null, true);
+            DataObjectUtil.InitializeDataObject((IPkgDataObject)flat, seriesType, piim, 0, null, true);
+
+            Assert.Equal("Series", some.Type);
+            // type 2 and 3 attributes without value; type 1 ones only when all are asked for
+            Assert.True(some.HasAttribute(0x00200011) && some.GetAttributeValue(0x00200011) == null);
+            Assert.True(some.HasAttribute(0x0008103E) && some.GetAttributeValue(0x0008103E) == null);
+            Assert.False(some.HasAttribute(0x0020000E));
+            Assert.True(all.HasAttribute(0x0020000E) && all.GetAttributeValue(0x0020000E) == null);
+            // the sequence gets one item of its nested type, itself initialised; at recursion level 0 no item
+            IDataObject[] items = ((IDataObjectReadAccess)some).GetDataObject(0x1001100F);
+            Assert.Equal("MFImageObject", items[0].Type);
+            Assert.Single(items);
+            Assert.Empty(items[0].AttributeTags);   // its attributes are type 1
+            Assert.Equal(new uint[] { 0x00080018, 0x10011010 }, ((IDataObjectReadAccess)all).GetDataObject(0x1001100F)[0].AttributeTags);
+            Assert.True(flat.HasAttribute(0x1001100F) && flat.GetAttributeValue(0x1001100F) == null);
+
+            // a sequence of more than one nested type gets no item, only the attribute without value
+            IDataObject state = DataItemsFactoryUtil.CreateDataObject("PresentationState", piim, "DEFAULT");
+            DataObjectUtil.InitSequenceAttributeValue(0x2001F023, piim[0x2001F023], (IDataObjectAttributeModify)state, piim, 1, null, true);
+            DataObjectUtil.InitSequenceAttributeValue(0x2001F022, piim[0x2001F022], (IDataObjectAttributeModify)state, piim, 1, null, false);
+            Assert.True(state.HasAttribute(0x2001F023) && state.GetAttributeValue(0x2001F023) == null);
+            Assert.Equal("PresentationAspect", ((IDataObjectReadAccess)state).GetDataObject(0x2001F022)[0].Type);
         }
     }
 }

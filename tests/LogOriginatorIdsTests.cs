@@ -1,3 +1,5 @@
+using System.IO;
+using System.Text;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Logging;
 
@@ -14,6 +16,36 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("Zentevik.EvvaVex.Private.Base.Utilities.Brokering", LogOriginatorIds.GetNameSpace(70054));
             Assert.Equal(70060, LogOriginatorIds.GetOriginatorId("Zentevik.EvvaVex.Private.Base.Utilities.Metrics"));
             Assert.Null(LogOriginatorIds.GetNameSpace(12345));
+        }
+
+        [Fact]
+        public void AddOriginators_MapsTheIdsOfAnOriginatorFileAndRegistersItsEvents()
+        {
+            Assert.Equal(-1, LogOriginatorIds.GetOriginatorId("Tests.OriginatorFile"));
+            using (var dir = new TempFolder())
+            {
+                // two events with one id: the second registration is reported, so the events were loaded
+                string file = dir.File("originators.xml",
+                    "<Originators><Originator ID=\"99601\" Namespace=\"Tests.OriginatorFile\">"
+                    + "<Event ID=\"1\" EventName=\"first\" /><Event ID=\"1\" EventName=\"second\" />"
+                    + "</Originator></Originators>");
+                BaseLogEvent.ExceptionString = string.Empty;
+                LogOriginatorIds.AddOriginators(new FileInfo(file), true);
+
+                Assert.Equal("Tests.OriginatorFile", LogOriginatorIds.GetNameSpace(99601));
+                Assert.Equal(99601, LogOriginatorIds.GetOriginatorId("Tests.OriginatorFile"));
+                Assert.Contains("99601.1 'first' redefined as 'second'", BaseLogEvent.ExceptionString);
+            }
+
+            // from a stream without its events; an id already mapped is refused
+            BaseLogEvent.ExceptionString = string.Empty;
+            LogOriginatorIds.AddOriginators(new MemoryStream(Encoding.UTF8.GetBytes(
+                "<originators><originator ID=\"99602\" Namespace=\"Tests.OriginatorStream\">"
+                + "<event ID=\"1\" EventName=\"a\" /><event ID=\"1\" EventName=\"b\" /></originator></originators>")), false);
+            Assert.Equal(99602, LogOriginatorIds.GetOriginatorId("Tests.OriginatorStream"));
+            Assert.Equal(string.Empty, BaseLogEvent.ExceptionString);
+            Assert.Throws<System.SystemException>(() => LogOriginatorIds.AddOriginators(new MemoryStream(Encoding.UTF8.GetBytes(
+                "<Originators><Originator ID=\"99602\" Namespace=\"Tests.Other\" /></Originators>")), false));
         }
     }
 }

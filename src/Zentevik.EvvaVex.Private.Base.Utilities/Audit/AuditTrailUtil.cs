@@ -601,6 +601,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
 
 				auditTrailEnabled = string.Compare(GetStringValue(auditTrailConfig, 805376168u, "FALSE"), "TRUE", true, System.Globalization.CultureInfo.InvariantCulture) == 0;
 				string auditType = GetStringValue(auditTrailConfig, 805377276u, "ATNA");
+				auditTypeBSD = true;
 
 				if (string.Compare("ATNA", auditType, false, System.Globalization.CultureInfo.InvariantCulture) == 0)
 				{
