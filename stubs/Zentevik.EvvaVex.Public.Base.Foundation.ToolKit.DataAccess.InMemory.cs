@@ -66,7 +66,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
             type = objectType;
             foreach (InMemoryDataAttribute attribute in attributes)
             {
-                Unwatch(attribute.Value);
+                Unwatch(NestedObjectsOf(attribute.Value));
             }
             attributes.Clear();
             byTag.Clear();
@@ -721,8 +721,10 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
         /// </summary>
         private void Report(Change change, uint tag, IDataAttributeValue old, IDataAttributeValue value)
         {
-            Unwatch(old);
-            Watch(value);
+            IDataObject[] oldNested = NestedObjectsOf(old);
+            IDataObject[] newNested = NestedObjectsOf(value);
+            Unwatch(oldNested);
+            Watch(newNested);
             bool transient = transientLevel > 0;
             DataAttributeEventHandler attributeHandler;
             switch (change)
@@ -735,8 +737,6 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
             {
                 attributeHandler(this, new uint[] { tag }, new IDataAttributeValue[] { change == Change.Removed ? old : value });
             }
-            IDataObject[] oldNested = NestedObjectsOf(old);
-            IDataObject[] newNested = NestedObjectsOf(value);
             if (oldNested != null || newNested != null)
             {
                 NestedDataObjectEventHandler nestedHandler;
@@ -817,9 +817,10 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
             return array != null ? (IDataObject[])array.Elements : null;
         }
 
-        private void Watch(IDataAttributeValue value)
+        /// <summary>Listens to the content changes of the in-memory objects among the nested objects (null: none).</summary>
+        private void Watch(IDataObject[] nestedObjects)
         {
-            foreach (IDataObject nested in NestedObjectsOf(value) ?? new IDataObject[0])
+            foreach (IDataObject nested in nestedObjects ?? new IDataObject[0])
             {
                 InMemoryDataObject inMemory = nested as InMemoryDataObject;
                 if (inMemory != null)
@@ -829,9 +830,10 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
             }
         }
 
-        private void Unwatch(IDataAttributeValue value)
+        /// <summary>Stops listening to the content changes of the in-memory objects among the nested objects (null: none).</summary>
+        private void Unwatch(IDataObject[] nestedObjects)
         {
-            foreach (IDataObject nested in NestedObjectsOf(value) ?? new IDataObject[0])
+            foreach (IDataObject nested in nestedObjects ?? new IDataObject[0])
             {
                 InMemoryDataObject inMemory = nested as InMemoryDataObject;
                 if (inMemory != null)
@@ -902,21 +904,23 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.InMemory
         public void AddChild(IHierarchicalDataObject child)
         {
             children.Add(child);
-            IHierarchicalDataObjectModify modify = child as IHierarchicalDataObjectModify;
-            if (modify != null)
-            {
-                modify.Parent = this;
-            }
+            SetParent(child, this);
         }
 
         /// <summary>Removes the child; it has no parent any more.</summary>
         internal void RemoveChild(IHierarchicalDataObject child)
         {
             children.Remove(child);
+            SetParent(child, null);
+        }
+
+        /// <summary>Gives the child (if it takes one) the parent.</summary>
+        private static void SetParent(IHierarchicalDataObject child, IHierarchicalDataObject parent)
+        {
             IHierarchicalDataObjectModify modify = child as IHierarchicalDataObjectModify;
             if (modify != null)
             {
-                modify.Parent = null;
+                modify.Parent = parent;
             }
         }
 

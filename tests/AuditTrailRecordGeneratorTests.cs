@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Audit;
-using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
+using Zentevik.EvvaVex.Private.Base.Utilities.Config;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 
@@ -133,26 +133,18 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         [Fact]
         public void ConstructAuditTrailRecords_AStoreRecordNamesItsSourceNodeAndUnderATNAHoldsThePatientType()
         {
-            // an ATNA audit configuration with the node the instances came from
-            string configuration =
-                "<DataObject Kind='PersistentDataObject' Type='Configuration'><Children>" +
-                "<DataObject Kind='PersistentDataObject' Type='LocalDefaults'><Attribute Name='LocalSystemID'><Value>Sys1</Value></Attribute></DataObject>" +
-                "<DataObject Kind='PersistentDataObject' Type='System'><Attribute Name='SystemID'><Value>Sys1</Value></Attribute>" +
-                "<Attribute Name='AuditTrailEnabled'><Value>TRUE</Value></Attribute><Attribute Name='AuditTrailType'><Value>ATNA</Value></Attribute><Children>" +
-                "<DataObject Kind='PersistentDataObject' Type='DICOMNetworkRepository'><Attribute Name='RepositoryID'><Value>There</Value></Attribute>" +
-                "<Attribute Name='AETitle'><Value>THERE_AE</Value></Attribute><Attribute Name='IPAddress'><Value>127.0.0.1</Value></Attribute></DataObject>" +
-                "</Children></DataObject></Children></DataObject>";
             using (var dir = new TempFolder())
             {
                 try
                 {
-                    Factory.ConfigurationAccessLayer.ConfigurationRepositoryFile = dir.File("atna.xml", configuration);
+                    // an ATNA audit configuration with the node the instances came from
+                    ConfigurationAccessLayer cal = ConfigurationAccessLayerTests.UseConfiguration(dir.File("atna.xml", AuditTrailUtilTests.Configuration("TRUE", "ATNA")));
                     AuditTrailUtil.InitAuditTrailConfig(true);
                     Assert.False(AuditTrailUtil.IsAuditTypeBSD);
 
                     string a = "A" + Guid.NewGuid().ToString("N");
                     var generator = new AuditTrailRecordGenerator("InstancesStoredObject");
-                    generator.RNodeConfigParameters = Factory.ConfigurationAccessLayer.GetDICOMNetworkRepository("THERE_AE");
+                    generator.RNodeConfigParameters = cal.GetDICOMNetworkRepository("THERE_AE");
                     generator.EventOutcomeIndicator = 4;
                     generator.ExtractAttributesInHierarchy((IHierarchicalDataObject)Patient(a, Study("1.1", "ACC1", Image(CT), Image(CT))));
 
@@ -168,7 +160,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 }
                 finally
                 {
-                    Factory.ConfigurationAccessLayer.ConfigurationRepositoryFile = "SetupRegistry.xml";
+                    ConfigurationAccessLayerTests.UseConfiguration("SetupRegistry.xml");
+                    AuditTrailUtil.InitAuditTrailConfig(false);
                 }
             }
         }

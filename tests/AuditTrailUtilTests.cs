@@ -44,7 +44,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         }
 
         /// <summary>A configuration with one system (its audit settings) and two DICOM nodes, this one an archive.</summary>
-        private static string Configuration(string enabled, string type) =>
+        internal static string Configuration(string enabled, string type) =>
             "<DataObject Kind='PersistentDataObject' Type='Configuration'><Children>" +
             "<DataObject Kind='PersistentDataObject' Type='LocalDefaults'>" +
             "<Attribute Name='LocalSystemID'><Value>Sys1</Value></Attribute>" +

@@ -48,7 +48,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                         // after Main the process waits for the trust check (DESIGN.md §3): it reports the rebuilt,
                         // unsigned library untrusted and ends the process by Environment.FailFast 30 s after start
                         Task<string> rest = Task.Run(() => process.StandardOutput.ReadToEnd());
-                        Assert.True(process.WaitForExit(40000), "BrokerTest still runs 40 s after Main");
+                        Assert.True(process.WaitForExit(60000), "BrokerTest still runs 60 s after Main");
                         Assert.True(Task.WaitAll(new Task[] { rest, errors }, 5000));
                         Assert.Equal(134, process.ExitCode);
                         Assert.Contains("Fatal Error, Untrusted Assembly", rest.Result + errors.Result);

@@ -32,18 +32,6 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 ConfigurationAccessLayerTests.UseConfiguration("SetupRegistry.xml");
             }
         }
-        private static string Pairs(string pairsTag, string sopsTag, string txsTag, params (string[] Sops, string[] Txs)[] pairs)
-        {
-            var text = new System.Text.StringBuilder("<Attribute Tag='" + pairsTag + "' PMSVR='DATA_OBJECT_ARRAY'>");
-            foreach (var pair in pairs)
-            {
-                text.Append("<DataObject Kind='DataObject' Type='SopTxPair'>")
-                    .Append("<Attribute Tag='" + sopsTag + "' PMSVR='STRING_ARRAY'>").Append(string.Concat(System.Array.ConvertAll(pair.Sops, v => "<Value>" + v + "</Value>"))).Append("</Attribute>")
-                    .Append("<Attribute Tag='" + txsTag + "' PMSVR='STRING_ARRAY'>").Append(string.Concat(System.Array.ConvertAll(pair.Txs, v => "<Value>" + v + "</Value>"))).Append("</Attribute>")
-                    .Append("</DataObject>");
-            }
-            return text.Append("</Attribute>").ToString();
-        }
 
         [Fact]
         public void ComposeConfigSettings_ScpComposeIntersectsTheLocalScpPairsWithTheRemoteScuPairs()
@@ -56,14 +44,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     ConfigurationAccessLayer cal = ConfigurationAccessLayerTests.UseConfiguration(dir.File("SetupRegistry.xml",
                         "<DataObject Kind='PersistentDataObject' Type='Configuration'><Children>" +
                         "<DataObject Kind='PersistentDataObject' Type='System'><Children>" +
-                        "<DataObject Kind='PersistentDataObject' Type='DICOMNetworkRepository'>" +
-                        "<Attribute Name='RepositoryID'><Value>Here</Value></Attribute>" +
-                        Pairs("300110B9", "30011022", "30011020", (new[] { "S1", "S2" }, new[] { "T1", "T2" }), (new[] { "S3" }, new[] { "T3" })) +
-                        "</DataObject>" +
-                        "<DataObject Kind='PersistentDataObject' Type='DICOMNetworkRepository'>" +
-                        "<Attribute Name='RepositoryID'><Value>There</Value></Attribute>" +
-                        Pairs("300110B8", "30011021", "30011019", (new[] { "S1", "S3", "S9" }, new[] { "T2", "T3" })) +
-                        "</DataObject></Children></DataObject></Children></DataObject>"));
+                        ConfigUtilTests.Repository("Here", "<Attribute Tag='300110B9' PMSVR='DATA_OBJECT_ARRAY'>" +
+                            ConfigUtilTests.Pair("30011022", new[] { "S1", "S2" }, "30011020", new[] { "T1", "T2" }) +
+                            ConfigUtilTests.Pair("30011022", new[] { "S3" }, "30011020", new[] { "T3" }) + "</Attribute>") +
+                        ConfigUtilTests.Repository("There", "<Attribute Tag='300110B8' PMSVR='DATA_OBJECT_ARRAY'>" +
+                            ConfigUtilTests.Pair("30011021", new[] { "S1", "S3", "S9" }, "30011019", new[] { "T2", "T3" }) + "</Attribute>") +
+                        "</Children></DataObject></Children></DataObject>"));
                     var compose = new ComposeConfigSettings();
                     compose.Init(cal.Dictionary);
 

@@ -39,15 +39,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 ConfigurationAccessLayerTests.UseConfiguration("SetupRegistry.xml");
             }
         }
-        private static string Attribute(string tag, string vr, params string[] values) =>
+
+        internal static string Attribute(string tag, string vr, params string[] values) =>
             "<Attribute Tag='" + tag + "' PMSVR='" + vr + "'>" + string.Concat(System.Array.ConvertAll(values, v => "<Value>" + v + "</Value>")) + "</Attribute>";
 
-        private static string Pair(string sopsTag, string[] sops, string txsTag, string[] txs) =>
+        internal static string Pair(string sopsTag, string[] sops, string txsTag, string[] txs) =>
             "<DataObject Kind='DataObject' Type='SopTxPair'>" +
             (sops == null ? "" : Attribute(sopsTag, "STRING_ARRAY", sops)) +
             (txs == null ? "" : Attribute(txsTag, "STRING_ARRAY", txs)) + "</DataObject>";
 
-        private static string Repository(string id, string attributes) =>
+        internal static string Repository(string id, string attributes) =>
             "<DataObject Kind='PersistentDataObject' Type='DICOMNetworkRepository'>" +
             "<Attribute Name='RepositoryID'><Value>" + id + "</Value></Attribute>" + attributes + "</DataObject>";
 

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.IO;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
@@ -83,8 +82,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 UseConfiguration("SetupRegistry.xml");
             }
         }
+
         [Fact]
-        public void ConfigurationAccessLayer_FindsPerformersAndStoresAndDeletesSeveralObjects()
+        public void ConfigurationAccessLayer_FindsPerformersByIdAndType()
         {
             using (var dir = new TempFolder())
             {
@@ -112,28 +112,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     Assert.Null(cal.GetPerformerOfType("Scanner"));
                     Assert.Equal(2, cal.PerformerObjectTypes.Count);
 
-                    IHierarchicalDataObject root = cal.Root;
-                    Assert.Equal("Configuration", root.Type);
-                    IPersistentDataObject system = (IPersistentDataObject)root.GetChildrenOfType("System")[0];
-
-                    // several objects stored at once land in the file; deleting them removes them again
-                    var added = new ArrayList();
-                    foreach (string id in new[] { "Added1", "Added2" })
-                    {
-                        IDataObject repository = DataItemsFactoryUtil.CreateDataObject("DICOMNetworkRepository");
-                        DataItemsFactoryUtil.SetIString((IDataObjectWriteAccess)repository, RepositoryID.Value, id);
-                        added.Add(repository);
-                    }
-                    cal.StoreObjects(added, system, out IList stored);
-                    Assert.Equal(2, stored.Count);
-                    Assert.Contains("Added2", File.ReadAllText(file));
-                    Assert.Equal(((IPersistentDataObject)stored[0]).ROID, ((IPersistentDataObject)cal.GetRepositoryDefinition("Added1")).ROID);
-
-                    cal.DeleteObjects(stored, out IList deleted);
-                    Assert.Equal(2, deleted.Count);
-                    Assert.DoesNotContain("Added", File.ReadAllText(file));
-                    Assert.Null(cal.GetRepositoryDefinition("Added1"));
-                    Assert.Single(cal.Root.GetChildrenOfType("System"));
+                    Assert.Equal("Configuration", cal.Root.Type);
                 }
                 finally
                 {

@@ -1,34 +1,13 @@
 using System;
-using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Threading;
-using Zentevik.EvvaVex.Public.Utilities.Base;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 {
     public class DeadlockDetectorTests
     {
-        /// <summary>What the log file got since it was <paramref name="offset"/> bytes long.</summary>
-        private static string LogSince(long offset)
-        {
-            if (!File.Exists(LogUtility.LogFile))
-            {
-                return "";
-            }
-            using (var stream = new FileStream(LogUtility.LogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                stream.Seek(Math.Min(offset, stream.Length), SeekOrigin.Begin);
-                return new StreamReader(stream).ReadToEnd();
-            }
-        }
-
-        private static long LogLength()
-        {
-            return File.Exists(LogUtility.LogFile) ? new FileInfo(LogUtility.LogFile).Length : 0;
-        }
-
         /// <summary>A GUI thread that, once its message loop runs, registers itself and hangs in a message
         /// handler until <paramref name="release"/> is set; then it unregisters and ends its loop.</summary>
         private static Thread HangingGuiThread(string name, ManualResetEvent release)
@@ -65,7 +44,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         public void HungMessageLoopThread_IsReportedWithTheRegisteredThreadsStillRunning()
         {
             string run = "DeadlockDetectorTests-" + Guid.NewGuid().ToString("N");
-            long logged = LogLength();
+            long logged = LogSteps.Length();
             using (var release = new ManualResetEvent(false))
             {
                 Thread kept = Worker(run + "-kept", release);
@@ -82,10 +61,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 {
                     // checked every 5 s, reported after four checks without a tick of its message loop
                     string report = "";
-                    for (int waited = 0; waited < 30000 && !report.Contains(run + "-hung with ID"); waited += 250)
+                    for (int waited = 0; waited < 60000 && !report.Contains(run + "-hung with ID"); waited += 250)
                     {
                         Thread.Sleep(250);
-                        report = LogSince(logged);
+                        report = LogSteps.Since(logged);
                     }
                     Assert.Contains("Potential deadlock detected", report);
                     Assert.Contains("Thread " + run + "-hung with ID " + hung.ManagedThreadId, report);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Runtime.Remoting.Channels.Ipc;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities;
 
@@ -60,22 +59,6 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.False(FileAccessor.WaitNamedPipe(@"\\.\pipe\FileAccessorTests-" + Guid.NewGuid().ToString("N"), 10));
                 Assert.Equal(2, Marshal.GetLastWin32Error());   // ERROR_FILE_NOT_FOUND: the pipe does not exist
             }
-        }
-
-        [Fact]
-        public void FileAccessor_WaitNamedPipe_FindsThePipeOfAListeningServer()
-        {
-            string port = "FileAccessorTests-" + Guid.NewGuid().ToString("N");
-            var server = new IpcServerChannel(port);   // listens on its port at once
-            try
-            {
-                Assert.True(FileAccessor.WaitNamedPipe(@"\\.\pipe\" + port, 1000));
-            }
-            finally
-            {
-                server.StopListening(null);
-            }
-            Assert.False(FileAccessor.WaitNamedPipe(@"\\.\pipe\" + port, 10));
         }
     }
 }

@@ -1,35 +1,14 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.IO;
-using Zentevik.EvvaVex.Public.Utilities.Base;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 {
     public class FileUtilTests
     {
-        /// <summary>What the log file got since it was <paramref name="offset"/> bytes long.</summary>
-        private static string LogSince(long offset)
-        {
-            if (!File.Exists(LogUtility.LogFile))
-            {
-                return "";
-            }
-            using (var stream = new FileStream(LogUtility.LogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            {
-                stream.Seek(Math.Min(offset, stream.Length), SeekOrigin.Begin);
-                return new StreamReader(stream).ReadToEnd();
-            }
-        }
-
-        private static long LogLength()
-        {
-            return File.Exists(LogUtility.LogFile) ? new FileInfo(LogUtility.LogFile).Length : 0;
-        }
-
         [Fact]
         public void FullAccess_GrantsEveryoneFullControlOnStreamsFilesAndFolders_AsFarAsTheSystemKeepsAcls()
         {
@@ -67,11 +46,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Equal("Xbcd", File.ReadAllText(file));
 
                 // Mono keeps no ACLs (File.GetAccessControl throws): the code logs that and goes on; a missing file is skipped.
-                long logged = LogLength();
+                long logged = LogSteps.Length();
                 FileUtil.SetFullAccessForFile(dir.File("missing.txt"));
-                Assert.DoesNotContain("Unable to set full access", LogSince(logged));
+                Assert.DoesNotContain("Unable to set full access", LogSteps.Since(logged));
                 FileUtil.SetFullAccessForFile(file);
-                Assert.Contains("Unable to set full access for file : System.PlatformNotSupportedException", LogSince(logged));
+                Assert.Contains("Unable to set full access for file : System.PlatformNotSupportedException", LogSteps.Since(logged));
                 Assert.Equal("Xbcd", File.ReadAllText(file));
             }
         }

@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping;
 using Zentevik.EvvaVex.Private.Base.Utilities.Metrics;
-using Zentevik.EvvaVex.Public.Utilities.Base;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 {
@@ -38,17 +36,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         public void LogInfo_LogsTheBuildInfoAndTheSettingsOfTheProcess()
         {
             Assert.True(BootStrap.Init());
-            long start = new FileInfo(LogUtility.LogFile).Length;
+            long start = LogSteps.Length();
 
             VMInfo.LogInfo();
 
-            string logged;
-            using (var stream = new FileStream(LogUtility.LogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-            using (var reader = new StreamReader(stream))
-            {
-                stream.Seek(start, SeekOrigin.Begin);
-                logged = reader.ReadToEnd();
-            }
+            string logged = LogSteps.Since(start);
             string info = logged.Substring(logged.IndexOf("Started process     : ", StringComparison.Ordinal));
             // the log service writes each entry as one line: the line breaks of the text become spaces
             Assert.Matches(@"^Started process     : \S+\s+Product              : Zentevik\.EvvaVex\.Private\.Base\.Utilities\s+Product version      : 10\.1\.1\.2\s", info);
