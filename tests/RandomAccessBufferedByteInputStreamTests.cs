@@ -29,6 +29,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Equal(content.Skip(250), buffer.Take(50));
                 Assert.Equal(-1, stream.ReadByte());
                 Assert.True(stream.EndOfStream);
+                Assert.Equal(300, stream.Offset);
+                foreach (int back in new[] { 5, 200, 290 })
+                {
+                    stream.Offset = back;
+                    Assert.Equal(content[back], stream.ReadByte());
+                }
                 stream.Close();
             }
         }

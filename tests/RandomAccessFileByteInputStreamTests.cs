@@ -25,6 +25,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Equal(-1, stream.ReadByte());
                 Assert.Throws<IOException>(() => stream.Offset = 7);
 
+                var fresh = new RandomAccessFileByteInputStream(dir.File("data.bin"));
+                Assert.Equal(0, fresh.Offset);
+                Assert.Equal(10, fresh.ReadByte());
+                Assert.Equal(1, fresh.Offset);
+                Assert.False(fresh.EndOfStream);
+                fresh.Close();
+
                 stream.Delete();
                 Assert.False(File.Exists(dir.File("data.bin")));
             }

@@ -40,6 +40,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             stream.Seek(-1, SeekOrigin.End);
             stream.WriteByte(7);
             Assert.Equal(new byte[] { 1, 2, 7 }, stream.WrittenBytes);
+            stream.Seek(0, SeekOrigin.Begin);
+            stream.Write(new byte[] { 9 }, 0, 1);
+            Assert.Equal(3, stream.Length);
+            Assert.Equal(3, stream.Seek(0, SeekOrigin.End));
+            Assert.Equal(new byte[] { 9, 2, 7 }, stream.WrittenBytes);
 
             stream.OpenRead(new byte[] { 1, 2 });
             Assert.Null(stream.WrittenBytes);

@@ -32,6 +32,31 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         }
 
         [Fact]
+        public void GetSocketErrorDetails_TurnsAConnectionResetByThePeerIntoItsOwnEvent()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var client = new TcpClient())
+            {
+                client.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                Socket peer = listener.AcceptSocket();
+                peer.LingerState = new LingerOption(true, 0);
+                peer.Close();
+                listener.Stop();
+                SocketException reset = Assert.Throws<SocketException>(() => client.Client.Receive(new byte[1]));
+
+                TCPIPUtils.GetSocketErrorDetails(reset, "localhost", 104, out int originator, out int eventId,
+                    out string[] description, out string[] resolution, out string ui);
+                PreDefLogHelper.ResolveErrorAndResolution(originator, eventId, description, resolution, out string text, out string fix);
+
+                Assert.Equal(IO.LogEvent.connectionReset.EventId, eventId);
+                Assert.Equal("Network destination closed connection", ui);
+                Assert.Equal("The remote system closed the connection.", text);
+                Assert.Equal("Check that the remote application still runs.", fix);
+            }
+        }
+
+        [Fact]
         public void AddressesAndStatuses_MapToTheirResultsEventsAndParameters()
         {
             IPAddress address;

@@ -182,8 +182,6 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
 	
 			    if (underlyingStream.EndOfStream && (readOffset == nReadFromStream)) {
 				    endOfStream = true;
-				    readBuffer = null;
-				    bufferBeginning = 0;
 				    break;
 			    }
 			    if ((readOffset + count) > nReadFromStream) {

@@ -127,7 +127,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
             {
                 if (streamOffset < 0)
                 {
-                    streamOffset = Length;
+                    streamOffset = 0;
                 }
                 return streamOffset;
             }

@@ -90,6 +90,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
         } // RawAsyncResult
 
         private IntPtr file;
+        private RawAsyncResult pendingResult; // Mono's Overlapped.Unpack gives back no AsyncResult
+        private IOCompletionCallback pendingCallback; // Mono's Overlapped.Pack does not keep the callback alive
 
         private static int memoryAlignment = -1;
 
@@ -121,6 +123,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
             Overlapped overlapped = new Overlapped(offsetInFile, 0, IntPtr.Zero, result);
             NativeOverlapped* lpOverlapped = overlapped.Pack(internalCallback, null);
             result.overlapped = lpOverlapped;
+            pendingResult = result;
+            pendingCallback = internalCallback;
 			int hr = ReadFileEx(file, buffer, requestBytes, lpOverlapped, internalCallback);
 			int errorCode = Marshal.GetLastWin32Error();
 			if (errorCode != 0 || hr == 0)
@@ -196,7 +200,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
         private unsafe void InternalCallback(UInt32 errorCode, UInt32 actualBytes, NativeOverlapped* pOvlp)
         {
             Overlapped overlapped = Overlapped.Unpack(pOvlp);
-            RawAsyncResult result = (RawAsyncResult)overlapped.AsyncResult;
+            RawAsyncResult result = (RawAsyncResult)overlapped.AsyncResult ?? pendingResult;
 
             result.actualReadBytes = (int)actualBytes;
             Close(); // Always need to close the file, no matter it is called from the end of each request or called the end of sucessfull reads

@@ -18,6 +18,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
     private bool   owner;     // indicates if the data should be deallocated by dispose
     private int    fileAccess;// should reflect FileAccess (Read or Write, not both)
     private int    position;  // initial postion is always 0
+    private int    written;   // highest position written (write mode)
 
     #region Construction
     public static StreamOnByteArray Alloc() {
@@ -45,6 +46,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
       owner    = true;
       data     = cache.Alloc(initialSize);
       position = 0;
+      written  = 0;
       fileAccess = (int) FileAccess.Write;
     }
     public override void Close() {
@@ -57,8 +59,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
     public byte[] WrittenBytes {
       get {
         if (CanWrite) {
-          byte[] array = ByteArrayCacheExactSize.Cache.Alloc(position);
-          Buffer.BlockCopy(data, 0, array, 0, position);
+          byte[] array = ByteArrayCacheExactSize.Cache.Alloc(written);
+          Buffer.BlockCopy(data, 0, array, 0, written);
           return array;
         } else {
           return null;
@@ -93,7 +95,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
     public override void Flush()    { }
     public override long Length    {
       get {
-        return CanWrite ? position : data.LongLength;
+        return CanWrite ? written : data.LongLength;
       }
     }
     public override long Position {
@@ -142,6 +144,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
       Expand(position + count);
       Buffer.BlockCopy(buffer, offset, data, position, count);
       position += count;
+      if (position > written) { written = position; }
     }
     public override void WriteByte(byte value) {
       if (!CanWrite) {
@@ -149,6 +152,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
       }
       Expand(position+1);
       data[position++] = value;
+      if (position > written) { written = position; }
     }
 
     /// <summary>

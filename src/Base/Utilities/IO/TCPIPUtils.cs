@@ -79,7 +79,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
           uiMessage = "Network Error: Contact Zentevik IT HelpDesk";
           break;
         case 10054:    //Connection closed by peer application
-          eventId = LogEvent.connectionRefused.EventId;
+          eventId = LogEvent.connectionReset.EventId;
           uiMessage = "Network destination closed connection";
           break;
         default:
