@@ -32,6 +32,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Equal(new byte[] { 2, 7 }, buffer.GetBytes());
                 Assert.Equal(new byte[] { 9, 1, 2, 7, 9, 9 }, bytes);
                 Assert.Throws<FailException>(() => buffer.Append(new byte[] { 5, 5 }));
+                buffer.Wrap(new byte[] { 4, 5 });
+                Assert.Equal(4, buffer.Current());
             }
         }
     }

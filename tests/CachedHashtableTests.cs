@@ -29,6 +29,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             table.Clear();
             Assert.False(table.ContainsKey("b"));
             Assert.Empty(table);
+
+            table["n"] = null;
+            Assert.True(table.ContainsKey("n"));
+            Assert.True(table.Contains("n"));
         }
     }
 }

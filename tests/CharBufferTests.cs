@@ -23,5 +23,26 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Equal(new byte[] { 7, 8 }, bytes.GetBytes());
             }
         }
+
+        [Fact]
+        public void CharBuffer_WrapStartsAtTheFirstCharLeavesTheCallersArrayAloneAndAReusedBufferGrows()
+        {
+            char[] kept = "keep this".ToCharArray();
+            using (CharBuffer buffer = CharBuffer.Alloc(kept))
+            {
+                buffer.Last();
+                buffer.Wrap("ab".ToCharArray());
+                Assert.Equal('a', buffer.Current());
+                buffer.Wrap(kept);
+                buffer.Wrap("xy");
+                Assert.Equal("keep this", new string(kept));
+                buffer.Wrap(kept); // back to the pool wrapping the caller's array
+            }
+            using (CharBuffer reused = CharBuffer.Alloc("a"))
+            {
+                reused.Append("bcdefghijk".ToCharArray());
+                Assert.Equal("abcdefghijk", reused.String);
+            }
+        }
     }
 }

@@ -37,7 +37,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         [Fact]
         public void IsCorrectDateTime_AcceptsEachDicomLengthAndConvertDateAndTimeDropTheSeparatorsOfValidValuesOnly()
         {
-            foreach (string valid in new[] { "2020", "202002", "20200229", "2020022923", "202002292359", "20200229235959", "20200229235959.", "20200229235959.1", "20200229235959.123456", "20200229 ", "20200229+0100" })
+            foreach (string valid in new[] { "2020", "202002", "20200229", "2020022923", "202002292359", "20200229235959", "20200229235959.", "20200229235959.1", "20200229235959.123456", "20200229 ", "20200229+0100", "2020+0100", "20200229235959+0100", "20200229235959.123456-0500" })
             {
                 Assert.True(DateTimeUtil.IsCorrectDateTime(valid), valid);
             }

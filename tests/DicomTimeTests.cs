@@ -14,6 +14,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("13:05:00.000", new DicomTime("1305").ToString("HH:mm:ss.fff", invariant));
             Assert.Equal("13:05:07.250", new DicomTime("130507.25").ToString("HH:mm:ss.fff", invariant));
             Assert.Equal("13:05:07.250", new DicomTime("13:05:07.25").ToString("HH:mm:ss.fff", invariant));
+            Assert.Equal("130507.250000", System.Convert.ToString(new DicomTime("13:05:07.25"), invariant));
             Assert.Equal(DateTime.MinValue, System.Convert.ToDateTime(new DicomTime("2500"), invariant));
             Assert.Equal(DateTime.MinValue, System.Convert.ToDateTime(new DicomTime("13x"), invariant));
         }

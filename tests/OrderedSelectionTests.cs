@@ -30,6 +30,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             selection.Select("d");
             Assert.Equal(new object[] { "d" }, SelectionTests.Items(selection));
             Assert.Throws<System.ArgumentException>(() => selection.ExclusiveSelectRange(new[] { "x", "y" }));
+
+            selection.AllowMultipleSelection = true;
+            selection.ExclusiveSelectRange(new[] { "x", "y", "x" });
+            Assert.Equal(new object[] { "x", "y" }, SelectionTests.Items(selection));
+            selection.ExclusiveSelectRange(null);
+            Assert.Empty(selection);
         }
     }
 }

@@ -42,6 +42,20 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Throws<ArgumentException>(() => selection.ExclusiveSelectRange(new[] { "x", "y" }));
         }
 
+        [Fact]
+        public void Selection_ClearAndRemoveAtForgetTheItemsSoTheyCanBeSelectedAgain()
+        {
+            var selection = new Selection(true);
+            selection.SelectRange(new[] { "a", "b" });
+            selection.RemoveAt(1);
+            Assert.False(selection.Contains("b"));
+            selection.Clear();
+            Assert.False(selection.Contains("a"));
+            selection.Select("a");
+            selection.Select("b");
+            Assert.Equal(new object[] { "a", "b" }, Items(selection));
+        }
+
         internal static object[] Items(IEnumerable selection)
         {
             return new ArrayList(new ArrayList((ICollection)selection)).ToArray();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Collections;
 
@@ -20,6 +21,15 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.False(map.ContainsKey(UIntKeyMapSteps.Keys[7]));
             Assert.Equal("big", map[1000u]);
             Assert.True(map.ContainsValue("changed"));
+
+            foreach (IEnumerator e in new[] { map.GetEnumerator(), map.Keys.GetEnumerator(), map.Values.GetEnumerator() })
+            {
+                int n = 0;
+                while (e.MoveNext()) n++;
+                e.Reset();
+                while (e.MoveNext()) n++;
+                Assert.Equal(80, n);
+            }
         }
     }
 }

@@ -159,7 +159,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             }
 
             bool selectionChanged = false;
-            var collection = new ArrayList(c);
+            var collection = c == null ? null : new ArrayList(c);
             if (!ArrayListCompare(InnerList, collection))
             {
                 if (InnerList.Count > 0)
@@ -172,7 +172,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
                 {
                     foreach (object selectable in c)
                     {
-                        if (selectable != null)
+                        if (selectable != null && !InternalContains(selectable))
                         {
                             InternalAdd(selectable);
                             selectionChanged = true;

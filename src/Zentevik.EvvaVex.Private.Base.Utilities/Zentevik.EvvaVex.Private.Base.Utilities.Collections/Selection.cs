@@ -243,11 +243,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
         protected override void OnRemove(int index, object value)
         {
+            fastAccess.Remove(value);
             OnSelectionChanged(null);
         }
 
         protected override void OnClearComplete()
         {
+            fastAccess.Clear();
             OnSelectionChanged(null);
         }
         #endregion

@@ -38,19 +38,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities {
 			"yyyyMMddHHmmss.ffff",
 			"yyyyMMddHHmmss.fffff",
 			"yyyyMMddHHmmss.ffffff",
-			"yyyy&zzz",
-			"yyyyMM&zzz",
+			"yyyyzzz",
+			"yyyyMMzzz",
 			"yyyyMMddzzz",
-			"yyyyMMddHH&zzz",
-			"yyyyMMddHHmm&zzz",
-			"yyyyMMddHHmmss&zzz",
-			"yyyyMMddHHmmss.&zzz",
-			"yyyyMMddHHmmss.f&zzz",
-			"yyyyMMddHHmmss.ff&zzz",
-			"yyyyMMddHHmmss.fff&zzz",
-			"yyyyMMddHHmmss.ffff&zzz",
-			"yyyyMMddHHmmss.fffff&zzz",
-			"yyyyMMddHHmmss.ffffff&zzz"
+			"yyyyMMddHHzzz",
+			"yyyyMMddHHmmzzz",
+			"yyyyMMddHHmmsszzz",
+			"yyyyMMddHHmmss.zzz",
+			"yyyyMMddHHmmss.fzzz",
+			"yyyyMMddHHmmss.ffzzz",
+			"yyyyMMddHHmmss.fffzzz",
+			"yyyyMMddHHmmss.ffffzzz",
+			"yyyyMMddHHmmss.fffffzzz",
+			"yyyyMMddHHmmss.ffffffzzz"
 		};
 
 		/// <summary>

@@ -53,7 +53,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 					cacheValue = base[key];
 					cacheKey = key;
 				}
-				return (cacheValue != null);
+				return (cacheValue != null || base.ContainsKey(key));
 			}
 		}
 		

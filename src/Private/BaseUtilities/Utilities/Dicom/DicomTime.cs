@@ -29,7 +29,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Dicom
 
 		private static string[] dicomTimeFormat = new string[]{"HH",		  "HHmm",		 "HHmmss",		"HHmmss.f",		"HHmmss.ff",		"HHmmss.fff",		"HHmmss.ffff",		"HHmmss.fffff",		"HHmmss.ffffff",	
 																				"HH:mm",		"HH:mm:ss",		"HH:mm:ss.f",	"HH:mm:ss.ff",	"HH:mm:ss.fff",	"HH:mm:ss.ffff",	"HH:mm:ss.fffff",	"HH:mm:ss.ffffff"};
-		private static string defaultFormat;              
+		private static string defaultFormat = dicomTimeFormat[8];              
 		#endregion
 
 		#region Constructor

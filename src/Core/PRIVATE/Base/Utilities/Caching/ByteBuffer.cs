@@ -78,7 +78,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Caching
             this.buffer = buffer;
             owner = false;
 
-            start = 0;
+            start = current = 0;
             end = buffer.Length;
         }
 

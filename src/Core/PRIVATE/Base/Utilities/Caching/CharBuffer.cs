@@ -102,13 +102,18 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Caching
             this.buffer = buffer;
             owner = false;
 
-            start = 0;
+            start = current = 0;
             end = buffer.Length;
         }
 
         // Wraps supplied string in buffer
         public void Wrap(string str)
         {
+            if (!owner)
+            {
+                buffer = null;
+                owner = true;
+            }
             int newEnd = 0;
             if (str != null)
             {

@@ -708,6 +708,8 @@ public sealed class UIntKeyHashtable : IDictionary
 		
 		public virtual void  Reset()
 		{
+			index = table.Length;
+			entry = null;
 			currentObj = null;
 		}
 		
@@ -771,6 +773,8 @@ public sealed class UIntKeyHashtable : IDictionary
 		
 		public virtual void  Reset()
 		{
+			index = table.Length;
+			entry = null;
 			currentObj = null;
 		}
 		
