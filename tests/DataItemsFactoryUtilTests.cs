@@ -43,6 +43,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal(4L, DataItemsFactoryUtil.CreateIBulkData(new byte[] { 1, 2, 3, 4 }, (Broker)null).Size);
             Assert.Equal("Study", DataItemsFactoryUtil.InMemoryFactory.CreateDataObject("Study").Type);
             Assert.Throws<BrokerObjectCreationException>(() => DataItemsFactoryUtil.CreateIDataAttributeValue(99, null));
+
+            // a context whose attribute class does not create values: the ROID comes from the ROID alias
+            BrokerContext plain = new BrokerContext("Tests.PlainAttribute", "DEFAULT");
+            plain.RegisterAliasToClass(DataAccessAliases.IDataAttributeAlias, typeof(PlainAttribute).AssemblyQualifiedName, false);
+            Assert.Equal("1.2.3", DataItemsFactoryUtil.CreateIDataROID("1.2.3", new Broker(plain)).Value);
         }
 
         [Fact]
@@ -79,6 +84,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             // an empty value is stored (empty), not refused
             DataItemsFactoryUtil.SetAttribute(writer, Values, PMSValueRep.DoubleArray, "");
             Assert.Equal(new double[0], DAIUtil.GetDoubleArrayValue(patient, Values));
+
+            // binary text keeps the binary representation; a ROID array takes at most maxValues
+            DataItemsFactoryUtil.SetAttribute(writer, Values, PMSValueRep.ByteArrayForBinary, "1, 2");
+            Assert.Equal(PMSValueRep.ByteArrayForBinary, DAIUtil.GetPMSValueRepresentation(patient, Values));
+            DataItemsFactoryUtil.SetIDataROIDArray(writer, PatientId, 2, new[] { "r1", "r2", "r3" });
+            Assert.Equal(new[] { "r1", "r2" }, DAIUtil.GetDataROIDArrayValue(patient, PatientId));
         }
 
         [Fact]
@@ -96,6 +107,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("1.2.3", DAIUtil.GetStringValue(item, 0x00080018));
             Assert.Equal(4u, DAIUtil.GetUInt32Value(item, 0x10011010));
             Assert.Equal("1.2.4", DAIUtil.GetStringValue(DAIUtil.GetDataObjectValue(series, Nested), 0x00080018));
+            // ", " inside a value's braces does not split the attribute list
+            DataItemsFactoryUtil.SetAttribute(writer, Nested, PMSValueRep.DataObject, "PresentationAspect SOPInstanceUID{9.9}, WindowCenter{40, 50}");
+            Assert.Equal(new[] { 40.0, 50 }, DAIUtil.GetDoubleArrayValue(DAIUtil.GetDataObjectValue(series, Nested), 0x00281050));
 
             IDataAttributeDefinition modality = dictionary.GetAttributeDefinition(0x00080060);
             DataItemsFactoryUtil.SetOrRemoveAttribute(writer, modality, "MR");
@@ -155,6 +169,23 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal(DICOMValueRep.LO, DAIUtil.GetDicomValueRepresentation(some, 0x0008103E));
             Assert.NotSame(item, DAIUtil.GetDataObjectValue(some, Sequence));
             Assert.Equal("changed", DAIUtil.GetStringValue(DAIUtil.GetDataObjectValue(some, Sequence), 0x00080018));
+            // a shallow copy keeps the one without value, so it compares equal
+            IDataObject noValue = DataItemsFactoryUtil.ShallowCopyDataObject(series, null, "DEFAULT");
+            Assert.True(noValue.HasAttribute(0x0008103E) && noValue.GetAttributeValue(0x0008103E) == null);
+            Assert.Equal(CompareResult.Equal, CompareUtil.Compare(series, noValue));
+        }
+
+        /// <summary>An attribute class that does not create values itself.</summary>
+        private sealed class PlainAttribute : IDataAttribute
+        {
+            public uint Tag => 0;
+            public int PMSRepresentation => 0;
+            public int DICOMRepresentation => 0;
+            public IDataAttributeValue Value => null;
+            public int NrOfElements => 0;
+            public IDataObject[] DataObject => null;
+            public void Init(uint tag) { }
+            public void InitFrom(IDataAttribute source) { }
         }
     }
 }

@@ -415,7 +415,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
             iDoubleBrokerKey = BrokerKey.GetBrokerKey(PMSValueRepresentationStrings.pmsVRInterfaceStrings[(int)VRStringUtil.pmsVR.PmsVrFD]);
 
-            iDataROIDBrokerKey = BrokerKey.GetBrokerKey(PMSValueRepresentationStrings.pmsVRInterfaceStrings[(int)VRStringUtil.pmsVR.PmsVrFD]);
+            iDataROIDBrokerKey = BrokerKey.GetBrokerKey(PMSValueRepresentationStrings.pmsVRInterfaceStrings[(int)VRStringUtil.pmsVR.PmsVrAudit]);
 
             iStringArrayBrokerKey = BrokerKey.GetBrokerKey(PMSValueRepresentationStrings.pmsVRInterfaceStrings[(int)VRStringUtil.pmsVR.PmsVrStringArray]);
 
@@ -1842,7 +1842,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                             }
                         }
 
-                        SetIByteArray(dataObject, tag, result);
+                        SetIBinary(dataObject, tag, result);
                         break;
                     }
 
@@ -2198,8 +2198,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 }
             }
 
-            // iteration
-            string[] attributes = StringToStringArray(val, ", ");
+            // iteration (split only outside of {...}, as a value may hold ", ")
+            string[] attributes = val.Length == 0 ? new string[0] : System.Text.RegularExpressions.Regex.Split(val, @", (?=(?>[^{}]+|\{(?<d>)|\}(?<-d>))*$)");
 
             foreach (string v in attributes)
             {
@@ -2667,6 +2667,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// </param>
         public static void SetIDataROIDArray(IDataObjectWriteAccess dataObject, uint tag, int maxValues, string[] rangeValues)
         {
+            if (rangeValues != null && rangeValues.Length > maxValues)
+            {
+                Array.Resize(ref rangeValues, maxValues);
+            }
             dataObject.SetDataROID(tag, (int)VRStringUtil.pmsVR.PmsVrAuditArray, unknown, rangeValues);
         }
 
@@ -3812,7 +3816,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             // tries to get the the information from the stored representation
             var attribute = DataObjectToolkit.GetStoredVRInformation((IDataObject)fromObject, tag, out dicomVR, out pmsVR);
 
-            if (attribute == null)
+            if (attribute == null || attribute.Value == null)
             {
                 CopyAttribute(fromObject, tag, dicomVR, pmsVR, toObject, modify);
             }
