@@ -4,10 +4,12 @@
 // XML form (DataObjectXMLStreamer). Init takes the file from the SystemUri (3001,1001) of its configuration
 // object or, without one, ConfigRepositoryInitParameters.ConfigurationFile (else SystemConstants'
 // configurationFileName). A relative name is looked for in the current directory, then in the
-// application's base directory; if it is in neither, the configuration shipped with the stand-in
-// (embedded resource SetupRegistry.xml) is read and a later write creates the file in the current directory.
+// application's base directory; a file in neither raises FailException, except the default name
+// SetupRegistry.xml, for which the configuration shipped with the stand-in (embedded resource
+// SetupRegistry.xml) is read and a later write creates the file in the current directory.
 // Stores, creations and deletions through a connection change the hierarchy and write the file at once;
-// SaveCache writes it (with changes made in place to objects read from it), ClearCache reads it again.
+// SaveCache writes it (with changes made in place to objects read from it), ClearCache reads it again
+// into the same root object.
 // Queries select the objects of a type (or a sub type) anywhere in the hierarchy, in document order,
 // for which the expression holds; sort attributes are not applied.
 using System;
@@ -110,6 +112,10 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
             {
                 dictionary = DataDictionaryReader.GetPlatformDictionary(DictionaryName);
                 fileName = Locate(name);
+                if (!File.Exists(fileName) && name != DefaultConfigurationResource)
+                {
+                    throw new FailException("Configuration file " + fileName + " not found");
+                }
                 Load();
             }
         }
@@ -170,7 +176,25 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.ConfigRepos
                 {
                     throw new FailException("Configuration file " + fileName + " holds no data object");
                 }
-                root = newRoot;
+                if (root == null)
+                {
+                    root = newRoot;
+                }
+                else
+                {
+                    // callers hold the root: it takes the attributes and children read, and drops its cache of the old ones
+                    root.TakeAttributes(newRoot);
+                    root.CachedObjects = null;
+                    foreach (ConfigDataObject child in root.Children)
+                    {
+                        root.RemoveChild(child);
+                    }
+                    foreach (ConfigDataObject child in newRoot.Children)
+                    {
+                        newRoot.RemoveChild(child);
+                        root.AddChild(child);
+                    }
+                }
                 AssignRoids(root);
             }
         }

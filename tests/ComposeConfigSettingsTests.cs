@@ -46,9 +46,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                         "<DataObject Kind='PersistentDataObject' Type='System'><Children>" +
                         ConfigUtilTests.Repository("Here", "<Attribute Tag='300110B9' PMSVR='DATA_OBJECT_ARRAY'>" +
                             ConfigUtilTests.Pair("30011022", new[] { "S1", "S2" }, "30011020", new[] { "T1", "T2" }) +
-                            ConfigUtilTests.Pair("30011022", new[] { "S3" }, "30011020", new[] { "T3" }) + "</Attribute>") +
+                            ConfigUtilTests.Pair("30011022", new[] { "S3" }, "30011020", new[] { "T3" }) + "</Attribute>" +
+                            ConfigUtilTests.Attribute("3001130D", "INT32", "30") + ConfigUtilTests.Attribute("3001132E", "INT32", "0") +
+                            ConfigUtilTests.Attribute("30011320", "INT32", "20")) +
                         ConfigUtilTests.Repository("There", "<Attribute Tag='300110B8' PMSVR='DATA_OBJECT_ARRAY'>" +
-                            ConfigUtilTests.Pair("30011021", new[] { "S1", "S3", "S9" }, "30011019", new[] { "T2", "T3" }) + "</Attribute>") +
+                            ConfigUtilTests.Pair("30011021", new[] { "S1", "S3", "S9" }, "30011019", new[] { "T2", "T3" }) + "</Attribute>" +
+                            ConfigUtilTests.Attribute("3001130D", "INT32", "45") + ConfigUtilTests.Attribute("3001132E", "INT32", "5") +
+                            ConfigUtilTests.Attribute("30011320", "INT32", "10")) +
                         "</Children></DataObject></Children></DataObject>"));
                     var compose = new ComposeConfigSettings();
                     compose.Init(cal.Dictionary);
@@ -61,6 +65,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     Assert.Equal(new[] { "T2" }, DAIUtil.GetStringArrayValue(tuples[0], DICOMTags.TRANSFER_SYNTAX_UID));
                     Assert.Equal(new[] { "S3" }, DAIUtil.GetStringArrayValue(tuples[1], DICOMTags.SOP_CLASS_UID));
                     Assert.Equal(new[] { "T3" }, DAIUtil.GetStringArrayValue(tuples[1], DICOMTags.TRANSFER_SYNTAX_UID));
+                    // the smaller value that is not 0
+                    Assert.Equal(30, DAIUtil.GetIntegerValue(settings, DICOMTags.COMMUNICATION_DELAY));
+                    Assert.Equal(5, DAIUtil.GetIntegerValue(settings, DICOMTags.TIMEOUT_MARGIN));
+                    Assert.Equal(10, DAIUtil.GetIntegerValue(settings, DICOMTags.RECONNECT_TIME_MINIMUM));
 
                     string[][] localSops = { new[] { "S1", "S2" }, new[] { "S3" } };
                     string[][] localTxs = { new[] { "T1", "T2" }, new[] { "T3" } };

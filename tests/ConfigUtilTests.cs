@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Config;
+using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
 using Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess;
 using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
@@ -28,6 +29,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Throws<FailException>(() => ConfigUtil.GetConfigStringValue(here, IPAddress.Value, true));
                 Assert.Equal("DICOM_SCU", ConfigUtil.DetermineNativeBrokerContext(here));
                 Assert.Equal("PMS_DICOM_SCU", ConfigUtil.DeterminePMSBrokerContext(here));
+                foreach (var (type, context) in new[] { ("DICOMUSBRepository", "DICOM_USB"), ("DICOMMODRepository", "DICOM_MOD"), ("ACRNemaMODRepository", "ACRNEMA_MOD") })
+                {
+                    Assert.Equal(context, ConfigUtil.DetermineNativeBrokerContext(DataItemsFactoryUtil.CreateDataObject(type, cal.Dictionary, "DEFAULT")));
+                }
 
                 Dictionary<string, IList<string[]>> map = ConfigUtil.BuildSopToTxsMap(
                     new[] { new[] { "1.2.4", "1.2.5" }, new[] { "1.2.4" }, null },

@@ -4,6 +4,7 @@ using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
 using Zentevik.EvvaVex.Private.Base.Utilities.Config;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
 using Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess;
+using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
@@ -80,6 +81,21 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Null(cal.GetRepositoryDefinition("Added"));
 
                 UseConfiguration("SetupRegistry.xml");
+            }
+        }
+
+        [Fact]
+        public void ConfigurationRepositoryFile_ThatDoesNotExistFailsAndTheStartTakesTheShippedConfiguration()
+        {
+            try
+            {
+                // a misspelt name is no configuration; only the start's default name stands for the shipped one
+                Assert.Throws<FailException>(() => UseConfiguration("SetupRegistyr.xml"));
+            }
+            finally
+            {
+                ConfigurationAccessLayer.InitializeConfigRepository();
+                Assert.Equal("LocalSystem", DAIUtil.GetStringValue(UseConfiguration("SetupRegistry.xml").LocalSystem, 805376101u));
             }
         }
 

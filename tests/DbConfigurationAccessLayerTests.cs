@@ -34,6 +34,15 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Contains("Added", saved);
                 Assert.DoesNotContain("THERE_AE", saved);
 
+                // after a reload (its own, then another access layer's) the objects read are those of the configuration
+                db.ClearCache();
+                Assert.NotNull(db.GetDICOMNetworkRepository("HERE_AE"));
+                ConfigurationAccessLayer.Instance.ClearCache();
+                IPersistentDataObject here = (IPersistentDataObject)db.GetDICOMNetworkRepository("HERE_AE");
+                DataItemsFactoryUtil.SetIString((IDataObjectWriteAccess)here, AETitle.Value, "MOVED_AE");
+                here.Save();
+                Assert.Contains("MOVED_AE", File.ReadAllText(file));
+
                 ConfigurationAccessLayerTests.UseConfiguration("SetupRegistry.xml");
             }
         }

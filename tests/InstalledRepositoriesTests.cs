@@ -29,6 +29,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     // the server's failure to connect is logged and passed on to the caller
                     PlatformNotSupportedException seen = Assert.Throws<PlatformNotSupportedException>(() => InstalledRepositories.GetInstalledRepositories());
                     Assert.Contains("named pipes", seen.Message);
+
+                    // a configuration without databases asks no server
+                    ConfigurationAccessLayerTests.UseConfiguration(dir.File("NoDatabase.xml", ConfigurationAccessLayerTests.Configuration));
+                    Assert.Empty(InstalledRepositories.GetInstalledRepositories());
                 }
                 finally
                 {

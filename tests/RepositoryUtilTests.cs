@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Config;
 using Zentevik.EvvaVex.Private.Base.Utilities.Repository;
@@ -8,6 +9,7 @@ using Zentevik.EvvaVex.Private.Interfaces.DataAccess.Repository;
 using Zentevik.EvvaVex.Private.Interfaces.Utilities;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.Repository;
+using Zentevik.EvvaVex.Public.Utilities.Base;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 {
@@ -100,7 +102,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.False(RepositoryUtil.IsAccessAllowed(ObjectTypeLevel.Frame, RepositorySpeed.Medium, false));
                 Assert.True(RepositoryUtil.IsAccessAllowed(ObjectTypeLevel.Instances, RepositorySpeed.Slow, true));
 
-                ConfigurationAccessLayerTests.UseConfiguration("SetupRegistry.xml");
+                // the shipped configuration's database is of the type the library looks databases up by
+                Assert.Single(ConfigurationAccessLayerTests.UseConfiguration("SetupRegistry.xml").GetRepositoryDefsOfType(InstalledRepositories.relationalDbType));
+                var factory = (IRepositoryClientFactory)BrokerUtilities.GetBroker("DEFAULT").CreateInstance("IRepositoryClientFactory");
+                Assert.Contains(factory.RepositoryDefinitions().Cast<IRepositoryDefinition>(), d => d.GetRepositoryType() == RepositoryType.Database);
             }
         }
         private static string AccessContext(string level, string update, string transferDestination) =>

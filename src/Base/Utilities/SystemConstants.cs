@@ -691,7 +691,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
 
 		private static bool CheckOS(string OSName)
 		{
-			string curOs = Environment.OSVersion.Platform.ToString();
+			string curOs = Environment.OSVersion.Platform.ToString().ToLower(CultureInfo.InvariantCulture);
 			string onlyOs = OSName.ToLower(CultureInfo.InvariantCulture);
 			if (curOs.StartsWith("win"))
 			{

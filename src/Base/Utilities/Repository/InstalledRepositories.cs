@@ -34,6 +34,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Repository
 			ArrayList installedRepositories = new ArrayList();
 			try
 			{
+				serverToRepID.Clear();
 				ConfigurationAccessLayer configAccessLayer = Factory.ConfigurationAccessLayer;
 
 				ArrayList VersionDbRepNames = new ArrayList();
