@@ -49,6 +49,27 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("1.2.3.4", root.SelectSingleNode("MRMultiFrameSequence/MFImageObject/SOPInstanceUID").InnerText);
             Assert.Equal("512", root.SelectSingleNode("MRMultiFrameSequence/MFImageObject[2]/Rows").InnerText);
         }
+
+        [Fact]
+        public void ConciseXml_ReadsTheChildrenOfAnObjectAsItsHierarchy()
+        {
+            const string uid = "<StudyInstanceUID TagType=\"Attribute\" Group=\"0020\" Element=\"000D\" PMSVR=\"String\">";
+            string xml = ConcisePatient.Replace("</Patient>", "<Children TagType=\"CHILDREN\"><Study TagType=\"DataObject\">" +
+                "<MRMultiFrameSequence TagType=\"Array\" Group=\"1001\" Element=\"100F\" PMSVR=\"DataObjectArray\"><MFImageObject TagType=\"DataObject\"/></MRMultiFrameSequence>" +
+                uid + "1.2.3</StudyInstanceUID></Study><Study TagType=\"DataObject\">" + uid + "1.2.4</StudyInstanceUID></Study></Children>" +
+                "<PatientID TagType=\"Attribute\" Group=\"0010\" Element=\"0020\" PMSVR=\"String\">ID 7</PatientID></Patient>");
+
+            IHierarchicalDataObject patient = new ConciseXMLToDataObjectStreamer { Dictionary = Dictionary }.ReadHierarchicalDataObject(xml);
+
+            Assert.Equal(2, patient.Children.Count);
+            var studies = new[] { (IHierarchicalDataObject)patient.Children[0], (IHierarchicalDataObject)patient.Children[1] };
+            Assert.Equal(new[] { "1.2.3", "1.2.4" }, new[] { ((IDataObjectReadAccess)studies[0]).GetString(0x0020000D)[0], ((IDataObjectReadAccess)studies[1]).GetString(0x0020000D)[0] });
+            Assert.All(studies, s => Assert.Same(patient, s.Parent));
+            Assert.Single(((IDataObjectReadAccess)studies[0]).GetDataObject(0x1001100F));
+            Assert.Equal(new[] { "ID 7" }, ((IDataObjectReadAccess)patient).GetString(0x00100020));
+            Assert.Equal(2, ((IDataObjectReadAccess)patient).GetDataObject(0x1001100F).Length);
+            Assert.False(patient.HasAttribute(0x0020000D));
+        }
             /// <summary>An MR image of 512 rows in concise XML, with extra root attributes and a prologue.</summary>
         private static string Image(string rootAttributes, string prologue) =>
             "<?xml version=\"1.0\" encoding=\"utf-8\"?>" + prologue +

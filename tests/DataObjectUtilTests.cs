@@ -20,7 +20,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         [Fact]
         public void FilterObject_CopiesTheTypesAttributesAndAddsMissingType2OnesWithoutValue()
         {
-            IDataObject source = New("Study", (0x00100010u, "Doe^Jane"), (0x00100020u, "P1"), (0x0020000Du, "1.2.3"), (0x00101030u, 60.5));
+            IDataObject source = New("Study", (0x00100010u, "Doe^Jane"), (0x00100020u, "P1"), (0x0020000Du, "1.2.3"), (0x00101030u, 60.5), (0x00100040u, null));
             IDataObject patient = DataItemsFactoryUtil.CreateDataObject("Patient");
 
             DataObjectUtil.FilterObject(patient, source, true, false, 1, null, true);
@@ -30,7 +30,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.False(patient.HasAttribute(0x0020000D));
             Assert.True(patient.HasAttribute(0x00100030) && patient.GetAttributeValue(0x00100030) == null);
             Assert.False(patient.HasAttribute(0x00101020)); // type 3: left out
-            Assert.Equal(new uint[] { 0x0020000D }, source.AttributeTags); // moved, not copied
+            Assert.True(patient.HasAttribute(0x00100040) && patient.GetAttributeValue(0x00100040) == null);
+            Assert.Equal(new uint[] { 0x0020000D }, source.AttributeTags); // moved, not copied, also without value
+
+            // a sequence item of another type is left out, without leaving an empty slot
+            IDataObject series = New("Series", (0x1001100Fu, new[] { Item("7.1", 1), New("Study", (0x00080018u, "7.2")), Item("7.3", 3) }));
+            IDataObject filtered = DataItemsFactoryUtil.CreateDataObject("Series");
+            DataObjectUtil.FilterObject(filtered, series, false, false, 1, null, false);
+            Assert.Equal(new[] { "7.1", "7.3" }, Uids(((IDataObjectReadAccess)filtered).GetDataObject(0x1001100F)));
         }
 
         [Fact]
@@ -63,6 +70,15 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("3", Uids(new[] { DataObjectUtil.SelectSingleObject(study, "MRMultiFrameSequence[@]",
                 o => ((IDataObjectReadAccess)o).GetUInt16(0x00280010)[0] == 256) })[0]);
             Assert.Null(DataObjectUtil.SelectSingleObject(study, "MRMultiFrameSequence.Frame"));
+            // both operands of && and || are taken, whatever the first one gives
+            Assert.Equal(new[] { "2" }, Uids(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[Rows > 100 && (SOPInstanceUID == '9' || Rows == 128)]")));
+            Assert.Equal(new[] { "1", "3" }, Uids(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[SOPInstanceUID == '1' || (Rows < 300 && Rows > 200)]")));
+            // a tag number alone tests its presence
+            Assert.Equal(new[] { "1", "2", "3" }, Uids(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[#00280010]")));
+            Assert.Empty(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[#00081030]"));
+            // a null query gives the root, or no items
+            Assert.Same(study, DataObjectUtil.SelectSingleObject(study, null));
+            Assert.Empty(DataObjectUtil.SelectObjects(study, null));
         }
 
         [Fact]

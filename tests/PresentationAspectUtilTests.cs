@@ -10,7 +10,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         [Fact]
         public void PresentationAspectUtil_MapsSequencesToAspectsAndSetsTheDisplayedAreaCorners()
         {
-            IDataObject ps = New("PresentationState", (0x00080018u, "1.2.9"));
+            IDataObject ambient = New("AmbientLight");
+            IDataObject ps = New("PresentationState", (0x00080018u, "1.2.9"), (0x2001F023u, new[] { New("ParallelLight"), ambient }));
             IDataObject area = New("PresentationAspect", (0x00080018u, "1.2.9.1"));
 
             PresentationAspectUtil.SetDisplayedAreaAspect(ps, area);
@@ -26,6 +27,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal(new[] { 1, 2 }, PresentationAspectUtil.GetDisplayedAreaTopLeft(ps));
             Assert.Equal(new[] { 511, 255 }, PresentationAspectUtil.GetDisplayedAreaBottomRight(ps));
             Assert.Null(PresentationAspectUtil.GetSoftCopyVOILUTAspect(ps));
+            Assert.Same(ambient, PresentationAspectUtil.GetFirstPresentationAspectOfGivenType(ps, "AmbientLight", 0x2001F023));
         }
     }
 }

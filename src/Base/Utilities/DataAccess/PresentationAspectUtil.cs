@@ -264,6 +264,14 @@ public static class PresentationAspectUtil
       if (aspects != null && 0 < aspects.Length)
       {
         presAspect = aspects[0];
+        foreach (IDataObject tempPresAspect in aspects)
+        {
+          if(string.Equals(tempPresAspect.Type, type, StringComparison.OrdinalIgnoreCase))
+          {
+            presAspect = tempPresAspect;
+            break;
+          }
+        }
       }
       else
       {

@@ -422,6 +422,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 					{
 						peeked = (XMLDataObjectState) xmlDataObjectStack.Peek ();
 						curDataObjectArray = peeked.dataObjectArray;
+						curParentOfCHILDREN = peeked.parentOfCHILDREN;
 					}
 					else
 					{
@@ -528,7 +529,6 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 						}
 					}
 			
-					curParentOfCHILDREN = null;
 					ReadIDataAttribute();
 
 					break;
@@ -539,8 +539,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
 					break;
 				case TagType.CHILDREN:
-					XMLDataObjectState peeked = (XMLDataObjectState) xmlDataObjectStack.Peek();
-					curParentOfCHILDREN = (IHierarchicalDataObject)peeked.dataObject;
+					curDataObjectArray = null;
+					curParentOfCHILDREN = (IHierarchicalDataObject)curDataObject;
+					PushState(depth);
 
 					break;
 				default:
@@ -689,6 +690,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 		/// </summary>
 		private void ReadIDataAttribute()
 		{
+			if (curTagType == TagType.CHILDREN)
+			{
+				return;
+			}
 			string name = curAttributeValues[(int)DataObjectAttributeType.Name];
 			string groupStr = curAttributeValues[(int)DataObjectAttributeType.Group];
 			string elementStr = curAttributeValues[(int)DataObjectAttributeType.Element];

@@ -182,6 +182,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 						if (MayBeNull(objectTypeDef, tag))
 						{
 							((IDataObjectAttributeModify)destination).SetAttributeNoValue(tag, vrTypeCode, representation);
+							if (removeFromOriginal)
+							{
+								((IDataObjectWriteAccess)source).RemoveTag(tag);
+							}
 						}
 					}
 					else
@@ -353,6 +357,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 		{
 			int numberOfElem = attrValue.NrOfElements;
 			IDataObject[] retvalue = null;
+			int kept = 0;
 			for (int i = 0; i < numberOfElem; i++)
 			{
 				IDataObject o = attrValue[ i ];
@@ -395,8 +400,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 					{
 						retvalue = new IDataObject[numberOfElem];
 					}
-					retvalue[i] = seqV;
+					retvalue[kept++] = seqV;
 				}
+			}
+			if (retvalue != null)
+			{
+				Array.Resize(ref retvalue, kept);
 			}
 			return retvalue;
 		}

@@ -496,6 +496,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
             public IDataObject SelectObjects(IDataObject root, string query)
             {
+                if (null == query)
+                {
+                    return (null == list) ? root : null;
+                }
                 Scanner rei = new Scanner(query);
                 bool local;
                 string stream;
@@ -931,7 +935,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                                 break;
                             }
                         case Scanner.RO1:
-                            stack.Push(!(0 == (uint) stack.Pop()));
+                            stack.Push((stack.Peek() is int) ? obj.HasAttribute((uint) (int) stack.Pop()) : !(0 == (uint) stack.Pop()));
                             break;
 
                         case Scanner.EQ:
@@ -995,7 +999,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                             stack.Push(!PopTerm(obj));
                             break;
                         case Scanner.AND:
-                            stack.Push(PopTerm(obj) && PopTerm(obj));
+                            stack.Push(PopTerm(obj) & PopTerm(obj));
                             break;
                         case Scanner.ANDIF:
                             {
@@ -1009,7 +1013,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                                 break;
                             }
                         case Scanner.OR:
-                            stack.Push(PopTerm(obj) || PopTerm(obj));
+                            stack.Push(PopTerm(obj) | PopTerm(obj));
                             break;
                         case Scanner.ORIF:
                             {
