@@ -43,6 +43,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("223d991ebf2e6ef5", AssemblyUtil.GetPublicKeyToken(full));
             Assert.Null(AssemblyUtil.GetVersion("Some.Assembly"));
             Assert.Equal("Some.Assembly", AssemblyUtil.GetShortAssemblyName("Some.Assembly"));
+            // a term inside the short name is no name part
+            Assert.Null(AssemblyUtil.GetVersion("Zentevik.EvvaVex.VersionControl"));
+            Assert.Equal("neutral", AssemblyUtil.GetCulture("X.CultureSupport, Version=1.0.0.0, Culture=neutral"));
 
             Assert.Equal(full, AssemblyUtil.CompleteAssemblyName(full));
             Assert.Equal("Some.Assembly, Version=10.1.1.2, Culture=" + AssemblyUtil.ExecutingAssemblyCulture

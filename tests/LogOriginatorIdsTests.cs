@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Logging;
@@ -16,6 +19,41 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("Zentevik.EvvaVex.Private.Base.Utilities.Brokering", LogOriginatorIds.GetNameSpace(70054));
             Assert.Equal(70060, LogOriginatorIds.GetOriginatorId("Zentevik.EvvaVex.Private.Base.Utilities.Metrics"));
             Assert.Null(LogOriginatorIds.GetNameSpace(12345));
+
+            // every LogEvent class of the library is listed under its own originator id
+            Assert.Equal("Zentevik.EvvaVex.Private.Base.Utilities.Stream", LogOriginatorIds.GetNameSpace(70061));
+            foreach (Type type in typeof(BaseLogEvent).Assembly.GetTypes().Where(t => t.Name == "LogEvent" && t.IsSubclassOf(typeof(BaseLogEvent))))
+            {
+                FieldInfo field = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).First(f => typeof(BaseLogEvent).IsAssignableFrom(f.FieldType));
+                Assert.Equal(type.Namespace, LogOriginatorIds.GetNameSpace(((BaseLogEvent)field.GetValue(null)).OriginatorId));
+            }
+        }
+
+        [Fact]
+        public void LoadedOriginatorsStay_AndInitReadsTheInstalledOriginatorFiles()
+        {
+            // first use of the namespace table after loading, in a fresh domain: the loaded ids stay
+            Assert.Equal(new[] { "70060", "Zentevik.EvvaVex.Private.Base.Utilities.Brokering" }, ResourceUtilTests.RunInNewDomain(LoadThenLookUp));
+
+            using (var dir = new TempFolder())
+            {
+                string originators = Directory.CreateDirectory(Path.Combine(dir.Path, "Logging", "Resolver", "Originators")).FullName;
+                File.WriteAllText(Path.Combine(originators, "mine.xml"), "<Originators><Originator ID=\"99603\" Namespace=\"Tests.Installed\" /></Originators>");
+                Assert.Equal(new[] { Path.Combine(originators, "*.xml"), "Tests.Installed" }, ResourceUtilTests.RunInNewDomain(InitFromInstallDir,
+                    NativeUtilities.NativeConfiguration.InstallPathEnvironmentVar + typeof(LogOriginatorIds).Assembly.GetName().Version, dir.Path));
+            }
+        }
+
+        private static string[] LoadThenLookUp()
+        {
+            LogOriginatorIds.LoadOriginatorsFromResource();
+            return new[] { LogOriginatorIds.GetOriginatorId("Zentevik.EvvaVex.Private.Base.Utilities.Metrics").ToString(), LogOriginatorIds.GetNameSpace(70054) };
+        }
+
+        private static string[] InitFromInstallDir()
+        {
+            LogOriginatorIds.Init();
+            return new[] { LogOriginatorIds.LogOriginatorIdsNames, LogOriginatorIds.GetNameSpace(99603) };
         }
 
         [Fact]

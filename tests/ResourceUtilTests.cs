@@ -34,6 +34,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     "Texts.txt|Zentevik.EvvaVex.Platform.Stubs.dll",
                     "null|null",
                     resourceDir,
+                    "null|null",
+                    installDir,
                 }), string.Join("\n", found));
             }
         }
@@ -48,6 +50,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Read("Texts.txt").Length > 0 ? "Texts.txt|" + Path.GetFileName(Located("Texts.txt")) : "Texts.txt empty",
                 Read("nowhere.txt", typeof(ResourceUtilTests).Assembly),
                 ResourceUtil.GetResourceBaseLocation("both.txt").TrimEnd(Path.DirectorySeparatorChar),
+                // found nowhere and no fallback given: the information models' assembly (here the stand-ins) is asked last
+                Read("nowhere.txt"),
+                Environment.GetEnvironmentVariable("PATH").Split(Path.PathSeparator)[0],
             };
         }
 
@@ -74,8 +79,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             }
         }
 
-        /// <summary>Runs <paramref name="job"/> in a new application domain, so that ResourceUtil reads the given environment afresh; the environment is restored after.</summary>
-        private static string[] RunInNewDomain(Func<string[]> job, params string[] variables)
+        /// <summary>Runs the static <paramref name="job"/> in a new application domain, so that the library's statics (e.g. ResourceUtil's view of the given environment) start afresh; the environment is restored after.</summary>
+        internal static string[] RunInNewDomain(Func<string[]> job, params string[] variables)
         {
             string path = Environment.GetEnvironmentVariable("PATH");
             for (int i = 0; i < variables.Length; i += 2)
@@ -85,7 +90,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             AppDomain domain = AppDomain.CreateDomain("resources", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                domain.SetData("job", job.Method.Name);
+                domain.SetData("job", job);
                 domain.DoCallBack(RunJob);
                 return (string[])domain.GetData("result");
             }
@@ -102,8 +107,23 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 
         private static void RunJob()
         {
-            var method = typeof(ResourceUtilTests).GetMethod((string)AppDomain.CurrentDomain.GetData("job"), BindingFlags.NonPublic | BindingFlags.Static);
-            AppDomain.CurrentDomain.SetData("result", (string[])method.Invoke(null, null));
+            AppDomain.CurrentDomain.SetData("result", ((Func<string[]>)AppDomain.CurrentDomain.GetData("job"))());
+        }
+
+        [Fact]
+        public void FilePaths_AreJoinedAndCutWithTheSeparatorOfThisSystem()
+        {
+            using (var dir = new TempFolder())
+            {
+                string file = dir.File("c.txt", "c");
+                Assert.Equal(file, ResourceUtil.ConcatDirAndFileName(dir.Path, "c.txt"));
+                using (System.IO.Stream stream = ResourceBaseDir.GetStreamFromPath(dir.Path, "c.txt"))
+                {
+                    Assert.NotNull(stream);
+                }
+                Assert.Equal(dir.Path, ResourceUtil.GetFileDir(file));
+                Assert.Equal(dir.Path, ResourceUtil.GetFileDir(dir.Path + "\\c.txt"));
+            }
         }
 
         [Fact]

@@ -63,7 +63,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream
 				}
 				ResourceUtil.AddToPath(aResourcePath, installDir);
 				string existingPath = Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities.PlatformUtil.GetEnvironmentString("PATH");
-				existingPath = installDir + ';' + existingPath;
+				existingPath = installDir + Path.PathSeparator + existingPath;
 				// this line is key to enable finding of dll's, to be used by platform/unmanaged code (in .NET, the PATH will also be used by managed code loader)
 				PlatformUtil.SetEnvironmentString("PATH", existingPath);
 			}
@@ -193,8 +193,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream
 		{
 			string fileDir = null;
 			// To be able to cut both Windows (\) and *nix (/) based paths
-			filePath = filePath.Replace('/', '\\');
-			int pos = filePath.LastIndexOf('\\');
+			filePath = filePath.Replace('\\', '/').Replace('/', Path.DirectorySeparatorChar);
+			int pos = filePath.LastIndexOf(Path.DirectorySeparatorChar);
 			if (pos >= 0) 
 			{
 				fileDir = filePath.Substring(0, pos);
@@ -244,7 +244,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream
         {
                 if (!dir.EndsWith("\\") && !dir.EndsWith("/")) 
                 {
-                        dir += '\\';
+                        dir += Path.DirectorySeparatorChar;
                 }
                 return dir + fileName;            
         }

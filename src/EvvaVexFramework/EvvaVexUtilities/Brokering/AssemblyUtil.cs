@@ -579,7 +579,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
 				return null;
 			}
 
-			int termIndex = s.IndexOf(term, 0, StringComparison.Ordinal);
+			int termIndex = s.IndexOf(term + "=", 0, StringComparison.Ordinal);
 			if (termIndex < 0)
 			{
 				return null;

@@ -43,7 +43,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
 		{
 			get
 			{
-				return LoggingOidsFilesDir + "\\*.xml";
+				return Path.Combine(LoggingOidsFilesDir, "*.xml");
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
         {
             get
             {
-                return NativeConfiguration.InstallDir + "\\Logging\\Resolver\\Originators";
+                return Path.Combine(NativeConfiguration.InstallDir, "Logging", "Resolver", "Originators");
             }
 
         }
@@ -207,10 +207,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Logging
                 if (!initialised)
                 {
                     BaseLogEvent.TouchAllLogEvent = true;
-                    oidTable.Clear();
 
                     if (Directory.Exists(LoggingOidsFilesDir))
                     {
+                        oidTable.Clear();
                         DirectoryInfo dInfo = new DirectoryInfo(LoggingOidsFilesDir);
                         FileInfo[] fInfos = dInfo.GetFiles("*.xml");
                         foreach (FileInfo fInfo in fInfos)
