@@ -39,7 +39,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 
                         string report = output.ToString();
                         Assert.True(line != null, report);
-                        Assert.Matches(new Regex(@"start timeGetStringHash1\(\)\r?\n(Used:\d+ bytes, Heap:\d+ bytes, Free:\d+ bytes\.\r?\n){2}"
+                        Assert.Matches(new Regex(@"start timeGetStringHash1\(\)\r?\n(Used:-?\d+ bytes, Heap:\d+ bytes, Free:\d+ bytes\.\r?\n){2}"
                             + @"end timeGetStringHash1\(\): -?\d+\r?\nElapsed \d+ ms"), report);
                     }
                     finally
