@@ -287,11 +287,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
         /// Waits for the event to be set or until the timeout expires.
         /// </summary>
         /// <param name="milliseconds">The time in milliseconds that should be waited for before the timeout. </param>
-        /// <returns>False if the wait timed out, true otherwise.</returns>
+        /// <returns>True if the event was signaled, false otherwise.</returns>
         public bool WaitOne(uint milliseconds)
         {
 
-            uint result = 0;
+            uint result = Wait_Failed;
             if (!disposed)
             {
                 if (handle != IntPtr.Zero)
@@ -304,7 +304,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
                     Log.LogWarning(LogEvent.nativeUtilities, name + "WaitOne on " + name + " event failed. ErrorCode: " + Marshal.GetLastWin32Error());
                 }
             }
-            return (result != Status_TimeOut);
+            return (result == 0);
 
         }
         /// <summary>
@@ -318,7 +318,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
             {
                 if (handle != IntPtr.Zero)
                 {
-                    cancelHandle = CreateEvent(String.Empty, true, false);
+                    if (cancelHandle == IntPtr.Zero)
+                        cancelHandle = CreateEvent(String.Empty, true, false);
 
                     if (cancelHandle != IntPtr.Zero)
                     {
