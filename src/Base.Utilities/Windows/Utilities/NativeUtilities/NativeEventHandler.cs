@@ -56,7 +56,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
         static extern int WaitForSingleObject(IntPtr handle, int milliseconds);
 
         [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        static extern int WaitForMultipleObjects(int nCount, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.I4)] IntPtr[] lpHandles,
+        static extern int WaitForMultipleObjects(int nCount, [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.SysInt)] IntPtr[] lpHandles,
                 bool bWaitAll, int dwMilliseconds);
 
         [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Auto)]
