@@ -62,6 +62,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
         private const int WAIT_FAILED = -1;
         private const int MUTEX_ALL_ACCESS = 0x1F0001;
         private IntPtr handle;
+        private int createError;
 
         public long Handle
         {
@@ -131,6 +132,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
                 Marshal.StructureToPtr(securityDescriptor, pSecurityDescriptor, false);
                 Marshal.StructureToPtr(sa, pSecurityAttributes, false);
                 handle = CreateMutex(pSecurityAttributes, initiallyOwned, name);
+                createError = Marshal.GetLastWin32Error();
 
                 if (handle == IntPtr.Zero)
                 {
@@ -150,7 +152,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities
 
         public NativeMutex(bool initiallyOwned, string name, out bool createdNew):this(initiallyOwned,name)
         {
-            createdNew = !(GetLastError() == ERROR_ALREADY_EXISTS);
+            createdNew = !(createError == ERROR_ALREADY_EXISTS);
         }
         ~NativeMutex()
         {
