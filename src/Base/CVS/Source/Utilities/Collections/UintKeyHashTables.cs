@@ -95,7 +95,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 			{
 				for (index = 0 ; index < this.count ; index++) 
 				{
-					if (v[index].Equals(aValue)) 
+					if (v[index] != null && v[index].Equals(aValue)) 
 					{
 						this.lastKeyIndex = index;
 						return true;
@@ -906,7 +906,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 			{
 				for (index = 0 ; index < this.count ; index++) 
 				{
-					if (v[index].Equals(aValue)) 
+					if (v[index] != null && v[index].Equals(aValue)) 
 					{
 						this.lastKeyIndex = index;
 						return true;
