@@ -147,7 +147,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
                 Assembly assembly = null;
                 try
                 {
-                    AssemblyName name = AssemblyName.GetAssemblyName(assemblyName);
+                    AssemblyName name = File.Exists(assemblyName) ? AssemblyName.GetAssemblyName(assemblyName) : new AssemblyName(assemblyName);
                     assembly = Assembly.Load(name);
                 }
                 catch (BadImageFormatException)
