@@ -666,8 +666,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 				IDataObjectTypeDefinition aTypeDef = (IDataObjectTypeDefinition) all[loopCount];
 				IDataObjectTypeDefinition superTypeDef = aTypeDef.Super;
 				if ((superTypeDef != null)
-				    && (String.Compare(superTypeDef.Name, objectType, true, CultureInfo.InvariantCulture) == 0)
-				    && (!IsLeafObjectTypeDefinition(theDictionary, aTypeDef.Name)))
+				    && (String.Compare(superTypeDef.Name, objectType, true, CultureInfo.InvariantCulture) == 0))
 				{
 					// the superType of aTypeDef is objectType -> there are subclasses
 					return false;
