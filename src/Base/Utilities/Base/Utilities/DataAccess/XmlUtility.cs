@@ -44,7 +44,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			XmlNode           tmpNode;
 
 
-			tmpNodeList = xmlDoc.SelectNodes("//" + elementName);
+			tmpNodeList = xmlDoc.GetElementsByTagName(elementName);
 			for (i = 0; i < tmpNodeList.Count; i++)
 			{
 				tmpNode = tmpNodeList[i].FirstChild;
