@@ -385,7 +385,7 @@ public static class PresentationAspectUtil
 
   public static IDataObject GetModalityLUTAspect(IDataObject presentationState)
   {
-    return GetFirstPresentationAspect(presentationState, PIMConstants.PS_LinearModalityGLTrafoSequenceTag);
+    return GetFirstPresentationAspect(presentationState, PIMConstants.PS_ModalityLUTSequenceTag);
   }
 
   public static IDataObject GetGraphicAnnotationAspect(IDataObject presentationState)
