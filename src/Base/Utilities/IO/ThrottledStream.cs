@@ -182,12 +182,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
     /// <exception cref="T:System.ObjectDisposedException">Methods were called after the stream was closed. </exception>
     public override int Read(byte[] buffer, int offset, int count)
     {
+      int bytesRead = baseStream.Read(buffer, offset, count);
+
       if (throttlingEnabled || LogEvent.Throttle.isOn)
       {
-        ThrottleActually(count);
+        ThrottleActually(bytesRead);
       }
 
-      return baseStream.Read(buffer, offset, count);
+      return bytesRead;
     }
 
     /// <summary>
