@@ -33,5 +33,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 }
             }
         }
+
+        [Fact]
+        public void Converter_ReadsEveryByteAvailableInAWindowThatStartsInsideTheFile()
+        {
+            using (var dir = new TempFolder())
+            {
+                File.WriteAllBytes(dir.File("data.bin"), new byte[200]);
+                using (var file = new FileStream(dir.File("data.bin"), FileMode.Open, FileAccess.Read))
+                {
+                    var converter = new StreamToByteInputStreamConverter(new WindowedReadOnlyStream(file, 50, 100));
+                    Assert.Equal(100, converter.ReadBytesAvailable(4096, 0, new byte[4096]));
+                }
+            }
+        }
     }
 }

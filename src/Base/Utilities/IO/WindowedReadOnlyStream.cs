@@ -57,7 +57,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
 
     public override long Position {
       get {
-        return inputStream.Position;
+        return inputStream.Position - startOffset;
       }
       set {
         throw new NotSupportedException();
@@ -66,7 +66,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
 
     public override int Read(byte[] buffer, int offset, int count) {
       int result = 0;
-      if ((count = (int) Math.Min(count, endOffset - this.Position)) > 0) {
+      if ((count = (int) Math.Min(count, length - this.Position)) > 0) {
         result = inputStream.Read(buffer, offset, count);
       }
       return result;
@@ -74,7 +74,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
 
     public override int ReadByte() {
       int result = -1;
-      if (this.Position + 1 <= endOffset) {
+      if (this.Position + 1 <= length) {
         result = inputStream.ReadByte();
       }
       return result;
