@@ -181,7 +181,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			int extendedObjectCount = extendedValues.Length;
 			int totalCount = extendedObjectCount;
 			IDataAttributeValue attributeValue = DataObjectToolkit.GetAttributeValue(dataObject, tag);
-			if (attributeValue != null)
+			if (attributeValue is IDataObjectArray)
 			{
 				//get the old values
 				int originalCount = attributeValue.NrOfElements;
