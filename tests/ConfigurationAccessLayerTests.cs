@@ -89,8 +89,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         {
             try
             {
+                UseConfiguration("SetupRegistry.xml");
                 // a misspelt name is no configuration; only the start's default name stands for the shipped one
                 Assert.Throws<FailException>(() => UseConfiguration("SetupRegistyr.xml"));
+                // the configuration in use stays in use
+                Assert.NotNull(Factory.ConfigurationAccessLayer.GetRepositoryDefinition("RemoteDICOMNode"));
             }
             finally
             {

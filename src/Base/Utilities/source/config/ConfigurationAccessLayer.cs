@@ -198,6 +198,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                 {
                     lock (configRepository) // Prevent multiple transaction from overlapping each other
                     {
+                        IDataRepository previousRepository = configRepository;
+                        IDataQueryEvaluate previousConnection = queryConnection;
+                        IDataQueryExpressionFactory previousFactory = expressionFactory;
                         try
                         {
                             if (value == null)
@@ -228,6 +231,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                         }
                         catch (Exception e)
                         {
+                            configRepository = previousRepository;
+                            queryConnection = previousConnection;
+                            expressionFactory = previousFactory;
                             Base.Utilities.Logging.Log.LogUserRecoverableError(LogEvent.configComposeSettingsException, @"Error in using new configuration file: " + e.Message, e);
                             if (e is SystemException)
                             {
