@@ -127,7 +127,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities
         /// </summary>   
         public void Dispose()
         {
-            AVIRelease(false);
+            Release(false);
             GC.SuppressFinalize(this);
         }
     }
