@@ -41,5 +41,17 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 }
             }
         }
+
+        [Fact]
+        public void CsvReader_ReadsUtf8TextWithoutByteOrderMark()
+        {
+            using (var dir = new TempFolder())
+            {
+                using (var reader = new CsvReader<List<string>>(dir.File("names.csv", "Müller,Zoë\n")))
+                {
+                    Assert.Equal(new[] { "Müller", "Zoë" }, reader.ReadRecord());
+                }
+            }
+        }
     }
 }

@@ -47,7 +47,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream.Csv
         {
             if (File.Exists(input))
             {
-                Init(new StreamReader(input, Encoding.ASCII));
+                Init(new StreamReader(input, Encoding.UTF8));
             }
             else
             {
@@ -57,7 +57,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream.Csv
 
         public CsvReader(Stream input)
         {
-            Init(new StreamReader(input, Encoding.ASCII));
+            Init(new StreamReader(input, Encoding.UTF8));
         }
 
         public CsvReader(StreamReader input)
