@@ -284,7 +284,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
 			if (! resourceNameToLocation.TryGetValue(resourceName, out resourceLocation)  )
 			{
 				// ResourceName not found in the remoting index.
-				resourceLocation = SearchForResource(string.Empty, resourceName);
+				resourceLocation = SearchForResource(resourceName, string.Empty);
 				if (resourceLocation != null)
 					resourceNameToLocation[resourceName] = resourceLocation;
 			}
