@@ -38,5 +38,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 stream.Close();
             }
         }
+
+        [Fact]
+        public void BufferedFileStream_OfWholeBlocksIsAtItsEndAfterReadingItAll()
+        {
+            using (var dir = new TempFolder())
+            {
+                File.WriteAllBytes(dir.File("data.bin"), new byte[128]);
+                var stream = new RandomAccessBufferedByteInputStream(new RandomAccessFileByteInputStream(dir.File("data.bin")), 64);
+
+                Assert.Equal(128, stream.ReadBytesAvailable(200, 0, new byte[200]));
+                Assert.Equal(128, stream.Offset);
+                stream.Close();
+            }
+        }
     }
 }

@@ -175,7 +175,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO {
 						Log.LogInfo(LogEvent.RANDOM_ACCESS_BUFFERED_STREAM,
 							    "Reading From Underlying stream");
 					nReadFromStream = ReadFromStream();
-					if (!firstReadDone && nReadFromStream > 0) {
+					if (!firstReadDone) {
 					    bufferBeginning += readBufferSize;
 					}
 			    }
