@@ -32,9 +32,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
          {
              internal int      dwOemId;
              internal int      dwPageSize;
-             internal int      lpMinimumApplicationAddress;
-             internal int      lpMaximumApplicationAddress;
-             internal int      dwActiveProcessorMask;
+             internal IntPtr   lpMinimumApplicationAddress;
+             internal IntPtr   lpMaximumApplicationAddress;
+             internal IntPtr   dwActiveProcessorMask;
              internal int      dwNumberOfProcessors;
              internal int      dwProcessorType;
              internal int      dwAllocationGranularity;
@@ -127,7 +127,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
             pendingCallback = internalCallback;
 			int hr = ReadFileEx(file, buffer, requestBytes, lpOverlapped, internalCallback);
 			int errorCode = Marshal.GetLastWin32Error();
-			if (errorCode != 0 || hr == 0)
+			if (hr == 0)
             {
                 result.actualReadBytes = 0;
                 result.isSync = true;
