@@ -141,7 +141,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics
         {
             IClientChannelSinkProvider clientProvider = new BinaryClientFormatterSinkProvider();
             IServerChannelSinkProvider serverProvider = new BinaryServerFormatterSinkProvider();
-            ((BinaryServerFormatterSinkProvider)serverProvider).TypeFilterLevel = TypeFilterLevel.Full;
+            ((BinaryServerFormatterSinkProvider)serverProvider).TypeFilterLevel = TypeFilterLevel.Low;
 
             System.Collections.IDictionary props = new System.Collections.Hashtable();
             props["name"] = "PublishedCockpitInfoProvider";
