@@ -60,8 +60,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream.Csv
 				catch (Exception e)
 				{
 					Log.LogInfoAlways(LogEvent.Csv, "Exception when closing output StreamWriter", e);
+					Fail("Closing output failed", e);
 				}
-				output = null;
+				finally
+				{
+					output = null;
+				}
 			}
 		}		
 
