@@ -34,7 +34,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Localization
             if (convFunc != null)
             {
                 double conversionSlope = convFunc.Slope;
-                double convertedMeasurementValue = inputMeasurementValue*inputMeasurementSlope/conversionSlope;
+                double convertedMeasurementValue = (inputMeasurementValue*inputMeasurementSlope + constantTerm - convFunc.ConstantTerm)/conversionSlope;
                 return new Measurement(convertedMeasurementValue, conversionUnit);
             }
             return inputMeasurement;
