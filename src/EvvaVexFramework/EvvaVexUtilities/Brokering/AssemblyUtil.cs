@@ -180,7 +180,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
 			}
 
 			Assembly assembly;
-			if (loadedAssemblies.TryGetValue(assemblyName, out assembly))
+			bool found;
+			lock (loadedAssemblies)
+			{
+				found = loadedAssemblies.TryGetValue(assemblyName, out assembly);
+			}
+
+			if (found)
 			{
 				return assembly;
 			}
@@ -230,7 +236,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
 			}
 
 			// RetryLoadByFullName
-			if (loadedAssemblies.TryGetValue(assemblyName, out assembly))
+			lock (loadedAssemblies)
+			{
+				found = loadedAssemblies.TryGetValue(assemblyName, out assembly);
+			}
+
+			if (found)
 			{
 				lock (loadedAssemblies)
 				{
@@ -427,7 +438,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
 				null,
 				new Type[] { },
 				null);
-			typeConstructor.Invoke(null, null);
+			if (typeConstructor != null)
+			{
+				typeConstructor.Invoke(null, null);
+			}
 		}
 
 		/// <summary>
