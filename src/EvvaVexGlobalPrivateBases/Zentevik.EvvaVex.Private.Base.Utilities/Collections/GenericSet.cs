@@ -242,7 +242,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
         public bool ContainsAll(ICollection<TValue> others)
         {
-            if (others.Count > Count)
+            if (others.Count > Count && others is Zentevik.EvvaVex.Private.Interfaces.Utilities.Collections.Generic.ISet<TValue>)
             {
                 return false;
             }
@@ -477,7 +477,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
         bool ISet.ContainsAll(ICollection others)
         {
-            if (others.Count > Count)
+            if (others.Count > Count && others is ISet)
             {
                 return false;
             }
