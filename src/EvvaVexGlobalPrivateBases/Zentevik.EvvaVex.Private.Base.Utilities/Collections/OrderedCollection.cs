@@ -91,7 +91,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
         /// <include file='./../Common/XML/UtilitiesCommonDoc.xml' path='//UtilitiesCommonDoc/OrderedCollection/property[contains(./@name, "IsReadOnly" )]/*'/>
         public virtual bool IsReadOnly
         {
-            get { return collection.IsReadOnly; }
+            get { return collection != null && collection.IsReadOnly; }
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
         /// <include file='./../Common/XML/UtilitiesCommonDoc.xml' path='//UtilitiesCommonDoc/OrderedCollection/property[./@name="IsFixedSize"]/*'/>
         public virtual bool IsFixedSize
         {
-            get { return collection.IsFixedSize; }
+            get { return collection != null && collection.IsFixedSize; }
         }
 
         /// <summary>
@@ -112,11 +112,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
         /// <include file='./../Common/XML/UtilitiesCommonDoc.xml' path='//UtilitiesCommonDoc/OrderedCollection/property[./@name="IsSynchronized"]/*'/>
         public virtual bool IsSynchronized
         {
-            get { return collection.IsSynchronized; }
+            get { return collection != null && collection.IsSynchronized; }
         }
 
         /// <summary>
-        /// returns the synchronization root of the underlying structure
+        /// returns the synchronization root of this collection
         /// </summary>
         ///  <value>
         /// anonymous object to be used for synchronization
@@ -124,7 +124,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
         /// <include file='./../Common/XML/UtilitiesCommonDoc.xml' path='//UtilitiesCommonDoc/OrderedCollection/property[contains(./@name, "SyncRoot" )]/*'/>
         public virtual object SyncRoot
         {
-            get { return collection.SyncRoot; }
+            get { return this; }
         }
 
         /// <summary>
