@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Collections;
 
@@ -30,6 +32,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 while (e.MoveNext()) n++;
                 Assert.Equal(80, n);
             }
+        }
+
+        [Fact]
+        public void UIntKeyHashtable_KeepsItsEntriesThroughSerialization()
+        {
+            var map = new UIntKeyHashtable();
+            UIntKeyMapSteps.FillAndEdit(map);
+            var formatter = new BinaryFormatter();
+            var stream = new MemoryStream();
+            formatter.Serialize(stream, map);
+            stream.Position = 0;
+
+            UIntKeyMapSteps.AssertContents((UIntKeyHashtable)formatter.Deserialize(stream));
         }
     }
 }

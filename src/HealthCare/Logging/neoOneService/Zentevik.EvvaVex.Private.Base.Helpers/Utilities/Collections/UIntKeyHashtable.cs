@@ -16,11 +16,9 @@ using Zentevik.EvvaVex.Public.Exceptions;
 [Serializable]
 public sealed class UIntKeyHashtable : IDictionary
 {
-	[NonSerialized]
 	private UIntKeyHashtableEntry[] table;
 	[NonSerialized]
 	private UIntKeyHashtableEntry cacheEntry;
-	[NonSerialized]
 	private int count;
 	private int threshold;
 	private float loadFactor;
@@ -519,6 +517,7 @@ public sealed class UIntKeyHashtable : IDictionary
 	/// This class is used with the class UIntKeyHashtable. It defines the structure of an entry
 	/// of the hash table's hash buckets.
 	/// </summary>
+	[Serializable]
 	internal class UIntKeyHashtableEntry
 	{
 		///<summary>
