@@ -359,7 +359,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                             for (int i = 0; i < domainCount; i++)
                             {
                                 Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IDataObject candidate = domain[i] as Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IDataObject;
-                                if (candidate != null && ((Zentevik.EvvaVex.Public.Interfaces.DataAccess.Query.IDataQueryExpressionMatch)expression).Matches(candidate as Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IHierarchicalDataObject))
+                                if (candidate != null && (isGetAll || ((Zentevik.EvvaVex.Public.Interfaces.DataAccess.Query.IDataQueryExpressionMatch)expression).Matches(candidate as Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject.IHierarchicalDataObject)))
                                 {
                                     if (results == null)
                                     {
