@@ -36,16 +36,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 		public static IArrayCache GetCacheForType(Type type)
 		{
 			IArrayCache cache;
-			if (!caches.TryGetValue(type, out cache))
+			lock (caches)
 			{
-				Type genericCacheType = typeof(ArrayCacheLargeEnough<byte>);
-				genericCacheType = genericCacheType.GetGenericTypeDefinition();
-				genericCacheType = genericCacheType.MakeGenericType(new System.Type[] { type });
+				if (!caches.TryGetValue(type, out cache))
+				{
+					Type genericCacheType = typeof(ArrayCacheLargeEnough<byte>);
+					genericCacheType = genericCacheType.GetGenericTypeDefinition();
+					genericCacheType = genericCacheType.MakeGenericType(new System.Type[] { type });
 
-				PropertyInfo pi
-					= genericCacheType.GetProperty("Cache", BindingFlags.Static|BindingFlags.Public);
-				cache = (IArrayCache)pi.GetValue(null, null);
-				caches[type] = cache;
+					PropertyInfo pi
+						= genericCacheType.GetProperty("Cache", BindingFlags.Static|BindingFlags.Public);
+					cache = (IArrayCache)pi.GetValue(null, null);
+					caches[type] = cache;
+				}
 			}
 			return cache;
 		}
