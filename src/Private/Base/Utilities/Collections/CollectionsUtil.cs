@@ -31,7 +31,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 			while (scan.MoveNext())
 			{
 				index++;
-				if (scan.Current.Equals(anObject)) lastIndex = index;
+				if (object.Equals(scan.Current, anObject)) lastIndex = index;
 			}
 			return lastIndex;
 		}
