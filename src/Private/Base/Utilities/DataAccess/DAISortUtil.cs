@@ -292,7 +292,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             {
                 grouped = new ArrayList();
                 grouped.Add(dataObjects);
-                for (int i = 0; i < tags.Length; i++)
+                for (int i = 0; grouped != null && i < tags.Length; i++)
                 {
                     ArrayList regrouped = null;
                     IComparer comparer = CreateComparer(dictionary, tags[i]);
