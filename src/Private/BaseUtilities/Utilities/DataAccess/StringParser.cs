@@ -180,7 +180,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			float[] floats = new float[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				floats[i] = (float)Convert.ToDouble(stringArray[i]);
+				floats[i] = (float)Convert.ToDouble(stringArray[i], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return floats;
@@ -197,7 +197,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			double[] doubles = new double[stringArray.Length];
 			for (int i = 0; i < stringArray.Length; i++)
 			{
-				doubles[i] = Convert.ToDouble(stringArray[i]);
+				doubles[i] = Convert.ToDouble(stringArray[i], System.Globalization.CultureInfo.InvariantCulture);
 			}
 
 			return doubles;
