@@ -31,5 +31,23 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal("Kopf ü", doc.DocumentElement["Description"].InnerText);
             Assert.Equal("3", ((XmlElement)doc.DocumentElement.SelectSingleNode("Series")).GetAttribute("number"));
         }
+
+        [Fact]
+        public void XMLWriter_EscapesMarkupInAttributeValuesAndText()
+        {
+            var stream = new MemoryStream();
+            var writer = new XMLWriter(stream);
+            var study = new XMLElementType("Study");
+            writer.Open(study, new[] { new XMLAttribute("description", "\"Head\" & <Neck>") });
+            writer.Write(new XMLElementType("Comment"), "a < b & c");
+            writer.Close(study);
+
+            string text = Encoding.UTF8.GetString(stream.ToArray());
+            var doc = new XmlDocument();
+            doc.LoadXml(text.Substring(text.IndexOf("<Study")));
+
+            Assert.Equal("\"Head\" & <Neck>", doc.DocumentElement.GetAttribute("description"));
+            Assert.Equal("a < b & c", doc.DocumentElement["Comment"].InnerText);
+        }
     }
 }

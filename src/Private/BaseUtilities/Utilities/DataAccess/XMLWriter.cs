@@ -105,7 +105,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			{
 				XMLAttribute att = (XMLAttribute)attributes[i1];
 				if (!first) this.Write(" ");
-				this.Write(att.Name + "=\"" + att.Value + "\"");
+				this.Write(att.Name + "=\"" + System.Security.SecurityElement.Escape(System.Convert.ToString(att.Value)) + "\"");
 				first = false;
 			}
 		}
@@ -133,14 +133,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 		public virtual void Write(XMLElementType element, string text)
 		{
 			this.Open(element, false);
-			this.Write(text);
+			this.Write(System.Security.SecurityElement.Escape(text));
 			this.Close(element);
 		}
 		
 		public virtual void Write(XMLElementType element, IList attributes, string text)
 		{
 			this.Open(element, attributes, false);
-			this.Write(text);
+			this.Write(System.Security.SecurityElement.Escape(text));
 			this.Close(element);
 		}
 		
