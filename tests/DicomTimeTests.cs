@@ -18,5 +18,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal(DateTime.MinValue, System.Convert.ToDateTime(new DicomTime("2500"), invariant));
             Assert.Equal(DateTime.MinValue, System.Convert.ToDateTime(new DicomTime("13x"), invariant));
         }
+
+        [Fact]
+        public void DicomTimes_SortFromEarlyToLate()
+        {
+            var times = new[] { new DicomTime("1305"), new DicomTime("0800"), new DicomTime("2359") };
+            Array.Sort(times);
+            Assert.Equal(new[] { "080000", "130500", "235900" }, Array.ConvertAll(times, t => t.ToString("HHmmss", CultureInfo.InvariantCulture)));
+        }
     }
 }
