@@ -564,7 +564,7 @@ public static class RepositoryUtil
     {
   var result = RepositorySpeed.Unknown;
           var storable = dataObject as IStorableObject;
-          if (storable != null)
+          if (storable != null && storable.RepositoryClient != null)
           {
             var repositoryDef = storable.RepositoryClient.RepositoryDefinition;
             RepositoryType repositoryType = repositoryDef != null ? repositoryDef.GetRepositoryType() : RepositoryType.Unknown;
@@ -631,9 +631,9 @@ public static class RepositoryUtil
 
                 // first determine the advertised speed
 
-        IDataObject AccessContext = config.GetDataObjectValue(805377230u);
-        IDataObject AccessKind = AccessContext.GetDataObjectValue(805377231u);
-        string Speed = AccessKind.GetStringValue(805377226u);
+        IDataObject AccessContext = config?.GetDataObjectValue(805377230u);
+        IDataObject AccessKind = AccessContext?.GetDataObjectValue(805377231u);
+        string Speed = AccessKind?.GetStringValue(805377226u);
         if (Speed != null)
         {
           switch (Speed.ToUpperInvariant())
