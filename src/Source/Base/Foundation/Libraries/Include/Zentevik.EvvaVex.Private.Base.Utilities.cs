@@ -335,12 +335,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections {
     public static class ArrayCacheExactSizeCreator {
         public static IArrayCache GetCacheForType(Type type) {
             IArrayCache cache;
-            if (caches.TryGetValue(type, out cache) == false) {
-                Type t = typeof (ArrayCacheExactSize<byte>);
-                t = t.GetGenericTypeDefinition();
-                t = t.MakeGenericType(type);
-                cache = (IArrayCache) t.GetProperty("Cache", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public).GetValue(null, null);
-                caches[type] = cache;
+            lock (caches) {
+                if (caches.TryGetValue(type, out cache) == false) {
+                    Type t = typeof (ArrayCacheExactSize<byte>);
+                    t = t.GetGenericTypeDefinition();
+                    t = t.MakeGenericType(type);
+                    cache = (IArrayCache) t.GetProperty("Cache", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public).GetValue(null, null);
+                    caches[type] = cache;
+                }
             }
             return cache;
         }
