@@ -17,6 +17,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 
             Assert.Equal(6 * Math.PI + 5, parser.EvaluateExpression<double>(), 12);
 
+            parser.Expression = "Sqrt(radius * 12) + Max(radius, 2)";
+            Assert.Equal(9.0, parser.EvaluateExpression<double>());
+
             parser.Expression = "radius * width > 29";
             Assert.True(parser.EvaluateExpression<bool>());
 

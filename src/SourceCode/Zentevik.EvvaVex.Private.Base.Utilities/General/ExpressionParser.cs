@@ -69,6 +69,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.General
 			{
 				mapStringString.Add(mathField.Name, "Math." + mathField.Name);
 			}
+			foreach (MethodInfo mathMethod in typeof (Math).GetMethods(BindingFlags.Public | BindingFlags.Static))
+			{
+				if (!mapStringString.ContainsKey(mathMethod.Name))
+				{
+					mapStringString.Add(mathMethod.Name, "Math." + mathMethod.Name);
+				}
+			}
 		}
 
 		public T EvaluateExpression<T>()
@@ -94,7 +101,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.General
 
 			foreach (KeyValuePair<string, IDataObject[]> entry in mapStringDataObjectArray)
 			{
-				expression = Regex.Replace(expression, @"\b" + entry.Key + @"[\w:\/]*" + '\u0008' + @"]", new MatchEvaluator(ExecuteXPathQuery), RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant);
+				expression = Regex.Replace(expression, @"\b" + entry.Key + @"[\w:\/]*" + @"\b" + @"]", new MatchEvaluator(ExecuteXPathQuery), RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant);
 			}
 
 			foreach (KeyValuePair<string, string> entry in mapStringString)
