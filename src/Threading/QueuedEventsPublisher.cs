@@ -75,7 +75,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
                                 else
                                 {
                                     AsyncMethodCaller caller = new AsyncMethodCaller(AsyncMethodCall);
-                                    caller(eventDelegate, del, unreachableCallback, eventArgs);
+                                    caller.BeginInvoke(eventDelegate, del, unreachableCallback, eventArgs, new AsyncCallback(AsyncMethodCallCompleted), caller);
                                 }
                             }
                         }
@@ -271,7 +271,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
         {
             CallbackMessage message = new CallbackMessage(target, eventArgs);
 
-            eventQueue.Enqueue(message);
+            lock (eventQueue)
+            {
+                eventQueue.Enqueue(message);
+            }
             
         }
 
@@ -284,9 +287,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 
         public CallbackMessage[] Ping()
         {
-            CallbackMessage[] result = eventQueue.ToArray();
+            CallbackMessage[] result;
 
-            eventQueue.Clear();
+            lock (eventQueue)
+            {
+                result = eventQueue.ToArray();
+
+                eventQueue.Clear();
+            }
 
             return result;
         }
