@@ -118,7 +118,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 				td = taskDatasRequestQueue.NextQueuedTaskData;
 				if(td != null)
 				{
-					inProcessTaskDatas.Add(td);
+					lock(inProcessTaskDatas.SyncRoot)
+					{
+						inProcessTaskDatas.Add(td);
+					}
 				}
 			}
 			return td;
