@@ -125,19 +125,20 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.CRC
 
             byte[] buffer = ByteArrayCacheExactSize.Cache.Alloc(maxBufferSize);
             ulong calculatedCRC = crcCalculated;
-            int totalRead = 0;
+            long totalRead = 0;
             int readChunk = 0;
 
             while (totalRead < streamLength)
             {
-                readChunk = (int)(streamLength - totalRead);
-                if (readChunk > maxBufferSize)
+                long remaining = streamLength - totalRead;
+                readChunk = (remaining > maxBufferSize) ? maxBufferSize : (int)remaining;
+                readChunk = stream.Read(buffer, 0, readChunk);
+                if (readChunk <= 0)
                 {
-                    readChunk = maxBufferSize;
+                    break;
                 }
-                stream.Read(buffer, 0, readChunk);
-                totalRead += readChunk;
                 calculatedCRC = CalculateCRCForBytes(calculatedCRC, buffer, readChunk);
+                totalRead += readChunk;
             }
             ByteArrayCacheExactSize.Cache.Free(ref buffer);
 			return calculatedCRC;
