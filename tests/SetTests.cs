@@ -1,4 +1,6 @@
 using System.Collections;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.Collections;
 
@@ -45,6 +47,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal(numbers.GetHashCode(), hashed.GetHashCode());
             Assert.False(numbers.Equals(new Set(new object[] { 1 })));
             Assert.False(hashed.Equals(new ArrayList { 1, 2 }));
+        }
+
+        [Fact]
+        public void Sets_KeepTheirValuesThroughSerialization()
+        {
+            var formatter = new BinaryFormatter();
+            var stream = new MemoryStream();
+            formatter.Serialize(stream, new Set(new[] { "a", "b" }));
+            formatter.Serialize(stream, new StringHashSet(new[] { "x" }));
+            stream.Position = 0;
+
+            Assert.Equal(new object[] { "a", "b" }, new ArrayList((Set)formatter.Deserialize(stream)).ToArray());
+            Assert.True(((StringHashSet)formatter.Deserialize(stream)).Contains("x"));
         }
     }
 }

@@ -251,7 +251,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 	/// </remarks>
 	[Serializable]
 	public sealed class Set : SetBase {
-		[NonSerialized] private ArrayList list;
+		private ArrayList list;
 
 		/// <summary>
 		/// Default Constructor.
@@ -340,7 +340,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
     /// </remarks>	
 	[Serializable]
 	public sealed class StringHashSet : SetBase, ICloneable {
-		[NonSerialized] private Dictionary<object, object> table;
+		private Dictionary<object, object> table;
 
 		// Dummy value to associate with an Object in the backing Map
 		private static readonly Object present = new Object();
