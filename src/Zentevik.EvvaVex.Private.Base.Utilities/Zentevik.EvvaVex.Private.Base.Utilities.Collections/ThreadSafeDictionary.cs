@@ -65,7 +65,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
         public bool ContainsKey(TKey key)
         {
-            return this.dictionary.ContainsKey(key);
+            lock (this.syncRoot)
+            {
+                return this.dictionary.ContainsKey(key);
+            }
         }
 
         public ICollection<TKey> Keys
@@ -146,7 +149,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
         public bool Contains(KeyValuePair<TKey, TValue> item)
         {
-            return this.dictionary.Contains(item);
+            lock (this.syncRoot)
+            {
+                return this.dictionary.Contains(item);
+            }
         }
 
         public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
