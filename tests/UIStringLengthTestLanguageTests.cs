@@ -57,5 +57,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             return "<trans-unit id=\"" + id + "\" translate=\"yes\"><source>" + source + "</source><UiStringDefinition><safety>" + safety +
                 "</safety><security>" + security + "</security><displayType>" + displayType + "</displayType></UiStringDefinition></trans-unit>";
         }
+
+        [Fact]
+        public void XmlDataContainer_TakesATransUnitWithoutTranslateAsTranslatableAndANoteWithoutFromAsNoSemantics()
+        {
+            using (var dir = new TempFolder())
+            {
+                var container = new XmlDataContainer();
+                Assert.True(container.ReadDataElementsFromFileIntoList(dir.File("main.xlf", "<xliff><file><body>" +
+                    "<trans-unit id=\"string.ok\"><source>OK</source><note>plain</note></trans-unit></body></file></xliff>")));
+
+                Assert.Equal("true", container.DataElement(0).Translatable);
+                Assert.Null(container.DataElement(0).Semantics);
+            }
+        }
     }
 }

@@ -125,7 +125,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BuildTasks
                 xmlFileData.Ident = xmlNodes.Attributes["id"].Value;
 
                 //Get the translatable attribute value of translate
-                xmlFileData.Translatable = (xmlNodes.Attributes["translate"].Value == "yes") ? "true" : "false";
+                xmlFileData.Translatable = (xmlNodes.Attributes["translate"] == null || xmlNodes.Attributes["translate"].Value == "yes") ? "true" : "false";
 
                 // retrieve the data from the subnodes
                 foreach (XmlNode subnode in xmlNodes.ChildNodes)
@@ -145,7 +145,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BuildTasks
                             }
                         case "note":
                             {
-                                if (subnode.Attributes["from"].Value == "Semantics")
+                                if (subnode.Attributes["from"] != null && subnode.Attributes["from"].Value == "Semantics")
                                 {
                                     xmlFileData.Semantics = strChildNodeName;
                                 }
