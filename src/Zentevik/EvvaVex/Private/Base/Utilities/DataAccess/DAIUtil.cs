@@ -642,8 +642,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         case DefConstants.PMSVRUInt32Array:
                             {
                                 uint[] uintArray = dar.GetUInt32(tag);
-                                retval = new int[uintArray.Length];
-                                NativeUtilities.Copy.UInt32sToInt32s(uintArray, retval);
+                                if (uintArray != null)
+                                {
+                                    retval = new int[uintArray.Length];
+                                    NativeUtilities.Copy.UInt32sToInt32s(uintArray, retval);
+                                }
                                 break;
                             }
                         case DefConstants.PMSVRInt32Array:
@@ -652,22 +655,28 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         case DefConstants.PMSVRUInt16Array:
                             {
                                 ushort[] ushortArray = dar.GetUInt16(tag);
-                                retval = new int[ushortArray.Length];
-
-                                for (int i = 0; i < ushortArray.Length; i++)
+                                if (ushortArray != null)
                                 {
-                                    retval[i] = ushortArray[i];
+                                    retval = new int[ushortArray.Length];
+
+                                    for (int i = 0; i < ushortArray.Length; i++)
+                                    {
+                                        retval[i] = ushortArray[i];
+                                    }
                                 }
                                 break;
                             }
                         case DefConstants.PMSVRInt16Array:
                             {
                                 short[] shortArray = dar.GetInt16(tag);
-                                retval = new int[shortArray.Length];
-
-                                for (int i = 0; i < shortArray.Length; i++)
+                                if (shortArray != null)
                                 {
-                                    retval[i] = shortArray[i];
+                                    retval = new int[shortArray.Length];
+
+                                    for (int i = 0; i < shortArray.Length; i++)
+                                    {
+                                        retval[i] = shortArray[i];
+                                    }
                                 }
                                 break;
                             }
