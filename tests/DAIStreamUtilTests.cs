@@ -1,8 +1,10 @@
 using System.IO;
 using Xunit;
+using Zentevik.EvvaVex.Private.Base.Utilities.Brokering;
 using Zentevik.EvvaVex.Private.Base.Utilities.DataAccess;
 using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
+using Zentevik.EvvaVex.Public.Interfaces.DataAccess.Streamer;
 using Zentevik.EvvaVex.Public.Types.DataAccess.DataObject;
 using static Zentevik.EvvaVex.Private.Base.Utilities.Tests.DataObjectSteps;
 
@@ -27,6 +29,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.True(Same((IDataObject)patient.Children[0], (IDataObject)fromXml.Children[0]));
                 Assert.Equal("BINARY_STREAMER", binary.BrokerContext);
                 Assert.True(Same(patient, DAIStreamUtil.GetDataObject(binary)));
+                // the payload is what the binary streamer writes, without the buffer's unused tail
+                var written = new MemoryStream();
+                ((IDataObjectOutputStream)Broker.GetBroker("BINARY_STREAMER").CreateInstance("IDataObjectOutputStream")).WriteDataObject(written, patient);
+                Assert.Equal(written.ToArray(), binary.ByteBuffer);
             }
             string filtered = DAIStreamUtil.StreamDataObject(patient, false, true);
             string xml = DAIStreamUtil.StreamDataObject(patient, true, false);

@@ -134,7 +134,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 stream = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                 resourceLoc = new FileInfo(fileName).FullName;
             }
-            catch (System.IO.FileNotFoundException e)
+            catch (System.IO.IOException e) when (e is System.IO.FileNotFoundException || e is System.IO.DirectoryNotFoundException)
             {
                 if (LogEvent.fileAccess.isOn)
                     Log.LogInfo(LogEvent.fileAccess, "File not found" + fileName, e);
@@ -269,7 +269,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 {
                     MemoryStream stream = new MemoryStream();
                     outstream.WriteDataObject(stream, dataObject);
-                    byte[] buffer = stream.GetBuffer();
+                    byte[] buffer = stream.ToArray();
                     binaryDataObject = new BinaryDataObject();
                     binaryDataObject.ByteBuffer = buffer;
                     binaryDataObject.BrokerContext = "BINARY_STREAMER";
