@@ -17,6 +17,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal(20200101120000123L, new DateTimeUtil("20200101120000.123456").LongValue());
             Assert.Equal(20200101120000500L, new DateTimeUtil("20200101120000.5").LongValue());
             Assert.Equal(20200101000000000L, new DateTimeUtil("20200101").LongValue());
+            // a UTC offset is no part of the digits
+            Assert.Equal(20200101120000000L, new DateTimeUtil("20200101120000+0100").LongValue());
+            Assert.Equal(20200101000000000L, new DateTimeUtil("20200101-0500").LongValue());
         }
 
         [Fact]

@@ -573,6 +573,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities {
 		/// <returns>Long with YYYYMMDDHHMMSSFFF format</returns>
 		private static long DateTimeStringToLong(string dtString){
 			StringBuilder sb = new StringBuilder();
+			dtString = StripOffUtcOffset(dtString);
 			sb.Append(dtString.PadRight(14, '0').Substring(0,14));
 			if (dtString.Length <= 15){
 				sb.Append("000");
