@@ -167,6 +167,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.False(some.HasAttribute(Modality) || some.HasAttribute(PatientName));
             Assert.True(some.HasAttribute(0x0008103E) && some.GetAttributeValue(0x0008103E) == null);
             Assert.Equal(DICOMValueRep.LO, DAIUtil.GetDicomValueRepresentation(some, 0x0008103E));
+            DataItemsFactoryUtil.CopyAttribute((IDataObjectReadAccess)series, (IDataObjectWriteAccess)target, 0x0008103E);
+            Assert.Equal(DICOMValueRep.LO, DAIUtil.GetDicomValueRepresentation(target, 0x0008103E));
             Assert.NotSame(item, DAIUtil.GetDataObjectValue(some, Sequence));
             Assert.Equal("changed", DAIUtil.GetStringValue(DAIUtil.GetDataObjectValue(some, Sequence), 0x00080018));
             // a shallow copy keeps the one without value, so it compares equal

@@ -510,7 +510,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             // check whether a factory instance is already determined for this implementation (key is the broker IDictionary implementation).
             IDataObjectCreate factory;
 
-            if (dataObjectCreate.TryGetValue(contextBroker, out factory))
+            if (TryGetDataObjectCreate(contextBroker, out factory))
             {
                 return factory.CreateIPersistentDataObject();
             }
@@ -521,7 +521,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
             if (factory != null)
             {
-                dataObjectCreate[contextBroker] = factory;
+                lock (dataObjectCreate) { dataObjectCreate[contextBroker] = factory; }
                 result = factory.CreateIPersistentDataObject();
             }
             else
@@ -574,7 +574,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             // check whether a factory instance is already determined for this implementation (key is the broker IDictionary implementation).
             IDataObjectCreate factory;
 
-            if (dataObjectCreate.TryGetValue(contextBroker, out factory))
+            if (TryGetDataObjectCreate(contextBroker, out factory))
             {
                 return factory.CreateIHierarchicalDataObject();
             }
@@ -585,7 +585,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
             if (factory != null)
             {
-                dataObjectCreate[contextBroker] = factory;
+                lock (dataObjectCreate) { dataObjectCreate[contextBroker] = factory; }
                 result = factory.CreateIHierarchicalDataObject();
             }
             else
@@ -638,7 +638,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             // check whether a factory instance is already determined for this implementation (key is the broker IDictionary implementation).
             IDataObjectCreate factory;
 
-            if (dataObjectCreate.TryGetValue(contextBroker, out factory))
+            if (TryGetDataObjectCreate(contextBroker, out factory))
             {
                 return factory.CreateIHierarchicalDataObjectModify();
             }
@@ -649,7 +649,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
             if (factory != null)
             {
-                dataObjectCreate[contextBroker] = factory;
+                lock (dataObjectCreate) { dataObjectCreate[contextBroker] = factory; }
                 result = factory.CreateIHierarchicalDataObjectModify();
             }
             else
@@ -702,7 +702,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             // check whether a factory instance is already determined for this implementation (key is the broker IDictionary implementation).
             IDataObjectCreate factory;
 
-            if (dataObjectCreate.TryGetValue(contextBroker, out factory))
+            if (TryGetDataObjectCreate(contextBroker, out factory))
             {
                 return factory.CreateIDataObject();
             }
@@ -713,7 +713,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
             if (factory != null)
             {
-                dataObjectCreate[contextBroker] = factory;
+                lock (dataObjectCreate) { dataObjectCreate[contextBroker] = factory; }
                 result = factory.CreateIDataObject();
             }
             else
@@ -742,7 +742,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             // check whether a factory instance is already determined for this implementation (key is the broker IDictionary implementation).
             IDataObjectCreate factory;
 
-            if (dataObjectCreate.TryGetValue(contextBroker, out factory))
+            if (TryGetDataObjectCreate(contextBroker, out factory))
             {
                 return factory.CreateIDataAttribute();
             }
@@ -753,7 +753,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
             if (factory != null)
             {
-                dataObjectCreate[contextBroker] = factory;
+                lock (dataObjectCreate) { dataObjectCreate[contextBroker] = factory; }
                 result = factory.CreateIDataAttribute();
             }
             else
@@ -762,6 +762,20 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Looks up the cached data object creator of the broker context.
+        /// </summary>
+        /// <param name="contextBroker">context to be used for object or instance creation.</param>
+        /// <param name="factory">the cached data object creator, if any.</param>
+        /// <returns>True if a creator is cached for the context.</returns>
+        private static bool TryGetDataObjectCreate(Broker contextBroker, out IDataObjectCreate factory)
+        {
+            lock (dataObjectCreate)
+            {
+                return dataObjectCreate.TryGetValue(contextBroker, out factory);
+            }
         }
 
         /// <summary>
@@ -776,12 +790,20 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 contextBroker = defaultContext;
             }
             IDataAttributeCreate factory;
-            if (dataAttributeCreate.TryGetValue(contextBroker, out factory))
+            bool found;
+            lock (dataAttributeCreate)
+            {
+                found = dataAttributeCreate.TryGetValue(contextBroker, out factory);
+            }
+            if (found)
             {
                 return factory;
             }
             factory = CreateIDataAttribute(contextBroker) as IDataAttributeCreate;
-            dataAttributeCreate[contextBroker] = factory;
+            lock (dataAttributeCreate)
+            {
+                dataAttributeCreate[contextBroker] = factory;
+            }
             if (factory == null)
             {
                 Log.LogInfo(LogEvent.daiutil, "Could not find IDataAttributeCreate: " + contextBroker + SystemConstants.eol + ExceptionHelper.GetStackTraceFromCurrentThread());
