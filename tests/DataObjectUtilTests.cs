@@ -82,6 +82,18 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
         }
 
         [Fact]
+        public void SelectObjects_ComparesTwoAttributesAndTakesABracketInsideAQuotedString()
+        {
+            IDataObject study = New("Study", (0x0020000Du, "1.2"), (0x1001100Fu, new[] {
+                New("MFImageObject", (0x00080018u, "1"), (0x00280010u, (ushort)512), (0x00280011u, (ushort)512)),
+                New("MFImageObject", (0x00080018u, "2"), (0x00280010u, (ushort)128), (0x00280011u, (ushort)256)),
+                New("MFImageObject", (0x00080018u, "3"), (0x00280010u, (ushort)256), (0x00280011u, (ushort)256)) }));
+
+            Assert.Equal(new[] { "1", "3" }, Uids(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[Rows == Columns]")));
+            Assert.Equal(new[] { "1", "3" }, Uids(DataObjectUtil.SelectObjects(study, "MRMultiFrameSequence[SOPInstanceUID != 'a]b' && Rows > 200]")));
+        }
+
+        [Fact]
         public void InitializeDataObject_AddsTheTypesAttributesWithoutValueAndOneEmptyItemPerSequence()
         {
             IDataDictionary piim = DAIDictionaryUtil.PIIMDictionary;

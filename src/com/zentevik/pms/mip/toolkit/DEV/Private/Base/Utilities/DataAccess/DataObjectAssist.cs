@@ -698,7 +698,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         throw new System.FormatException();
                     }
                     // extract hash code for condition
-                    string key = rei.Residue.Substring(0, delim);
+                    string key = rei.Residue;
                     // short circuit if condition was processed earlier
                     FilterParser parse = (FilterParser) hash[key];
                     if (null != parse)
@@ -707,7 +707,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         {
                             return null;
                         }
-                        rei.Pos += (delim + 1);
+                        rei.Pos = rei.Input.Length - (parse.Residue.Input.Length - parse.Residue.Pos);
+                        rei.More();
                     }
                     else
                     {
@@ -959,7 +960,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                                 }
                                 int cmp;
                                 if (value is int)
-                                    cmp = ((int) value) - System.Convert.ToInt32((string) target);
+                                    cmp = ((int) value) - System.Convert.ToInt32(target);
                                 else if (target is int)
                                     cmp = System.Convert.ToInt32((string) value) - (int) target;
                                 else
