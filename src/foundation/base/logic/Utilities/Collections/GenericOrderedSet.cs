@@ -484,8 +484,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             {
                 if (fastAccess.Contains(value))
                 {
-                    if (InnerList.IndexOf(value) < index) index--;
-                    InnerList.Remove(value);
+                    int existing = IndexByComparer(value);
+                    if (existing < index) index--;
+                    InnerList.RemoveAt(existing);
                 }
                 else
                 {
@@ -500,7 +501,17 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
 
         private int InternalIndexOf(TValue item)
         {
-            return InnerList.IndexOf(item);
+            return IndexByComparer(item);
+        }
+
+        private int IndexByComparer(TValue value)
+        {
+            IEqualityComparer<TValue> comparer = fastAccess.Comparer;
+            for (int i = 0; i < InnerList.Count; i++)
+            {
+                if (comparer.Equals(InnerList[i], value)) return i;
+            }
+            return -1;
         }
 
         private void InternalInsert(int index, TValue value)
@@ -509,8 +520,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             {
                 if (fastAccess.Contains(value))
                 {
-                    if (InnerList.IndexOf(value) < index) index--;
-                    InnerList.Remove(value);
+                    int existing = IndexByComparer(value);
+                    if (existing < index) index--;
+                    InnerList.RemoveAt(existing);
                 }
                 else
                 {
@@ -526,7 +538,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             if (fastAccess.Contains(value))
             {
                 fastAccess.Remove(value);
-                returnVal = InnerList.Remove(value);
+                int position = IndexByComparer(value);
+                returnVal = position >= 0;
+                if (returnVal) InnerList.RemoveAt(position);
             }
             return returnVal;
         }
