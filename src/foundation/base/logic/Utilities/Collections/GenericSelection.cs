@@ -142,10 +142,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             int i2 = Items.Count;
             if (c != null)
             {
+                List<T> seen = new List<T>();
                 foreach (T t in c)
                 {
-                    if (t != null)
+                    if ((t != null) && !seen.Contains(t))
                     {
+                        seen.Add(t);
                         if (Items.Contains(t))
                         {
                             i2--;
