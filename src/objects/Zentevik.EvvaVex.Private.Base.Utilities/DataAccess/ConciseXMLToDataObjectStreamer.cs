@@ -320,7 +320,15 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
 		public IHierarchicalDataObject ReadHierarchicalDataObject(FileStream stream, string baseUri) 
 		{  
-			return ReadPersistentDataObject(stream, null); 
+			IDataObject dataObject = ReadDataObject(stream, baseUri);       
+			if (dataObject is IHierarchicalDataObject)
+			{
+				return dataObject as IHierarchicalDataObject;
+			}
+			else
+			{
+				throw Warn("Data object is not a HierarchicalDataObject", dataObject);
+			}        
 
 		} //ReadHierarchicalDataObject
 
@@ -471,8 +479,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 								String name = String.Empty;
 								uint precision = 0;
 								name = ParsePIValue("Name", pi.Value);
-								precision = System.Convert.ToUInt32(ParsePIValue("Precision", pi.Value));
-								if (!string.IsNullOrEmpty(name))
+								string precisionStr = ParsePIValue("Precision", pi.Value);
+								precision = string.IsNullOrEmpty(precisionStr) ? 0 : System.Convert.ToUInt32(precisionStr);
+								if (!string.IsNullOrEmpty(name) && ctxAccess != null)
 								{
 									if (precision == 0)
 									{
