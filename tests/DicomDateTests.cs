@@ -17,5 +17,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.Equal(DateTime.MinValue, System.Convert.ToDateTime(new DicomDate("20230229"), invariant));
             Assert.Equal(DateTime.MinValue, System.Convert.ToDateTime(new DicomDate(""), invariant));
         }
+
+        [Fact]
+        public void DicomDates_SortFromEarlyToLate()
+        {
+            var dates = new[] { new DicomDate("20240229"), new DicomDate("19991231"), new DicomDate("20240301") };
+            Array.Sort(dates);
+            Assert.Equal(new[] { "19991231", "20240229", "20240301" }, Array.ConvertAll(dates, d => d.ToString("yyyyMMdd", CultureInfo.InvariantCulture)));
+        }
     }
 }

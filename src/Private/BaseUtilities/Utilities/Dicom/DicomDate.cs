@@ -91,16 +91,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Dicom
 		/// <param name="dicomDateObject">the object which will be compared to this one.</param>
 		/// <returns>
 		/// <para>A signed number indicating the relative values of the other object and this instance.</para>
-		/// <para>Less than zero: The other object is earlier than this instance.</para>
+		/// <para>Less than zero: This instance is earlier than the other object.</para>
 		/// <para>Zero: This instance is the same as the object..</para>
-		/// <para>Greater than zero: The other object is later than this instance.</para>
+		/// <para>Greater than zero: This instance is later than the other object.</para>
 		/// </returns>
 		public int CompareTo(object dicomDateObject)
 		{
 			if(dicomDateObject is DicomDate)
 			{
 				DateTime aDateTime = ((DicomDate)dicomDateObject).dateTime;
-				return aDateTime.CompareTo(this.dateTime);
+				return this.dateTime.CompareTo(aDateTime);
 			}
 			throw new ArgumentException("Object is not a DicomDate");
 		}
