@@ -31,6 +31,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Wall sub = root.GetCreateWall("WallMonitorTestsSub");
                 sub.Put("Ratio", 0.5);
                 Assert.Equal("none", root.GetString("WallMonitorTestsMissing", "none"));
+                // a sub-wall asked for is made, so the reads in it are reported too
+                Assert.Equal(3, Wall.RootGetInt("WallMonitorTestsUnset", "Limit", 3));
 
                 var cockpit = PublishedCockpitInfoProviders.GetAllProviders().Single(p => p.ShortName == "WallMonitor");
                 return new[] { cockpit.Info(true), cockpit.Info(false) };
@@ -50,6 +52,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Contains("WallMonitorTestsBefore = (string) loaded   [Get:0 Put:0]", info[0]);
                 Assert.Contains("WallMonitorTestsCount = (int) 7   [Get:2 Put:1]  defaults[2]: 0 | 1", info[0]);
                 Assert.Contains("WallMonitorTestsMissing = (string) none   [Get:1 Put:0]", info[0]);
+                Assert.Contains("WallMonitorTestsUnset = (Wall) {", info[0]);
+                Assert.Contains("  Limit = (int) 3   [Get:1 Put:0]", info[0]);
                 Assert.Contains("WallMonitorTestsSub = (Wall) {     [Get:1 Put:1]" + Environment.NewLine
                     + "  Ratio = (double) 0.5   [Get:0 Put:1]" + Environment.NewLine + "}", info[0]);
                 // without: only the entries used since
