@@ -179,8 +179,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// <param name="query">The query.</param>
         public static IDataObject SelectSingleObject(IDataObject root, string query)
         {
-            Traverser et = new Traverser(null, null);
-            return et.SelectObjects(root, query);
+            Traverser traverser = new Traverser(null, null);
+            return traverser.SelectObjects(root, query);
         }
 
         /// <summary>
@@ -201,8 +201,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// <param name="match">The match.</param>
         public static IDataObject SelectSingleObject(IDataObject root, string query, MatchHandler match)
         {
-            Traverser et = new Traverser(null, match);
-            return et.SelectObjects(root, query);
+            Traverser traverser = new Traverser(null, match);
+            return traverser.SelectObjects(root, query);
         }
 
         /// <summary>
@@ -214,8 +214,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         public static IDataObject[] SelectObjects(IDataObject root, string query, MatchHandler match)
         {
             ArrayList list = new ArrayList();
-            Traverser et = new Traverser(list, match);
-            et.SelectObjects(root, query);
+            Traverser traverser = new Traverser(list, match);
+            traverser.SelectObjects(root, query);
             IDataObject[] arr = new IDataObject[list.Count];
             list.CopyTo(arr);
             list.Clear();
