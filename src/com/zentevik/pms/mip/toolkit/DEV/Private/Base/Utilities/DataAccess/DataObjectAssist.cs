@@ -500,14 +500,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 {
                     return (null == list) ? root : null;
                 }
-                Scanner rei = new Scanner(query);
+                Scanner lex = new Scanner(query);
                 bool local;
                 string stream;
-                if ('/' == rei.More())
+                if ('/' == lex.More())
                 {
                     local = false;
-                    stream = rei.Residue;
-                    rei.More();
+                    stream = lex.Residue;
+                    lex.More();
                 }
                 else
                 {
@@ -516,7 +516,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 }
 
                 IDataObject obj;
-                if ('[' == rei.Token)
+                if ('[' == lex.Token)
                 {
                     obj = ParseFilter(root, stream);
                 }
@@ -576,11 +576,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             /// </summary>
             private IDataObject ParseObject(IDataObject root, string query)
             {
-                Scanner rei = new Scanner(query);
+                Scanner lex = new Scanner(query);
                 IDataObjectDictionaryAccess da = (IDataObjectDictionaryAccess) root;
                 int rep;
 
-                if ('[' == rei.More())
+                if ('[' == lex.More())
                 {
                     uint[] attrs = root.AttributeTags;
                     foreach (uint tag in attrs)
@@ -611,27 +611,27 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                     string name = null;
                     string type = null;
 
-                    string parse = rei.Residue;
-                    if (Scanner.NAME == rei.Token)
+                    string parse = lex.Residue;
+                    if (Scanner.NAME == lex.Token)
                     {
                         tag = 0;
-                        name = rei.Value;
-                        rei.More();
+                        name = lex.Value;
+                        lex.More();
                     }
-                    else if (Scanner.HEXNUM == rei.Token)
+                    else if (Scanner.HEXNUM == lex.Token)
                     {
-                        tag = (uint)rei.Number;
+                        tag = (uint)lex.Number;
                         name = null;
-                        rei.More();
+                        lex.More();
                     }
 
-                    if ('.' == rei.Token)
+                    if ('.' == lex.Token)
                     {
-                        rei.More();
-                        if (Scanner.NAME == rei.Token)
+                        lex.More();
+                        if (Scanner.NAME == lex.Token)
                         {
-                            parse = rei.Residue;
-                            type = rei.Value;
+                            parse = lex.Residue;
+                            type = lex.Value;
                         }
                         else // not conforming
                         {
@@ -688,17 +688,17 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             /// </summary>
             private IDataObject ParseFilter(IDataObject root, string query)
             {
-                Scanner rei = new Scanner(query);
-                rei.More();
-                if ('[' == rei.Token)
+                Scanner lex = new Scanner(query);
+                lex.More();
+                if ('[' == lex.Token)
                 {
-                    int delim = rei.Residue.IndexOf(']');
+                    int delim = lex.Residue.IndexOf(']');
                     if (0 > delim)
                     {
                         throw new System.FormatException();
                     }
                     // extract hash code for condition
-                    string key = rei.Residue;
+                    string key = lex.Residue;
                     // short circuit if condition was processed earlier
                     FilterParser parse = (FilterParser) hash[key];
                     if (null != parse)
@@ -707,36 +707,36 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         {
                             return null;
                         }
-                        rei.Pos = rei.Input.Length - (parse.Residue.Input.Length - parse.Residue.Pos);
-                        rei.More();
+                        lex.Pos = lex.Input.Length - (parse.Residue.Input.Length - parse.Residue.Pos);
+                        lex.More();
                     }
                     else
                     {
-                        parse = new FilterParser(rei);
+                        parse = new FilterParser(lex);
                         hash[key] = parse;
                         if (!parse.Match(root, match))
                         {
                             return null;
                         }
-                        rei = parse.Residue;
-                        if (']' != rei.More())
+                        lex = parse.Residue;
+                        if (']' != lex.More())
                         {
                             throw new System.FormatException();
                         }
                     }
-                    rei.More();
+                    lex.More();
                 }
 
-                if ('/' == rei.Token)
+                if ('/' == lex.Token)
                 {
-                    string parse = rei.Residue;
-                    if ('/' == rei.More())
+                    string parse = lex.Residue;
+                    if ('/' == lex.More())
                     {
                         return Descent(root, parse);
                     }
                     return ParseObject(root, parse);
                 }
-                else if (Scanner.EOS != rei.Token)
+                else if (Scanner.EOS != lex.Token)
                 {
                     throw new System.FormatException();
                 }
