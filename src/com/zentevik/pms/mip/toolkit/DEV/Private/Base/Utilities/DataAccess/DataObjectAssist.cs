@@ -902,15 +902,15 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 }
                 IDataObjectDictionaryAccess da = (IDataObjectDictionaryAccess) obj;
                 uint[] tags = obj.AttributeTags;
-                for (int iet = 0; iet < code.Count; iet++)
+                for (int pc = 0; pc < code.Count; pc++)
                 {
-                    char eval = (char) code[iet];
+                    char eval = (char) code[pc];
                     switch (eval)
                     {
                         case Scanner.DECNUM:
                         case Scanner.HEXNUM:
                         case Scanner.STRING:
-                            stack.Push(code[++iet]);
+                            stack.Push(code[++pc]);
                             break;
                         case Scanner.HOOK:
                             stack.Push(
@@ -918,7 +918,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                             break;
                         case Scanner.NAME:
                             {
-                                string name = (string)code[++iet];
+                                string name = (string)code[++pc];
                                 uint tag = 0;
                                 foreach (uint atag in tags)
                                 {
@@ -1005,10 +1005,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         case Scanner.ANDIF:
                             {
                                 bool res1 = PopTerm(obj);
-                                iet++;
+                                pc++;
                                 if (!res1)
                                 {
-                                    iet += (int) code[iet];
+                                    pc += (int) code[pc];
                                 }
                                 stack.Push(res1);
                                 break;
@@ -1019,10 +1019,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         case Scanner.ORIF:
                             {
                                 bool res1 = PopTerm(obj);
-                                iet++;
+                                pc++;
                                 if (res1)
                                 {
-                                    iet += (int) code[iet];
+                                    pc += (int) code[pc];
                                 }
                                 stack.Push(res1);
                                 break;
