@@ -560,10 +560,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                     IDataObject[] objs = DataObjectProxy.GetDataObjectArray(root, tag);
                     foreach (IDataObject obj in objs)
                     {
-                        IDataObject backJoint = SelectObjects(obj, query);
-                        if ((null != backJoint) && (null == list))
+                        IDataObject found = SelectObjects(obj, query);
+                        if ((null != found) && (null == list))
                         {
-                            return backJoint;
+                            return found;
                         }
                     }
                 }
@@ -597,10 +597,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         IDataObject[] objs = DataObjectProxy.GetDataObjectArray(root, tag);
                         foreach (IDataObject obj in objs)
                         {
-                            IDataObject backJoint = ParseFilter(obj, query);
-                            if ((null != backJoint) && (null == list))
+                            IDataObject found = ParseFilter(obj, query);
+                            if ((null != found) && (null == list))
                             {
-                                return backJoint;
+                                return found;
                             }
                         }
                     }
@@ -671,10 +671,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                             {
                                 continue;
                             }
-                            IDataObject backJoint = ParseFilter(memb, parse);
-                            if ((null != backJoint) && (null == list))
+                            IDataObject found = ParseFilter(memb, parse);
+                            if ((null != found) && (null == list))
                             {
-                                return backJoint;
+                                return found;
                             }
                         }
                     }
