@@ -950,13 +950,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                                 object value = PopValue(obj);
                                 if (value is uint)
                                 {
-                                    int value1 = (int) (uint) value;
-                                    value = value1;
+                                    value = (int) (uint) value;
                                 }
                                 if (target is uint)
                                 {
-                                    int value2 = (int) (uint) target;
-                                    target = value2;
+                                    target = (int) (uint) target;
                                 }
                                 int cmp;
                                 if (value is int)
