@@ -553,7 +553,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         continue;
                     }
                     AttributeInfoUtil.GetStoredPmsVR(root, tag, out rep);
-                    if (19 != rep && 20 != rep)
+                    if (PMSValueRep.DataObject != rep && PMSValueRep.DataObjectArray != rep)
                     {
                         continue;
                     }
@@ -590,7 +590,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                             continue;
                         }
                         AttributeInfoUtil.GetStoredPmsVR(root, tag, out rep);
-                        if (19 != rep && 20 != rep)
+                        if (PMSValueRep.DataObject != rep && PMSValueRep.DataObjectArray != rep)
                         {
                             continue;
                         }
@@ -655,7 +655,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                             continue;
                         }
                         AttributeInfoUtil.GetStoredPmsVR(root, atag, out rep);
-                        if (19 != rep && 20 != rep)
+                        if (PMSValueRep.DataObject != rep && PMSValueRep.DataObjectArray != rep)
                         {
                             continue;
                         }
@@ -1049,7 +1049,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         return null;
                     }
                     int rep = DataObjectProxy.GetVRTypeCode(obj, tag);
-                    return (15 == rep || 16 == rep)
+                    return (PMSValueRep.String == rep || PMSValueRep.StringArray == rep)
                                ? (object)DataObjectProxy.GetString(obj, tag)
                                : (object)DataObjectProxy.GetInt(obj, tag);
                 }
