@@ -590,39 +590,39 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             int vrTC, mode;   // dummy
             AttributeInfoUtil.GetStoredVRInformation(source, tag, out vrTC, out mode);
             switch(vrTC) {
-                case 0: 
-                case 22: 
+                case PMSValueRep.ByteArray: 
+                case PMSValueRep.ByteArrayForBinary: 
                     return (source as IDataObjectReadAccess).GetByte(tag);
-                case 1: 
-                case 2: 
+                case PMSValueRep.Int16: 
+                case PMSValueRep.Int16Array: 
                     return (source as IDataObjectReadAccess).GetInt16(tag);
-                case 5: 
-                case 6: 
+                case PMSValueRep.Int32: 
+                case PMSValueRep.Int32Array: 
                     return (source as IDataObjectReadAccess).GetInt32(tag);
-                case 3: 
-                case 4: 
+                case PMSValueRep.UInt16: 
+                case PMSValueRep.UInt16Array: 
                     return (source as IDataObjectReadAccess).GetUInt16(tag);
-                case 7: 
-                case 8:
+                case PMSValueRep.UInt32: 
+                case PMSValueRep.UInt32Array:
                     return (source as IDataObjectReadAccess).GetUInt32(tag);
-                case 11: 
-                case 12: 
+                case PMSValueRep.Single: 
+                case PMSValueRep.SingleArray: 
                     return (source as IDataObjectReadAccess).GetSingle(tag);
-                case 13: 
-                case 14: 
+                case PMSValueRep.Double: 
+                case PMSValueRep.DoubleArray: 
                     return (source as IDataObjectReadAccess).GetDouble(tag);
-                case 9: 
-                case 10: 
+                case PMSValueRep.Int64: 
+                case PMSValueRep.Int64Array: 
                     return (source as IDataObjectReadAccess).GetInt64(tag);
-                case 15:
-                case 16:
-                case 17:
-                case 18:
+                case PMSValueRep.String:
+                case PMSValueRep.StringArray:
+                case PMSValueRep.DataROID:
+                case PMSValueRep.DataROIDArray:
                     return (source as IDataObjectReadAccess).GetString(tag);
-                case 19: 
-                case 20: 
+                case PMSValueRep.DataObject: 
+                case PMSValueRep.DataObjectArray: 
                     return (source as IDataObjectReadAccess).GetDataObject(tag);
-                case 21: 
+                case PMSValueRep.BulkData: 
                     return (source as IDataObjectReadAccess).GetBulkData(tag);
             }
             return null;
@@ -755,19 +755,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
 
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 1:
-                case 2: 
+                case PMSValueRep.Int16:
+                case PMSValueRep.Int16Array: 
                     (source as IDataObjectWriteAccess).SetInt16(tag, vrTC, -1, new short[]{(short)val});
                     break;
-                case 5:
-                case 6: 
+                case PMSValueRep.Int32:
+                case PMSValueRep.Int32Array: 
                     (source as IDataObjectWriteAccess).SetInt32(tag, vrTC, -1, new int[]{val});
                     break;
-                case 3:
-                case 4: 
+                case PMSValueRep.UInt16:
+                case PMSValueRep.UInt16Array: 
                     (source as IDataObjectWriteAccess).SetUInt16(tag, vrTC, -1, new ushort[]{(ushort)val});
                     break;
-                case 8:
+                case PMSValueRep.UInt32Array:
                 default: 
                     (source as IDataObjectWriteAccess).SetUInt32(tag, vrTC, -1, new uint[]{(uint)val});
                     break;
@@ -794,16 +794,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             }           
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 1:
-                case 2: 
+                case PMSValueRep.Int16:
+                case PMSValueRep.Int16Array: 
                     return (source as IDataObjectReadAccess).GetInt16(tag)[0];
-                case 5:
-                case 6: 
+                case PMSValueRep.Int32:
+                case PMSValueRep.Int32Array: 
                     return (source as IDataObjectReadAccess).GetInt32(tag)[0];
-                case 3:
-                case 4: 
+                case PMSValueRep.UInt16:
+                case PMSValueRep.UInt16Array: 
                     return ((source as IDataObjectReadAccess).GetUInt16(tag)[0]) & 0xffff;
-                case 8:
+                case PMSValueRep.UInt32Array:
                 default: 
                     return (int)(source as IDataObjectReadAccess).GetUInt32(tag)[0];
             }
@@ -845,27 +845,27 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
 
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 1:
-                case 2: 
+                case PMSValueRep.Int16:
+                case PMSValueRep.Int16Array: 
                     short[] st = new short[val.Length];
                     for (int n = 0; n < st.Length; n++) {
                         st[n] = (short)val[n];
                     }
                     (source as IDataObjectWriteAccess).SetInt16(tag, vrTC, -1, st);
                     break;
-                case 5: 
-                case 6: 
+                case PMSValueRep.Int32: 
+                case PMSValueRep.Int32Array: 
                     (source as IDataObjectWriteAccess).SetInt32(tag, vrTC, -1, val);
                     break;
-                case 3:
-                case 4: 
+                case PMSValueRep.UInt16:
+                case PMSValueRep.UInt16Array: 
                     ushort[] ut = new ushort[val.Length];
                     for (int n = 0; n < ut.Length; n++) {
                         ut[n] = (ushort)val[n];
                     }
                     (source as IDataObjectWriteAccess).SetUInt16(tag, vrTC, -1, ut);
                     break;
-                case 8:
+                case PMSValueRep.UInt32Array:
                 default: 
                     uint[] uut = new uint[val.Length];
                     for (int n = 0; n < uut.Length; n++) {
@@ -913,26 +913,26 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             }           
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 1:
-                case 2: 
+                case PMSValueRep.Int16:
+                case PMSValueRep.Int16Array: 
                     short[] st = (source as IDataObjectReadAccess).GetInt16(tag);
                     int[] ti = new int[st.Length];
                     for (int i = 0; i < st.Length; i++) {
                         ti[i] = st[i];
                     }
                     return ti;
-                case 5: 
-                case 6: 
+                case PMSValueRep.Int32: 
+                case PMSValueRep.Int32Array: 
                     return (source as IDataObjectReadAccess).GetInt32(tag);
-                case 3:
-                case 4: 
+                case PMSValueRep.UInt16:
+                case PMSValueRep.UInt16Array: 
                     ushort[] ut = (source as IDataObjectReadAccess).GetUInt16(tag);
                     int[] tu = new int[ut.Length];
                     for (int i = 0; i < ut.Length; i++) {
                         tu[i] = (ut[i] & 0xffff);
                     }
                     return tu;
-                case 8:
+                case PMSValueRep.UInt32Array:
                 default: 
                     uint[] uut = (source as IDataObjectReadAccess).GetUInt32(tag);
                     int[] tuu = new int[uut.Length];
@@ -957,12 +957,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
 
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 11: 
-                case 12: 
+                case PMSValueRep.Single: 
+                case PMSValueRep.SingleArray: 
                     (source as IDataObjectWriteAccess).SetSingle(tag, vrTC, -1, new float[]{(float)val});
                     break;
-                case 13:
-                case 14:
+                case PMSValueRep.Double:
+                case PMSValueRep.DoubleArray:
                 default:
                     (source as IDataObjectWriteAccess).SetDouble(tag, vrTC, -1, new double[]{val});
                     break;
@@ -989,11 +989,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             }                       
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 11: 
-                case 12:
+                case PMSValueRep.Single: 
+                case PMSValueRep.SingleArray:
                     return (source as IDataObjectReadAccess).GetSingle(tag)[0];
-                case 13:
-                case 14:
+                case PMSValueRep.Double:
+                case PMSValueRep.DoubleArray:
                 default:
                     return (source as IDataObjectReadAccess).GetDouble(tag)[0];
             }
@@ -1011,16 +1011,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
 
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 11: 
-                case 12: 
+                case PMSValueRep.Single: 
+                case PMSValueRep.SingleArray: 
                     float[] f = new float[val.Length];
                     for (int i = 0; i < f.Length; i++) {
                         f[i] = (float)val[i];
                     }
                     (source as IDataObjectWriteAccess).SetSingle(tag, vrTC, -1, f);
                     break;
-                case 13: 
-                case 14:
+                case PMSValueRep.Double: 
+                case PMSValueRep.DoubleArray:
                 default:
                     (source as IDataObjectWriteAccess).SetDouble(tag, vrTC, -1, val);
                     break;
@@ -1065,16 +1065,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             }           
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 11: 
-                case 12: 
+                case PMSValueRep.Single: 
+                case PMSValueRep.SingleArray: 
                     float[] f = (source as IDataObjectReadAccess).GetSingle(tag);
                     double[] t = new double[f.Length];
                     for (int i = 0; i < f.Length; i++) {
                         t[i] = f[i];
                     }
                     return t;
-                case 13: 
-                case 14:
+                case PMSValueRep.Double: 
+                case PMSValueRep.DoubleArray:
                 default:
                     return (source as IDataObjectReadAccess).GetDouble(tag);
             }
@@ -1094,12 +1094,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
 
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 11: 
-                case 12: 
+                case PMSValueRep.Single: 
+                case PMSValueRep.SingleArray: 
                     (source as IDataObjectWriteAccess).SetSingle(tag, vrTC, -1, new float[]{val});
                     break;
-                case 13: 
-                case 14:
+                case PMSValueRep.Double: 
+                case PMSValueRep.DoubleArray:
                 default:
                     (source as IDataObjectWriteAccess).SetDouble(tag, vrTC, -1, new double[]{val});
                     break;
@@ -1126,11 +1126,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             }                       
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 11: 
-                case 12: 
+                case PMSValueRep.Single: 
+                case PMSValueRep.SingleArray: 
                     return (source as IDataObjectReadAccess).GetSingle(tag)[0];
-                case 13: 
-                case 14:
+                case PMSValueRep.Double: 
+                case PMSValueRep.DoubleArray:
                 default:
                     return (float)(source as IDataObjectReadAccess).GetDouble(tag)[0];
             }
@@ -1149,16 +1149,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
                 // Enforce protocol by coercing parameter type i.e. actual type may not match
-                case 13: 
-                case 14:
+                case PMSValueRep.Double: 
+                case PMSValueRep.DoubleArray:
                     double[] f = new double[val.Length];
                     for (int i = 0; i < f.Length; i++) {
                         f[i] = val[i];
                     }
                     (source as IDataObjectWriteAccess).SetDouble(tag, vrTC, -1, f);
                     break;
-                case 11: 
-                case 12: 
+                case PMSValueRep.Single: 
+                case PMSValueRep.SingleArray: 
                 default:
                     (source as IDataObjectWriteAccess).SetSingle(tag, vrTC, -1, val);
                     break;
@@ -1203,16 +1203,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             }                       
             int vrTC = DataObjectUtil.GetVRTypeCode(source, tag);
             switch (vrTC) {
-                case 13: 
-                case 14:
+                case PMSValueRep.Double: 
+                case PMSValueRep.DoubleArray:
                     double[] f = (source as IDataObjectReadAccess).GetDouble(tag);
                     float[] t = new float[f.Length];
                     for (int i = 0; i < f.Length; i++) {
                         t[i] = (float)f[i];
                     }
                     return t;
-                case 11: 
-                case 12: 
+                case PMSValueRep.Single: 
+                case PMSValueRep.SingleArray: 
                 default:
                     return (source as IDataObjectReadAccess).GetSingle(tag);
             }
