@@ -818,7 +818,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             if (source == null) {
                 throw new ArgumentNullException();
             }
-            (source as IDataObjectWriteAccess).SetUInt16(tag, 4, -1, val);
+            (source as IDataObjectWriteAccess).SetUInt16(tag, PMSValueRep.UInt16Array, DICOMValueRep.None, val);
         }
         
         // Attribute member value setter
@@ -830,7 +830,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess {
             if (source == null) {
                 throw new ArgumentNullException();
             }
-            (source as IDataObjectWriteAccess).SetInt16(tag, 2, -1, val);
+            (source as IDataObjectWriteAccess).SetInt16(tag, PMSValueRep.Int16Array, DICOMValueRep.None, val);
         }
         
         // Attribute member value setter
