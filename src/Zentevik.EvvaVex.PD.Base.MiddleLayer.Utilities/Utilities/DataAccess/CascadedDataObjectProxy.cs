@@ -138,8 +138,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 				AttributeInfoUtil.GetStoredVRInformation(Source, tag, out vr, out length);
 				switch(vr)
 				{
-					case 19:
-					case 20:
+					case PMSValueRep.DataObject:
+					case PMSValueRep.DataObjectArray:
 						break;
 						
 					default:
