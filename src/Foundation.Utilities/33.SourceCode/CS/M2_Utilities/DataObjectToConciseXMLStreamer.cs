@@ -241,7 +241,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         {
             int vr = dataAttribute.PMSRepresentation;
             // We may chose not to stream bulk data
-            if (!streamBulkData  && vr == 21)
+            if (!streamBulkData  && vr == PMSValueRep.BulkData)
             {
                 return;
             }
@@ -278,12 +278,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
             switch (vr)
             {
-                case 19:
+                case PMSValueRep.DataObject:
                     {
                         OutputDataObject(domElement, (IDataObject)attValue);
                     }
                     break;
-                case 20:
+                case PMSValueRep.DataObjectArray:
                     {
                         IDataObjectArray objectArray = (IDataObjectArray)attValue;
                         for (int i = 0; i < attValue.NrOfElements; i++)
@@ -292,46 +292,46 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         }
                     }
                     break;
-                case 15:
+                case PMSValueRep.String:
                     domElement.AppendChild(xmlDoc.CreateTextNode(((IString)attValue).Value));
                     break;
-                case 1:
+                case PMSValueRep.Int16:
                     domElement.AppendChild(xmlDoc.CreateTextNode(((IInt16)attValue).Value.ToString()));
                     break;
-                case 3:
+                case PMSValueRep.UInt16:
                     domElement.AppendChild(xmlDoc.CreateTextNode(((IUInt16)attValue).Value.ToString()));
                     break;
-                case 5:
+                case PMSValueRep.Int32:
                     domElement.AppendChild(xmlDoc.CreateTextNode(((IInt32)attValue).Value.ToString()));
                     break;
-                case 7:
+                case PMSValueRep.UInt32:
                     domElement.AppendChild(xmlDoc.CreateTextNode(((IUInt32)attValue).Value.ToString()));
                     break;
-                case 9:
+                case PMSValueRep.Int64:
                     domElement.AppendChild(xmlDoc.CreateTextNode(((IInt64)attValue).Value.ToString()));
                     break;
-                case 11:
+                case PMSValueRep.Single:
                     domElement.AppendChild(xmlDoc.CreateTextNode(((ISingle)attValue).Value.ToString()));
                     break;
-                case 13:
+                case PMSValueRep.Double:
                     domElement.AppendChild(xmlDoc.CreateTextNode(((IDouble)attValue).Value.ToString()));
                     break;
-                case 17:
+                case PMSValueRep.DataROID:
                     domElement.AppendChild(xmlDoc.CreateTextNode(((IDataROID)attValue).Value.ToString()));
                     break;
-                case 2:
-                case 4:
-                case 6:
-                case 8:
-                case 10:
-                case 12:
-                case 14:
-                case 16:
-                case 18:
+                case PMSValueRep.Int16Array:
+                case PMSValueRep.UInt16Array:
+                case PMSValueRep.Int32Array:
+                case PMSValueRep.UInt32Array:
+                case PMSValueRep.Int64Array:
+                case PMSValueRep.SingleArray:
+                case PMSValueRep.DoubleArray:
+                case PMSValueRep.StringArray:
+                case PMSValueRep.DataROIDArray:
                     domElement.AppendChild(xmlDoc.CreateTextNode(GetStringValue(vr, attValue)));
                     break;
-                case 0: // drop into
-                case 22:
+                case PMSValueRep.ByteArray: // drop into
+                case PMSValueRep.ByteArrayForBinary:
                     {
                         int size = attValue.NrOfElements;
                         byte[] vs;
@@ -347,7 +347,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                         domElement.AppendChild(xmlDoc.CreateCDataSection(GetStringValue(vs, vs.Length)));
                     }
                     break;
-                case 21:
+                case PMSValueRep.BulkData:
                     WriteBulkData(domElement, (IBulkData)attValue);
                     break;
                 default:
@@ -449,31 +449,31 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 string newString = String.Empty;
                 switch (pmsVR)
                 {
-                    case 2:
+                    case PMSValueRep.Int16Array:
                         newString = ((IInt16Array)attValue).get_Element(i).ToString();
                         break;
-                    case 4:
+                    case PMSValueRep.UInt16Array:
                         newString = ((IUInt16Array)attValue).get_Element(i).ToString();
                         break;
-                    case 6:
+                    case PMSValueRep.Int32Array:
                         newString = ((IInt32Array)attValue).get_Element(i).ToString();
                         break;
-                    case 8:
+                    case PMSValueRep.UInt32Array:
                         newString = ((IUInt32Array)attValue).get_Element(i).ToString();
                         break;
-                    case 10:
+                    case PMSValueRep.Int64Array:
                         newString = ((IInt64Array)attValue).get_Element(i).ToString();
                         break;
-                    case 12:
+                    case PMSValueRep.SingleArray:
                         newString = ((ISingleArray)attValue).get_Element(i).ToString();
                         break;
-                    case 14:
+                    case PMSValueRep.DoubleArray:
                         newString = ((IDoubleArray)attValue)[i].ToString();
                         break;
-                    case 16:
+                    case PMSValueRep.StringArray:
                         newString = ((IStringArray)attValue).get_Element(i);
                         break;
-                    case 18:
+                    case PMSValueRep.DataROIDArray:
                         newString = ((IDataROIDArray)attValue).get_Element(i).ToString();
                         break;
                 }
