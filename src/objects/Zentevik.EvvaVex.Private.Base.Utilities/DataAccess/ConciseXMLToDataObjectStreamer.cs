@@ -664,7 +664,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 						foreach (IDataAttributeDefinition attrDef in attrDefs)
 						{
 							int vRep = attrDef.Representation;
-							if (vRep==19 || vRep==20)
+							if (vRep==PMSValueRep.DataObject || vRep==PMSValueRep.DataObjectArray)
 							{
 								IList nestedObjects = attrDef.NestedObjectTypeDefinitions;
 								if (nestedObjects != null) 
