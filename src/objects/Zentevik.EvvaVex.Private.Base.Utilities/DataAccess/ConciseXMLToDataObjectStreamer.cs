@@ -43,7 +43,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			for (int i=0; i < tagTypes.Length; i++)
 			{
 				TagType tagType = (TagType)tagTypes.GetValue(i);
-				tagTypeTable.Add(((TagType)tagType).ToString(), tagType);
+				tagTypeTable.Add(tagType.ToString(), tagType);
 			}
 			PMSVRTypeTable.Add("None", PMSValueRep.None);
 			PMSVRTypeTable.Add("ByteArray", PMSValueRep.ByteArray);
@@ -1084,7 +1084,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 		private Hashtable nameToAttrDef;
 		private string tagContent;
 		private bool DEBUG = LogEvent.unknown.IsOn;
-		private Broker broker = (Broker) Broker.GetBroker("DEFAULT");
+		private Broker broker = Broker.GetBroker("DEFAULT");
 		private System.Xml.XmlNode curNode;
 
 		private IHierarchicalDataObject curParentOfCHILDREN;
