@@ -315,7 +315,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 				string[] values = new string[1];
 				values[0] = theType;
 				IDataObjectWriteAccess doMod = (IDataObjectWriteAccess)dataObject;
-				doMod.SetString(PmsNestedTypeTag, 15, 10, values);
+				doMod.SetString(PmsNestedTypeTag, PMSValueRep.String, DICOMValueRep.LO, values);
 			}
 
 			int nrOfAttributes = dataObject.NumberOfAttributes;
