@@ -6,8 +6,7 @@ using Zentevik.EvvaVex.Private.Base.Utilities.Collections;
 using Zentevik.EvvaVex.Private.Interfaces.Stream;
 using Zentevik.EvvaVex.Public.Interfaces.Miscellaneous;
 
-using COx = Zentevik.EvvaVex.Private.Base.Utilities.Collections.OrderedCollection;
-using IOCx = Zentevik.EvvaVex.Private.Interfaces.Utilities.IOrderedCollection;
+using Zentevik.EvvaVex.Private.Interfaces.Utilities;
 using Zentevik.EvvaVex.Private.Base.Utilities.Stream;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics.Test
@@ -56,8 +55,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics.Test
     {
       int count = (int) (100000000 / divider);
       Timing timing = null;
-      IOCx colIC = Factory.CreateIOrderedCollection();
-      COx colC = (COx)Factory.CreateIOrderedCollection();
+      IOrderedCollection colIC = Factory.CreateIOrderedCollection();
+      OrderedCollection colC = (OrderedCollection)Factory.CreateIOrderedCollection();
       System.Collections.IList colI = Factory.CreateIOrderedCollection();
       int tmp = 0;
 
@@ -74,7 +73,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics.Test
       timing = new Timing();
       timing.Start();
       for (int i = 0; i < count; i++)
-        tmp = ((COx)colIC).Count;
+        tmp = ((OrderedCollection)colIC).Count;
       timing.Stop();
       PrintResourceUsage("timeCast OrderedCollection<-IOrderedCollection.Size ", timing);
 
