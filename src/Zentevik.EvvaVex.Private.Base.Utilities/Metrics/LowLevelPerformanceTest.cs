@@ -114,28 +114,28 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics.Test
       }
       int myHash = 1;
       int NoOfChar = strValue.Length;
-      char[] micaBuff = new char[NoOfChar];
+      char[] chars = new char[NoOfChar];
 
         // ReSharper disable RedundantAssignment
-      micaBuff = strValue.ToCharArray(0, NoOfChar);
+      chars = strValue.ToCharArray(0, NoOfChar);
         // ReSharper restore RedundantAssignment
 
       if (NoOfChar > 25)
       {
         for (int i = 0; i < 10; i++)
         {
-          myHash = myHash * 37 + micaBuff[i];
+          myHash = myHash * 37 + chars[i];
         }
         for (int i = NoOfChar - 1; i > NoOfChar - 11; i--)
         {
-          myHash = myHash * 37 + micaBuff[i];
+          myHash = myHash * 37 + chars[i];
         }
       }
       else
       {
         for (int i = 0; i < NoOfChar; i++)
         {
-          myHash = myHash * 37 + micaBuff[i];
+          myHash = myHash * 37 + chars[i];
         }
       }
       return myHash;
