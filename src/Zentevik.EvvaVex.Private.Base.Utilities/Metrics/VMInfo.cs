@@ -342,8 +342,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics
       sb.Append("Check Licenses       : ").Append(SystemConstants.CheckLicenses).AppendLine();
       sb.Append("Anti-Debugging       : ").Append(SystemConstants.AntiDebugging).AppendLine();
       sb.Append("Resources from dll's : ").Append(SystemConstants.ResourcesFromDll).AppendLine();
-      bool flag1 = false;
-      bool flag2 = false;
+      bool isLocalAdmin = false;
+      bool isDomainAdmin = false;
       try
       {
         WindowsPrincipal windowsPrincipal = null;
@@ -351,18 +351,18 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics
           windowsPrincipal = new WindowsPrincipal(windowsIdentity);
         if (windowsPrincipal != null)
         {
-          SecurityIdentifier securityIdentifier = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
-          if (securityIdentifier != null)
-            flag1 = windowsPrincipal.IsInRole(securityIdentifier);
+          SecurityIdentifier administratorsSid = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
+          if (administratorsSid != null)
+            isLocalAdmin = windowsPrincipal.IsInRole(administratorsSid);
           SecurityIdentifier user = windowsIdentity.User;
-          SecurityIdentifier sid = null;
+          SecurityIdentifier domainSid = null;
           if (user != null)
-            sid = user.AccountDomainSid;
-          if (sid != null)
+            domainSid = user.AccountDomainSid;
+          if (domainSid != null)
           {
-            SecurityIdentifier sid2 = new SecurityIdentifier(WellKnownSidType.AccountDomainAdminsSid, sid);
-            if (sid2 != null)
-              flag2 = windowsPrincipal.IsInRole(sid2);
+            SecurityIdentifier domainAdminsSid = new SecurityIdentifier(WellKnownSidType.AccountDomainAdminsSid, domainSid);
+            if (domainAdminsSid != null)
+              isDomainAdmin = windowsPrincipal.IsInRole(domainAdminsSid);
           }
         }
       }
@@ -370,8 +370,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Metrics
       {
         sb.Append(" Exception in getting Admin info: " + exception);
       }
-      sb.Append("Local Admin          : ").Append(flag1).AppendLine();
-      sb.Append("Domain Admin         : ").Append(flag2).AppendLine();
+      sb.Append("Local Admin          : ").Append(isLocalAdmin).AppendLine();
+      sb.Append("Domain Admin         : ").Append(isDomainAdmin).AppendLine();
       sb.Append("PATH                 : ").AppendLine(PlatformUtil.GetEnvironmentString("PATH"));
       sb.Append("EVVAVEX_PRODUCTVERSION: ").AppendLine(PlatformUtil.GetEnvironmentString("EVVAVEX_PRODUCTVERSION"));
       sb.Append("EVVAVEX_TITLE:        : ").AppendLine(PlatformUtil.GetEnvironmentString("EVVAVEX_TITLE"));
