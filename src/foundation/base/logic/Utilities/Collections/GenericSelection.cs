@@ -63,20 +63,20 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
         /// <param name="selectable">Item whose presence within the selection base class instance shall be set.</param>
         public void ExclusiveSelect(T selectable)
         {
-            int i = 0;
-            int i2 = Items.Count;
+            int added = 0;
+            int dropped = Items.Count;
             if (selectable != null)
             {
                 if (Items.Contains(selectable))
                 {
-                    i2--;
+                    dropped--;
                 }
                 else
                 {
-                    i++;
+                    added++;
                 }
             }
-            if ((i + i2) > 0)
+            if ((added + dropped) > 0)
             {
                 Items.Clear();
                 if (selectable != null)
@@ -138,8 +138,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
         /// <param name="c">Collection of items whose presence within the selection collection shall be set.</param>
         public void ExclusiveSelectRange(ICollection<T> c)
         {
-            int i = 0;
-            int i2 = Items.Count;
+            int added = 0;
+            int dropped = Items.Count;
             if (c != null)
             {
                 List<T> seen = new List<T>();
@@ -150,25 +150,25 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
                         seen.Add(t);
                         if (Items.Contains(t))
                         {
-                            i2--;
+                            dropped--;
                         }
                         else
                         {
-                            i++;
+                            added++;
                         }
                     }
                 }
             }
-            if ((i + i2) > 0)
+            if ((added + dropped) > 0)
             {
-                if (((Items.Count - i2) + i) > 1)
+                if (((Items.Count - dropped) + added) > 1)
                 {
                     if (!allowMultipleSelection)
                     {
                         throw new ArgumentException("Multiple selection is not allowed.");
                     }
                 }
-                if (i2 > 0)
+                if (dropped > 0)
                 {
                     Items.Clear();
                 }
