@@ -106,16 +106,16 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             }
             if (c != null)
             {
-                bool flag = false;
+                bool changed = false;
                 foreach (T t in c)
                 {
                     if ((t != null) && !Items.Contains(t))
                     {
                         Items.Add(t);
-                        flag = true;
+                        changed = true;
                     }
                 }
-                if (flag)
+                if (changed)
                 {
                     OnSelectionChanged(null);
                 }
