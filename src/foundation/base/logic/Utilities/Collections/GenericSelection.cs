@@ -174,11 +174,11 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
                 }
                 if (c != null)
                 {
-                    foreach (T t2 in c)
+                    foreach (T item in c)
                     {
-                        if ((t2 != null) && !Items.Contains(t2))
+                        if ((item != null) && !Items.Contains(item))
                         {
-                            Items.Add(t2);
+                            Items.Add(item);
                         }
                     }
                 }
