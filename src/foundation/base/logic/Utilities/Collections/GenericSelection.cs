@@ -216,12 +216,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
         {
             if (c != null)
             {
-                int num = Items.Count;
+                int countBefore = Items.Count;
                 foreach (T t in c)
                 {
                     Items.Remove(t);
                 }
-                if (Items.Count != num)
+                if (Items.Count != countBefore)
                 {
                     OnSelectionChanged(null);
                 }
@@ -245,9 +245,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
         /// </summary>
         public void DeselectAll()
         {
-            int num = Items.Count;
+            int countBefore = Items.Count;
             Items.Clear();
-            if (Items.Count != num)
+            if (Items.Count != countBefore)
             {
                 OnSelectionChanged(null);
             }
