@@ -264,15 +264,15 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             {
                 array.Capacity = index + this.Count;
             }
-            int num = Count;
+            int count = Count;
             int i = 0;
 
-            while (i < num && index < array.Count)
+            while (i < count && index < array.Count)
             {
                 array[index++] = InnerList[i];
                 i++;
             }
-            while (i < num)
+            while (i < count)
             {
                 array.Add(InnerList[i]);
                 i++;
@@ -294,15 +294,15 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Collections
             {
                 array.Capacity = index + this.Count;
             }
-            int num = Count;
+            int count = Count;
             int i = 0;
 
-            while (i < num && index < array.Count)
+            while (i < count && index < array.Count)
             {
                 array[index++] = InnerList[i];
                 i++;
             }
-            while (i < num)
+            while (i < count)
             {
                 array.Add(InnerList[i]);
                 i++;
