@@ -476,7 +476,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping
 
             internal void Info(ref StringBuilder info, string offset, bool details, bool toplevel)
             {
-                bool flag = false;
+                bool afterEntry = false;
                 WallItemTracker wallItemTracker;
                 foreach (KeyValuePair<string, WallItemTracker> keyValuePair in table)
                 {
@@ -493,7 +493,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping
                             info.Append(offset);
                             info.Append(keyValuePair.Key);
                             wallItemTracker.Info(ref info, details);
-                            flag = true;
+                            afterEntry = true;
                         }
                         else
                         {
@@ -502,10 +502,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping
                             {
                                 ++nrTopWalls;
                             }
-                            if (flag)
+                            if (afterEntry)
                             {
                                 info.AppendLine();
-                                flag = false;
+                                afterEntry = false;
                             }
                             info.Append(offset);
                             info.Append(keyValuePair.Key);
