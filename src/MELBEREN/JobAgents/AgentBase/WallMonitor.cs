@@ -637,18 +637,18 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping
                     info.Append("]");
                     if (fallbackValues.Count > 0)
                     {
-                        bool flag = true;
+                        bool first = true;
                         foreach (object fallbackValue in fallbackValues)
                         {
-                            if (!flag || (fallbackValue == null || actualValue == null || fallbackValue != actualValue) && (actualValue != null || fallbackValues.Count <= 0 || fallbackValues[0] == null))
+                            if (!first || (fallbackValue == null || actualValue == null || fallbackValue != actualValue) && (actualValue != null || fallbackValues.Count <= 0 || fallbackValues[0] == null))
                             {
-                                if (!flag)
+                                if (!first)
                                 {
                                     info.Append(" | ");
                                 }
                                 else
                                 {
-                                    flag = false;
+                                    first = false;
                                     if (fallbackValues.Count == 1)
                                     {
                                         info.Append("  default: ");
