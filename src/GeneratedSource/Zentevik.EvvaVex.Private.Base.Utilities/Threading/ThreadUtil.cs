@@ -112,9 +112,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 			DeadlockDetector.RegisterThread(Thread.CurrentThread);
 			try
 			{
-				DataForThreadPoolThread dtptt = (DataForThreadPoolThread) state;
+				DataForThreadPoolThread threadData = (DataForThreadPoolThread) state;
 				// invoke the actual job after registering thread
-				dtptt.Callback.Invoke(dtptt.State);
+				threadData.Callback.Invoke(threadData.State);
 			}
 			catch(Exception e)
 			{
