@@ -136,9 +136,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading.Test
 			Stream fis = new FileStream(infile.FullName, FileMode.Open, FileAccess.Read);
 			Stream fos = new FileStream("c:/test.copy", FileMode.Create);
 
-			FileCopyTaskTester cj = new FileCopyTaskTester(1, fis, fos);
-			FileCopyTaskTester bj = new FileCopyTaskTester(2, fis, fos);
-			FileCopyTaskTester wj = new FileCopyTaskTester(3, fis, fos);
+			FileCopyTaskTester readJob = new FileCopyTaskTester(1, fis, fos);
+			FileCopyTaskTester busyJob = new FileCopyTaskTester(2, fis, fos);
+			FileCopyTaskTester writeJob = new FileCopyTaskTester(3, fis, fos);
 
 			long indexIn = fis.Length - fis.Position;
 			int nrParts = (int) indexIn / bufLength;
@@ -147,10 +147,10 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading.Test
 				nrParts = nrParts + 1;
 			
 			int i;
-			ArrayList bal = new ArrayList(10);
+			ArrayList taskData = new ArrayList(10);
 			for (i = 0; i < nrParts; i++)
 			{
-				bal.Add(cj.GetFileCopyTaskData(i));
+				taskData.Add(readJob.GetFileCopyTaskData(i));
 			}
 
 			bool pipeLine;
@@ -166,33 +166,33 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading.Test
 
 			if (pipeLine)
 			{
-				ArrayList jl = new ArrayList(10);
-				jl.Add(cj);
+				ArrayList readJobs = new ArrayList(10);
+				readJobs.Add(readJob);
 
-				TaskSchedulerNode rts = new TaskSchedulerNode();
-				rts.Init(null, jl, true, false);
+				TaskSchedulerNode readNode = new TaskSchedulerNode();
+				readNode.Init(null, readJobs, true, false);
 
-				ArrayList jl2 = new ArrayList(10);
-				jl2.Add(bj);
+				ArrayList busyJobs = new ArrayList(10);
+				busyJobs.Add(busyJob);
 
-				TaskSchedulerNode ts = new TaskSchedulerNode();
-				ts.Init(rts, jl2, true, false);
+				TaskSchedulerNode busyNode = new TaskSchedulerNode();
+				busyNode.Init(readNode, busyJobs, true, false);
 
-				ArrayList jl3 = new ArrayList(10);
-				jl3.Add(wj);
-				TaskSchedulerNode lts = new TaskSchedulerNode();
-				lts.Init(ts, jl3, true, false);
+				ArrayList writeJobs = new ArrayList(10);
+				writeJobs.Add(writeJob);
+				TaskSchedulerNode writeNode = new TaskSchedulerNode();
+				writeNode.Init(busyNode, writeJobs, true, false);
 
 				for (i = 0; i < nrParts; i++)
 				{
-					rts.ScheduleTaskData((ITaskData) bal[i]);
+					readNode.ScheduleTaskData((ITaskData) taskData[i]);
 				}
 				
 				for (; i > 0; i--)
 				{
 					try
 					{
-						_ = lts.CompletedTaskData;
+						_ = writeNode.CompletedTaskData;
 					}
 					catch (System.Threading.ThreadInterruptedException e)
 					{
@@ -201,19 +201,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading.Test
 				}
 
 				// doesn't matter, all done
-				rts.StopScheduling();
-				ts.StopScheduling();
-				lts.StopScheduling();
+				readNode.StopScheduling();
+				busyNode.StopScheduling();
+				writeNode.StopScheduling();
 			}
 
 			else
 			{
 				for (i = 0; i < nrParts; i++)
 				{
-					ITaskData data = (ITaskData) bal[i];
-					cj.Perform(data);
-					bj.Perform(data);
-					wj.Perform(data);
+					ITaskData data = (ITaskData) taskData[i];
+					readJob.Perform(data);
+					busyJob.Perform(data);
+					writeJob.Perform(data);
 				}
 			}
 
