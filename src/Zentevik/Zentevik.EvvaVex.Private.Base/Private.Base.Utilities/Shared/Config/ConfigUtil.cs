@@ -301,19 +301,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                 {
                     type = "<no-type>";
                 }
-                string hostId = GetConfigStringValue(repositoryConfigEntry, 0x30011059u, false);
-                if (hostId == null)
+                string repositoryId = GetConfigStringValue(repositoryConfigEntry, 0x30011059u, false);
+                if (repositoryId == null)
                 {
-                    hostId = "<no-id>";
+                    repositoryId = "<no-id>";
                 }
                 string name = GetConfigStringValue(repositoryConfigEntry, 0x30011057u, false);
-                if ( (name != null) && (! name.Equals(hostId)) )
+                if ( (name != null) && (! name.Equals(repositoryId)) )
                 {
-                    descriptive = type + " " + name + " (" + hostId + ")";
+                    descriptive = type + " " + name + " (" + repositoryId + ")";
                 }
                 else
                 {
-                    descriptive = type + " " + hostId;
+                    descriptive = type + " " + repositoryId;
                 }
             }
             if (descriptive == null)
