@@ -301,7 +301,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                 {
                     type = "<no-type>";
                 }
-                string repositoryId = GetConfigStringValue(repositoryConfigEntry, 0x30011059u, false);
+                string repositoryId = GetConfigStringValue(repositoryConfigEntry, RepositoryID.Value, false);
                 if (repositoryId == null)
                 {
                     repositoryId = "<no-id>";
@@ -329,7 +329,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
             if (performerConfigEntry != null)
             {
                 descriptive
-                  = GetConfigStringValue(performerConfigEntry,0x30011055u,false);
+                  = GetConfigStringValue(performerConfigEntry,PerformerID.Value,false);
                 if (descriptive == null)
                 {
                     descriptive = performerConfigEntry.Type;
