@@ -1153,7 +1153,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             int count = list.Count - 1;
             if(count >= 0 && list[count] != null)
             {
-                current = CrateHierarchicalDataObjectFromDataObject(list[count]);
+                current = CreateHierarchicalDataObjectFromDataObject(list[count]);
                 retVal = current;
             }
             count--;
@@ -1165,7 +1165,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
     
                 if (tempCurrent != null)
                 {
-                    previous = CrateHierarchicalDataObjectFromDataObject(tempCurrent);
+                    previous = CreateHierarchicalDataObjectFromDataObject(tempCurrent);
                     SetParentChildRelationship(previous, current);
                     current = previous;
                 }
@@ -1191,7 +1191,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         /// (possibly the right type). 
         /// </summary>
         /// <returns>Returns the created IHierarchicalDataObject</returns>
-        private static IHierarchicalDataObject CrateHierarchicalDataObjectFromDataObject(IDataObject dataObject)
+        private static IHierarchicalDataObject CreateHierarchicalDataObjectFromDataObject(IDataObject dataObject)
         {
             IHierarchicalDataObject retVal = dataObject as IHierarchicalDataObject;
             if (retVal == null)
