@@ -876,7 +876,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         {
             IDataObjectOutputStream dataObjectXMLWriterHelper = GetConciseXMLOutputStreamer(dictionary);
             string conciseXMLString = null;
-            conciseXMLString = (string)((DataObjectToConciseXMLStreamer)dataObjectXMLWriterHelper).WriteHierarchicalDataObject(dataObject);
+            conciseXMLString = ((DataObjectToConciseXMLStreamer)dataObjectXMLWriterHelper).WriteHierarchicalDataObject(dataObject);
             return conciseXMLString;
         }
         public static String WriteDataObjectToXMLString(IDataObject dataObject, IDataDictionary dictionary)
@@ -893,7 +893,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         {
             IDataObjectOutputStream dataObjectXMLWriterHelper = GetConciseXMLOutputStreamer(dictionary);
             string conciseXMLString = null;
-            conciseXMLString = (string)((DataObjectToConciseXMLStreamer)dataObjectXMLWriterHelper).WriteDataObject(dataObject);
+            conciseXMLString = ((DataObjectToConciseXMLStreamer)dataObjectXMLWriterHelper).WriteDataObject(dataObject);
             return conciseXMLString;
         }
 
@@ -1068,7 +1068,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         {
             IDataObjectOutputStream dataObjectXMLWriterHelper = GetConciseXMLOutputStreamer(dictionary);
             string conciseXMLString = null;
-            conciseXMLString = (string)((DataObjectToConciseXMLStreamer)dataObjectXMLWriterHelper).WritePersistentDataObject(dataObject);
+            conciseXMLString = ((DataObjectToConciseXMLStreamer)dataObjectXMLWriterHelper).WritePersistentDataObject(dataObject);
             return conciseXMLString;
         }
         #endregion
