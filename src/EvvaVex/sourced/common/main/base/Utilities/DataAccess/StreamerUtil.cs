@@ -415,7 +415,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                     dictionary = Dictionary.CompleteMultiDictionary;
                 }
                 dataObjectInputStream.Dictionary = dictionary;
-                dataObject = (IHierarchicalDataObject)(dataObjectInputStream.ReadHierarchicalDataObject(stream));
+                dataObject = dataObjectInputStream.ReadHierarchicalDataObject(stream);
             }
             return dataObject;
         }
