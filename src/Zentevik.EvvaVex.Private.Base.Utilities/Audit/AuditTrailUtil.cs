@@ -296,9 +296,9 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
 		/// </returns>
 		public static IDataObject CreateRemoteNodeObject(IDataObject configDataObject)
 		{
-			string aeTitle = GetStringValue(configDataObject, 805376040u, null);
-			string hostName = DAIUtil.GetStringValue(configDataObject, 805376048u);
-			string ipAddress = DAIUtil.GetStringValue(configDataObject, 805376049u);
+			string aeTitle = GetStringValue(configDataObject, Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.AETitle.Value, null);
+			string hostName = DAIUtil.GetStringValue(configDataObject, Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.HostName.Value);
+			string ipAddress = DAIUtil.GetStringValue(configDataObject, Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.IPAddress.Value);
 			return CreateRemoteNodeObject(aeTitle, ipAddress, hostName);
 		}
 
@@ -526,7 +526,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
 					IConfiguration configuration = rep as IConfiguration;
 					if (configuration != null)
 					{
-						string configLabel = DAIUtil.GetStringValue(configuration.ConfigurationData, 805376089u);
+						string configLabel = DAIUtil.GetStringValue(configuration.ConfigurationData, Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.RepositoryID.Value);
 
 						if (!string.IsNullOrEmpty(configLabel))
 						{
