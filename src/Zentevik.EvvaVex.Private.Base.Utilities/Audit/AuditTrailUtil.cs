@@ -99,7 +99,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
 			2097165u, 
 			524368u, 
 			4194899u, 
-			524310u 
+			Zentevik.EvvaVex.Public.InformationModels.Dicom.DICOMTags.SOP_CLASS_UID 
 		};
 
 		/// <summary>
