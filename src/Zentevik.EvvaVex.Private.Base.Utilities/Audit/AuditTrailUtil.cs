@@ -279,7 +279,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
 		/// Create a remoteNode DataObject. (Auditable)
 		/// Auditable element is used to store remote nodes in the audit trail
 		/// RemoteNode TYPE: CPD 3.2
-		/// Bug 18026: UE should not use any auditable types.
+		/// UE should not use any auditable types.
 		/// <TYPE name="RemoteNodeType">
 		/// <COMPOUND>
 		///   <ITEM mult="false" name="IP-Address"  />
@@ -306,7 +306,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
 		/// Create a remoteNode DataObject. (Auditable)
 		/// Auditable element is used to store remote nodes in the audit trail
 		/// RemoteNode TYPE: CPD 3.2
-		/// Bug 18026: UE should not use any auditable types.
+		/// UE should not use any auditable types.
 		/// <TYPE name="RemoteNodeType">
 		/// <COMPOUND>
 		///   <ITEM mult="false" name="IP-Address"  />
@@ -333,7 +333,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
 		/// Create a remoteNode DataObject. (Auditable)
 		/// Auditable element is used to store remote nodes in the audit trail
 		/// RemoteNode TYPE: CPD 3.2
-		/// Bug 18026: UE should not use any auditable types.
+		/// UE should not use any auditable types.
 		/// <TYPE name="RemoteNodeType">
 		/// <COMPOUND>
 		///   <ITEM mult="false" name="IP-Address"  />
