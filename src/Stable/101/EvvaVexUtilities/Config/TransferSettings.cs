@@ -1026,7 +1026,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
             {
                 dataObject = GetParent(GetParent(dataObject as IHierarchicalDataObject) as IHierarchicalDataObject);
             }
-            return DAIUtil.GetStringValue(dataObject, 524310u);
+            return DAIUtil.GetStringValue(dataObject, DICOMTags.SOP_CLASS_UID);
         }
 
         private static string GetType(IDataObject dataObject)
