@@ -365,12 +365,12 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
             cookie = DAIUtil.GetAttributeValue(inParam, 805380107u) as IDataObject;
             if (null != inParam)
             {
-                ((IDataObjectWriteAccess)inParam).SetString(1073832960u, 16, -1,
+                ((IDataObjectWriteAccess)inParam).SetString(1073832960u, PMSValueRep.StringArray, -1,
                     theSupportedSOPClasses);
             }
             if (null != cookie)
             {
-                ((IDataObjectWriteAccess)cookie).SetString(1073832960u, 16, -1,
+                ((IDataObjectWriteAccess)cookie).SetString(1073832960u, PMSValueRep.StringArray, -1,
                    theSupportedSOPClasses);
                 Log.LogInfo(LogEvent.unknown, "Associated SOPs set in External Cookie data");
             }
