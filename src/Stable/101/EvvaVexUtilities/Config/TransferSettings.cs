@@ -308,7 +308,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                     {
                         if (null == transferSettings)
                         {
-                            transferSettings = DataItemsFactoryUtil.CreateIDataObject((Broker)null);
+                            transferSettings = DataItemsFactoryUtil.CreateIDataObject(null);
                             transferSettings.Init(null);
                         }
                         DAIUpdateUtil.MoveDataAttribute(805376237u, sourceTransferSettings, transferSettings);
