@@ -104,7 +104,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 			if (isMultiFrame)
 			{
 				IDataObject parentObject = (IDataObject)dataObject.Parent;
-				IDataObject mrMRMFSeqAttr=(IDataObject)DAIUtil.GetAttributeValue(parentObject, 0x1001100Fu);
+				IDataObject mrMRMFSeqAttr=(IDataObject)DAIUtil.GetAttributeValue(parentObject, ComponentTags.MRMRMultiFrameSequence);
 				IUInt32 att =(IUInt32)DAIUtil.GetAttributeValue(mrMRMFSeqAttr, 0x10011010u);
 				if (att != null)
 				{
@@ -222,7 +222,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 
         public static void AddMFImageObjectSequence(IDataObject seriesObject, string mfSOPInstanceUID, short nrSFImageObjects, IDataDictionary dataDictionary)
         {
-            IDataAttributeValue tempAttr = DAIUtil.GetAttributeValue(seriesObject, 0x1001100Fu);
+            IDataAttributeValue tempAttr = DAIUtil.GetAttributeValue(seriesObject, ComponentTags.MRMRMultiFrameSequence);
             if (tempAttr == null)
             {
                 if (mfSOPInstanceUID == null)
@@ -237,7 +237,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
                 ((IPkgDataObject)mrMRMFObject).Init("MFImageObject", dataDictionary);
                 ((IDataObjectWriteAccess)mrMRMFObject).SetString(0x00080018u, ValueRepresentation.UI, AttributeValueType.String, new String[] { mfSOPInstanceUID });
                 ((IDataObjectWriteAccess)mrMRMFObject).SetUInt32(0x10011010u, ValueRepresentation.UL, AttributeValueType.UInt32, new uint[] { (uint)nrSFImageObjects });
-                ((IDataObjectAttributeModify)seriesObject).SetAttributeValue(0x1001100Fu, ValueRepresentation.SQ, AttributeValueType.DataObject, (IDataAttributeValue)mrMRMFObject);
+                ((IDataObjectAttributeModify)seriesObject).SetAttributeValue(ComponentTags.MRMRMultiFrameSequence, ValueRepresentation.SQ, AttributeValueType.DataObject, (IDataAttributeValue)mrMRMFObject);
             }
         }
         /// <summary>
