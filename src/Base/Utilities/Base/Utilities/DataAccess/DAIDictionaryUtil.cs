@@ -45,7 +45,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
 		/// <summary>
 		/// Key tags of the series level
 		/// </summary>
-		public static readonly uint[] seriesKeyTags = new uint[] {0x0020000E};
+		public static readonly uint[] seriesKeyTags = new uint[] {PIMConstants.SERIES_SeriesInstanceUIDTag};
 		/// <summary>
 		/// Key tags of the image level
 		/// </summary>
