@@ -240,40 +240,40 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             switch (pmsRepresentation)
             {
                 case DefConstants.PMSVRBulkData:
-                    return ((IBulkData[]) dor.GetBulkData(tag));
+                    return dor.GetBulkData(tag);
                 case DefConstants.PMSVRByteArray:
                 case DefConstants.PMSVRByteArrayBinaryOnly:
-                    return ((byte[]) dor.GetByte(tag));
+                    return dor.GetByte(tag);
                 case DefConstants.PMSVRDataObject:
                 case DefConstants.PMSVRDataObjectArray:
-                    return ((IDataObject[]) dor.GetDataObject(tag));
+                    return dor.GetDataObject(tag);
                 case DefConstants.PMSVRDataROID:
                 case DefConstants.PMSVRDataROIDArray:
-                    return ((string[]) dor.GetDataROID(tag));
+                    return dor.GetDataROID(tag);
                 case DefConstants.PMSVRDouble:
                 case DefConstants.PMSVRDoubleArray:
-                    return ((double[]) dor.GetDouble(tag));
+                    return dor.GetDouble(tag);
                 case DefConstants.PMSVRInt16:
                 case DefConstants.PMSVRInt16Array:
-                    return ((short[]) dor.GetInt16(tag));
+                    return dor.GetInt16(tag);
                 case DefConstants.PMSVRInt32:
                 case DefConstants.PMSVRInt32Array:
-                    return ((int[]) (dor.GetInt32(tag)));
+                    return dor.GetInt32(tag);
                 case DefConstants.PMSVRInt64:
                 case DefConstants.PMSVRInt64Array:
-                    return ((long[]) dor.GetInt64(tag));
+                    return dor.GetInt64(tag);
                 case DefConstants.PMSVRSingle:
                 case DefConstants.PMSVRSingleArray:
-                    return ((float[]) dor.GetSingle(tag));
+                    return dor.GetSingle(tag);
                 case DefConstants.PMSVRString:
                 case DefConstants.PMSVRStringArray:
-                    return ((string[]) dor.GetString(tag));
+                    return dor.GetString(tag);
                 case DefConstants.PMSVRUInt16:
                 case DefConstants.PMSVRUInt16Array:
-                    return ((ushort[]) dor.GetUInt16(tag));
+                    return dor.GetUInt16(tag);
                 case DefConstants.PMSVRUInt32:
                 case DefConstants.PMSVRUInt32Array:
-                    return ((uint[]) dor.GetUInt32(tag));
+                    return dor.GetUInt32(tag);
                 default:
                     return null;
             }
