@@ -8,7 +8,7 @@ long sourceOffset, byte[] dest, long destOffset, long count) { checked { SBytesT
 destOffset, (int) count); } } public static void SBytesToBytes(sbyte[] source, byte[] dest, int count) { if
 (source.Length >= BlockCopyTresholdByte) { Buffer.BlockCopy(source, 0, dest, 0, count); return; } for (int i = 0; i < count;
 i++) { dest[i] = (byte)source[i]; } } public static void SBytesToBytes(sbyte[] source, byte[] dest, long count) {
-SBytesToBytes(source, 0, dest, 0, checked((int) ((int)count))); } public static void SBytesToBytes(sbyte[] source, byte[] dest) {
+SBytesToBytes(source, 0, dest, 0, checked((int)count)); } public static void SBytesToBytes(sbyte[] source, byte[] dest) {
 if (source.Length >= BlockCopyTresholdByte) { Buffer.BlockCopy(source, 0, dest, 0, source.Length); return; } for (int i = 0;
 i < source.Length; i++) { dest[i] = (byte)source[i]; } } public static void BytesToSBytes(byte[] source, int sourceOffset,
 sbyte[] dest, int destOffset, int count) { if (count >= BlockCopyTresholdByte) { Buffer.BlockCopy(source, sourceOffset, dest,
@@ -17,7 +17,7 @@ public static void BytesToSBytes(byte[] source, long sourceOffset, sbyte[] dest,
 BytesToSBytes(source, (int)sourceOffset, dest, (int)destOffset, (int) count); } } public static void BytesToSBytes(byte[] source,
 sbyte[] dest, int count) { if (source.Length >= BlockCopyTresholdByte) { Buffer.BlockCopy(source, 0, dest, 0, count); return;
 } for (int i = 0; i < count; i++) { dest[i] = (sbyte)source[i]; } } public static void BytesToSBytes(byte[] source, sbyte[]
-dest, long count) { BytesToSBytes(source, 0, dest, 0, checked((int) ((int)count))); } public static void BytesToSBytes(byte[]
+dest, long count) { BytesToSBytes(source, 0, dest, 0, checked((int)count)); } public static void BytesToSBytes(byte[]
 source, sbyte[] dest) { if (source.Length >= BlockCopyTresholdByte) { Buffer.BlockCopy(source, 0, dest, 0, source.Length);
 return; } for (int i = 0; i < source.Length; i++) { dest[i] = (sbyte)source[i]; } } public static void Int16sToUInt16s(short[]
 source, int sourceOffset, ushort[] dest, int destOffset, int count) { if (count >= BlockCopyTresholdInt16) {
@@ -27,7 +27,7 @@ dest, long destOffset, long count) { checked { Int16sToUInt16s(source, (int)sour
 } } public static void Int16sToUInt16s(short[] source, ushort[] dest, int count) { if (source.Length >=
 BlockCopyTresholdInt16) { Buffer.BlockCopy(source, 0, dest, 0, 2 * count); return; } for (int i = 0; i < count; i++) {
 dest[i] = (ushort)source[i]; } } public static void Int16sToUInt16s(short[] source, ushort[] dest, long count) {
-Int16sToUInt16s(source, 0, dest, 0, checked((int) ((int)count))); } public static void Int16sToUInt16s(short[] source, ushort[]
+Int16sToUInt16s(source, 0, dest, 0, checked((int)count)); } public static void Int16sToUInt16s(short[] source, ushort[]
 dest) { if (source.Length >= BlockCopyTresholdInt16) { Buffer.BlockCopy(source, 0, dest, 0, 2 * source.Length); return; } for
 (int i = 0; i < source.Length; i++) { dest[i] = (ushort)source[i]; } } public static void UInt16sToInt16s(ushort[] source,
 int sourceOffset, short[] dest, int destOffset, int count) { if (count >= BlockCopyTresholdInt16) { Buffer.BlockCopy(source,
@@ -36,7 +36,7 @@ int sourceOffset, short[] dest, int destOffset, int count) { if (count >= BlockC
 long count) { checked { UInt16sToInt16s(source, (int)sourceOffset, dest, (int)destOffset, (int) count); } } public static void
 UInt16sToInt16s(ushort[] source, short[] dest, int count) { if (source.Length >= BlockCopyTresholdInt16) { Buffer.BlockCopy
 (source, 0, dest, 0, 2 * count); return; } for (int i = 0; i < count; i++) { dest[i] = (short)source[i]; } } public static void
-UInt16sToInt16s(ushort[] source, short[] dest, long count) { UInt16sToInt16s(source, 0, dest, 0, checked((int) ((int)count)));
+UInt16sToInt16s(ushort[] source, short[] dest, long count) { UInt16sToInt16s(source, 0, dest, 0, checked((int)count));
 } public static void UInt16sToInt16s(ushort[] source, short[] dest) { if (source.Length >= BlockCopyTresholdInt16) {
 Buffer.BlockCopy(source, 0, dest, 0, 2 * source.Length); return; } for (int i = 0; i < source.Length; i++) { dest[i] = (short)
 source[i]; } } public static void UInt32sToInt32s(uint[] source, int sourceOffset, int[] dest, int destOffset, int count) { if
@@ -46,7 +46,7 @@ long sourceOffset, int[] dest, long destOffset, long count) { checked { UInt32sT
 destOffset, (int) count); } } public static void UInt32sToInt32s(uint[] source, int[] dest, int count) { if (source.Length >=
 BlockCopyTresholdInt32) { Buffer.BlockCopy(source, 0, dest, 0, 4 * count); return; } for (int i = 0; i < count; i++) { dest[i]
 = (int)source[i]; } } public static void UInt32sToInt32s(uint[] source, int[] dest, long count) { UInt32sToInt32s(source, 0,
-dest, 0, checked((int) ((int)count))); } public static void UInt32sToInt32s(uint[] source, int[] dest) { if (source.Length >=
+dest, 0, checked((int)count)); } public static void UInt32sToInt32s(uint[] source, int[] dest) { if (source.Length >=
 BlockCopyTresholdInt32) { Buffer.BlockCopy(source, 0, dest, 0, 4 * source.Length); return; } for (int i = 0; i < source.Length;
 i++) { dest[i] = (int)source[i]; } } public static void Int32sToUInt32s(int[] source, int sourceOffset, uint[] dest, int
 destOffset, int count) { if (count >= BlockCopyTresholdInt32) { Buffer.BlockCopy(source, 4 * sourceOffset, dest, 4 * destOffset,
@@ -55,7 +55,7 @@ destOffset, int count) { if (count >= BlockCopyTresholdInt32) { Buffer.BlockCopy
 checked { Int32sToUInt32s(source, (int) sourceOffset, dest, (int) destOffset, (int) count); } } public static void
 Int32sToUInt32s(int[] source, uint[] dest, int count) { if (source.Length >= BlockCopyTresholdInt32) { Buffer.BlockCopy
 (source, 0, dest, 0, 4 * count); return; } for (int i = 0; i < count; i++) { dest[i] = (uint)source[i]; } } public static void
-Int32sToUInt32s(int[] source, uint[] dest, long count) { Int32sToUInt32s(source, 0, dest, 0, checked((int) ((int)count))); }
+Int32sToUInt32s(int[] source, uint[] dest, long count) { Int32sToUInt32s(source, 0, dest, 0, checked((int)count)); }
 public static void Int32sToUInt32s(int[] source, uint[] dest) { if (source.Length >= BlockCopyTresholdInt32) {
 Buffer.BlockCopy(source, 0, dest, 0, 4 * source.Length); return; } for (int i = 0; i < source.Length; i++)
 { dest[i] = (uint)source[i]; } } private static void SBytesToBytesBlockCopy(sbyte[] sbytes, byte[] bytes) {
