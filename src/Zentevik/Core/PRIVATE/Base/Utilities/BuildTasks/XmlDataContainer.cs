@@ -41,7 +41,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BuildTasks
         {
             get
             {
-                return (Int32)this.dataElementsList.Count;
+                return this.dataElementsList.Count;
             }
         }
 
@@ -50,7 +50,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BuildTasks
         {
             get
             {
-                return (Int32)this.displayTypesList.Count;
+                return this.displayTypesList.Count;
             }
         }
 
@@ -59,7 +59,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BuildTasks
         {
             get
             {
-                return (Int32)this.fontContextsList.Count;
+                return this.fontContextsList.Count;
             }
         }
 
@@ -68,7 +68,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BuildTasks
         {
             get
             {
-                return (Int32)this.translatedLanguagesList.Count;
+                return this.translatedLanguagesList.Count;
             }
         }
 
