@@ -486,13 +486,13 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 						while(true) {
 							c = NextChar();
 							if('0' <= c && c <= '9') {
-								total = total*16 + (int)(c - '0');
+								total = total*16 + (c - '0');
 							}
 							else if('a' <= c && c <= 'f') {
-								total = total*16 + (int)(c - 'a' + 10);
+								total = total*16 + (c - 'a' + 10);
 							}
 							else if('A' <= c && c <= 'F') {
-								total = total*16 + (int)(c - 'A' + 10);
+								total = total*16 + (c - 'A' + 10);
 							}
 							else {
 								break;
