@@ -104,7 +104,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 		const int inBufferSize = 16384; // 16K
 		int inBufferIndex;
 		int inBufferAvailable;
-		char [] inBuffer = new char[16384];
+		char [] inBuffer = new char[inBufferSize];
 
 		public void Init(System.IO.Stream inputStream) { // for intercept resources.
 			this.input = new StreamReader( inputStream );
