@@ -344,7 +344,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 			int len = accept.Length;
 
 			// verify word, quote, letter, number style tokens
-			if(ttype == -3 || ttype == '"' || ttype == '\'')
+			if(ttype == TT_WORD || ttype == '"' || ttype == '\'')
 			{
 				if(len == svalLength)
 				{
@@ -388,19 +388,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 			String value;
 			switch(ttype)
 			{
-				case -1:	// end of file
+				case TT_EOF:	// end of file
 					value = "EOF";
 					break;
 
-				case 10:	// end of line
+				case EOL:	// end of line
 					value = "EOL";
 					break;
 
-				case -3:	// word
+				case TT_WORD:	// word
 					value = Sval;
 					break;
 
-				case -2:	// number
+				case TT_NUMBER:	// number
 					value = "n=" + nval;
 					break;
 
@@ -434,7 +434,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 
 			if (c < 0)
 			{
-				this.ttype = -1;
+				this.ttype = TT_EOF;
 				return this.ttype;
 			}
                 
@@ -450,7 +450,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 					}
 					if (this.eolIsSignificantP) {
 						this.peekc = c;
-						this.ttype = 10;
+						this.ttype = EOL;
 						return this.ttype;
 					}
 				}
@@ -460,7 +460,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 						this.lineNo++;
 						if (this.eolIsSignificantP) {
 							this.peekc = ' ';
-							this.ttype = 10;
+							this.ttype = EOL;
 							return this.ttype;
 						}
 					}
@@ -469,7 +469,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 				}
 				if (c < 0) 
 				{
-					this.ttype = -1;
+					this.ttype = TT_EOF;
 					return this.ttype;
 				}
 
@@ -500,7 +500,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 						}
 						this.peekc = c;
 						this.nval = total;
-						this.ttype = -2;
+						this.ttype = TT_NUMBER;
 						return this.ttype;
 					}
 					c = c2;
@@ -534,7 +534,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 						}
 						this.peekc = c;
 						this.svalLength = i;
-						this.ttype = -3;
+						this.ttype = TT_WORD;
 						return this.ttype;
 					}
 
@@ -593,7 +593,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 				this.peekc = c;
 				this.nval = (neg ? -v : v);
 
-				this.ttype = -2;
+				this.ttype = TT_NUMBER;
 				return this.ttype;
 			}
 
@@ -619,7 +619,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 
 				this.peekc = c;
 				this.svalLength = i;
-				this.ttype = -3;
+				this.ttype = TT_WORD;
 				return this.ttype;
 			}
 
@@ -759,7 +759,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream {
 							this.lineNo++;
 						if (c < 0) 
 						{
-							this.ttype = -1;
+							this.ttype = TT_EOF;
 							return this.ttype;
 						}
 						star = c;
