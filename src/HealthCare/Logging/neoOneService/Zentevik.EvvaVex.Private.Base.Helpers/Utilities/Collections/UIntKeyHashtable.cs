@@ -323,7 +323,7 @@ public sealed class UIntKeyHashtable : IDictionary
 	
 	private static int GetIndex(uint key, int size)
 	{
-		return ((int) (((uint) key) & 0x7FFFFFFF) % size);
+		return (int)(key & 0x7FFFFFFF) % size;
 	}
 	
 	//**************** IDictionnary implementation ******************
@@ -738,7 +738,7 @@ public sealed class UIntKeyHashtable : IDictionary
 			{
 				UIntKeyHashtableEntry tmpUIntKeyHashtableEntry = entry;
 				entry = tmpUIntKeyHashtableEntry.next;
-				return (type == EnumeratorType.Keys) ? tmpUIntKeyHashtableEntry.hash:  (object) tmpUIntKeyHashtableEntry.val;
+				return (type == EnumeratorType.Keys) ? tmpUIntKeyHashtableEntry.hash:  tmpUIntKeyHashtableEntry.val;
 			}
 			throw new ArgumentOutOfRangeException("KeyOrValueEnumerator");
 		}
