@@ -127,8 +127,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 			{
 				foreach (KeyValuePair<Delegate, ActiveQueue> entry in mapListenerVsActiveEventsQueue)
 				{
-					Delegate eventHandler = entry.Key as Delegate;
-					ActiveQueue pcq = entry.Value as ActiveQueue;
+					Delegate eventHandler = entry.Key;
+					ActiveQueue pcq = entry.Value;
 
 					pcq.FireAndForget(new TargetInfo(new FaultyClientsHandler(RemoveSubscriber), eventHandler, eventData));
 
