@@ -41,7 +41,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Brokering
             {
                 if (this.type == null)
                 {
-                    Assembly assembly = AssemblyUtil.Load(assemblyName) as Assembly;
+                    Assembly assembly = AssemblyUtil.Load(assemblyName);
                     this.type = assembly.GetType(typeName);
 				}
                 return this.type;
