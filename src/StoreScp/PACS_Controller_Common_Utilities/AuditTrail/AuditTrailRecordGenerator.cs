@@ -375,7 +375,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
                 //in the case of storerootlevel and in the case of forwarding.
                 StringSUIDAndParentSeqPair item = pushHistory[parentSeqNum - 1];
                 parentSeqNum = item.ParentSeqNum;
-                suid = (string)item.Suid;
+                suid = item.Suid;
             }
 
             if (string.IsNullOrEmpty(suid))
@@ -497,7 +497,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
                 //in the case of storerootlevel and in the case of forwarding.
                 StringSUIDAndParentSeqPair item = pushHistory[parentSeqNum - 1];
                 parentSeqNum = item.ParentSeqNum;
-                suid = (string)item.Suid;
+                suid = item.Suid;
             }
 
             if (string.IsNullOrEmpty(suid))
