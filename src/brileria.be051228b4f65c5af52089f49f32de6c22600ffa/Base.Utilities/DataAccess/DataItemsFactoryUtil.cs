@@ -1803,7 +1803,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
             }
             else
             {
-                int pmsVR = (int)attributeDefinition.Representation;
+                int pmsVR = attributeDefinition.Representation;
                 SetAttribute(dataObject, tag, pmsVR, val);
             }
         }
