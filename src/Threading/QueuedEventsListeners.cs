@@ -78,7 +78,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
             {
                 try
                 {
-                    callbackMessage.callbackDelegate.DynamicInvoke((object[])callbackMessage.data);
+                    callbackMessage.callbackDelegate.DynamicInvoke(callbackMessage.data);
                 }
                 catch
                 {
