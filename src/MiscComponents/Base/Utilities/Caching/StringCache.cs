@@ -70,7 +70,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Caching
 					if (stringCacheReference == null)
 					{
 						newCleaner = new Cleaner();
-						stringCacheReference = new WeakReference((object) newCleaner);
+						stringCacheReference = new WeakReference(newCleaner);
 					}
 					else
 					{
@@ -84,7 +84,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Caching
 						if (newCleaner == null || newCleaner.UsedCount > 10)
 						{
 							newCleaner = new Cleaner();
-							stringCacheReference = new WeakReference((object) newCleaner);
+							stringCacheReference = new WeakReference(newCleaner);
 						}
 						else
 						{
