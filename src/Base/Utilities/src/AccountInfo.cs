@@ -202,7 +202,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities
                                                    "\\PMS\\PMW\\" + NativeUtilities.PlatformUtil.GetEnvironmentString("PMW_VERSION") +
                                                    "\\FieldService\\Trace\\InteractiveUserInfo.dat";
 
-                        hFile = NativeUtilities.Win32Native.CreateFile(servicesTracePath, (uint)NativeUtilities.Win32Native.GENERIC_READ, (uint)NativeUtilities.Win32Native.FILE_SHARE_READ, IntPtr.Zero, (uint)NativeUtilities.Win32Native.OPEN_EXISTING, (uint)NativeUtilities.Win32Native.FILE_ATTRIBUTE_NORMAL, IntPtr.Zero);
+                        hFile = NativeUtilities.Win32Native.CreateFile(servicesTracePath, NativeUtilities.Win32Native.GENERIC_READ, NativeUtilities.Win32Native.FILE_SHARE_READ, IntPtr.Zero, NativeUtilities.Win32Native.OPEN_EXISTING, NativeUtilities.Win32Native.FILE_ATTRIBUTE_NORMAL, IntPtr.Zero);
 
                         if (hFile == IntPtr.Zero || (int)hFile == -1)
                         {
@@ -282,7 +282,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities
                 //Third member is list of groups each of 520 chars in length.
                 groupMembership = new string[groupCount];
                 int currOffset = GroupListStartPoint;
-                for (int i = 0; i < (uint)groupCount; i++)
+                for (int i = 0; i < groupCount; i++)
                 {
                     groupMembership[i] = Marshal.PtrToStringUni(userAccPtr + currOffset);
                     currOffset += MaxCharsOffset; // New group name after offset of 1040;                    
