@@ -77,7 +77,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                             if (SystemConstants.BackDoors && @"TRUE".Equals(Environment.ExpandEnvironmentVariables(@"%USE_DUMMY_CONFIG%"), StringComparison.InvariantCultureIgnoreCase))
                             {
                                 repository = Base.Utilities.Brokering.Factory.CreateConfigRepository();
-                                IDataObjectWriteAccess configWriteAccess = (IDataObjectWriteAccess)Base.Utilities.Brokering.Broker.CreateInstance("IDataObject", (string)null);
+                                IDataObjectWriteAccess configWriteAccess = (IDataObjectWriteAccess)Base.Utilities.Brokering.Broker.CreateInstance("IDataObject", null);
                                 ((IDataObject)configWriteAccess).Init(@"ConfigurationObject");
                                 configWriteAccess.SetString(Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.SystemUri.Value, 15, -1, new string[] { @"InformationModels/Config/DummySetupRegistry.xml" });
                                 repository.Init((IDataObject)configWriteAccess);
@@ -213,7 +213,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                             IDataObject configDataObject = null;
 
                             configDataObject = (IDataObject)contextBroker.CreateInstance(@"IDataObject");
-                            configDataObject.Init((String)null);
+                            configDataObject.Init(null);
 
                             String[] FileName = new string[] { value };
                             ((IDataObjectWriteAccess)configDataObject).SetString(Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.SystemUri.Value, 15, -1, FileName);
