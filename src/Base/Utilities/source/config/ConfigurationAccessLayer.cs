@@ -79,7 +79,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                                 repository = Base.Utilities.Brokering.Factory.CreateConfigRepository();
                                 IDataObjectWriteAccess configWriteAccess = (IDataObjectWriteAccess)Base.Utilities.Brokering.Broker.CreateInstance("IDataObject", null);
                                 ((IDataObject)configWriteAccess).Init(@"ConfigurationObject");
-                                configWriteAccess.SetString(Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.SystemUri.Value, 15, -1, new string[] { @"InformationModels/Config/DummySetupRegistry.xml" });
+                                configWriteAccess.SetString(Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.SystemUri.Value, DataType.cString, -1, new string[] { @"InformationModels/Config/DummySetupRegistry.xml" });
                                 repository.Init((IDataObject)configWriteAccess);
                             }
                             else
@@ -216,7 +216,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                             configDataObject.Init(null);
 
                             String[] FileName = new string[] { value };
-                            ((IDataObjectWriteAccess)configDataObject).SetString(Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.SystemUri.Value, 15, -1, FileName);
+                            ((IDataObjectWriteAccess)configDataObject).SetString(Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.SystemUri.Value, DataType.cString, -1, FileName);
 
                             configRepository = (IDataRepository)Base.Utilities.Brokering.Broker.CreateInstance(@"ConfigurationRepository", @"DEFAULT");
 
