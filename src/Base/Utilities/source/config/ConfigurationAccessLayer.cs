@@ -487,7 +487,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
                     return new Zentevik.EvvaVex.Private.Base.Utilities.Collections.OrderedCollection();
 
                 IDataQueryExpression expr = expressionFactory.Equals(Public.Base.Foundation.ToolKit.DataAccess.RepositoryID.Value, mainRepoIDValue);
-                // fix 264659: use SQL query's "NOT" operator rather than java operation.
+                // use SQL query's "NOT" operator rather than java operation.
                 IDataQueryExpression notEqual = expressionFactory.Not(expr);
                 return QueryHelper(@"DICOMNetworkRepository", notEqual);
             }
