@@ -27,7 +27,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
     protected SerializedDataObject(SerializationInfo info, StreamingContext context) 
     {
       string dataString = info.GetString("DataObject");
-      dataobject = StreamerUtil.ReadDataObjectFromXMLString(dataString, (IDataDictionary)null);
+      dataobject = StreamerUtil.ReadDataObjectFromXMLString(dataString, null);
     }
 
     //This method is called when serializing a SerializedDataObject object and is needed for us 
@@ -35,7 +35,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
     [SecurityPermission(SecurityAction.LinkDemand, Flags=SecurityPermissionFlag.SerializationFormatter)]
       public virtual void GetObjectData(SerializationInfo info, StreamingContext context) 
     {
-      info.AddValue("DataObject", StreamerUtil.WriteDataObjectToXMLString(dataobject, (IDataDictionary)null));
+      info.AddValue("DataObject", StreamerUtil.WriteDataObjectToXMLString(dataobject, null));
     }
     #region ISerializedDataObject Members
     public IDataObject IDataObject
