@@ -111,7 +111,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.DataAccess
         public static string StreamDataObject(
             IDataObject parameters, bool xml, bool filter)
         {
-            return StreamDataObject(parameters, xml, filter, (string)null);
+            return StreamDataObject(parameters, xml, filter, null);
         }
         public static IPersistentDataObject ReadFromFile(string fileName,
                                                IDataDictionary dataDictionary,
