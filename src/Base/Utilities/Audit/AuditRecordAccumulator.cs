@@ -410,16 +410,14 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Audit
                 }
                 else
                 {
-                    int one = 1;
-                    cuidToNumOfInst[cuid] = one;
+                    cuidToNumOfInst[cuid] = 1;
                 }
             }
             else
             {
                 cuidToNumOfInst = new Dictionary<string,int>();
 
-                int one = 1;
-                cuidToNumOfInst[cuid] = one;
+                cuidToNumOfInst[cuid] = 1;
 
                 this.suidToMapOfCuidAndNum[suid] = cuidToNumOfInst;
             }
