@@ -313,8 +313,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.CRC
 		/// <returns></returns>
 		protected virtual bool CheckInputConditions()
 		{
-			string expChange = Environment.ExpandEnvironmentVariables(crcInputPath);
-			crcInputPath = expChange;
+			crcInputPath = Environment.ExpandEnvironmentVariables(crcInputPath);
 
 			if (Directory.Exists(crcInputPath) == false)
 			{
@@ -342,8 +341,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.CRC
 				}
 				else
 				{
-					string expChangeout = Environment.ExpandEnvironmentVariables(crcOutPutFilePath);
-					crcOutPutFilePath = expChangeout;
+					crcOutPutFilePath = Environment.ExpandEnvironmentVariables(crcOutPutFilePath);
 				}
 
 				if ((crcOutPutFilePath != null) && (File.Exists(crcOutPutFilePath) == true))
