@@ -126,7 +126,6 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
             pendingResult = result;
             pendingCallback = internalCallback;
 			int hr = ReadFileEx(file, buffer, requestBytes, lpOverlapped, internalCallback);
-			int errorCode = Marshal.GetLastWin32Error();
 			if (hr == 0)
             {
                 result.actualReadBytes = 0;
