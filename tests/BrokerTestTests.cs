@@ -45,7 +45,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                         Assert.StartsWith("Alias Nonexisting is not defined in broker context DICOM" + Environment.NewLine, output.ToString());
                         Assert.DoesNotContain("IString", output.ToString());
 
-                        // after Main the process waits for the trust check (DESIGN.md §3): it reports the rebuilt,
+                        // after Main the process waits for the trust check (see README, The assembly trust check): it reports the rebuilt,
                         // unsigned library untrusted and ends the process by Environment.FailFast 30 s after start
                         Task<string> rest = Task.Run(() => process.StandardOutput.ReadToEnd());
                         Assert.True(process.WaitForExit(60000), "BrokerTest still runs 60 s after Main");

@@ -13,7 +13,7 @@ namespace System.Runtime.CompilerServices
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
 {
     /// <summary>
-    /// The one place where the tests step behind the assembly trust check (DESIGN.md §3): the test
+    /// The one place where the tests step behind the assembly trust check (see README, The assembly trust check): the test
     /// assemblies are rebuilt and unsigned, so with the check on BootStrap would end the test process.
     /// Runs when this assembly loads, before any test touches BootStrap.
     /// </summary>
