@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using Xunit;
+using Zentevik.EvvaVex.Private.Base.Utilities.IO;
 using Zentevik.EvvaVex.Private.Base.Utilities.NativeUtilities;
 
 namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
@@ -43,6 +44,27 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                     Marshal.FreeHGlobal(memory);
                     reader.Close();
                 }
+            }
+        }
+
+        [Fact]
+        public void FileAccessor_GivesTheWholeSizeOfAFileOverFourGigabytes()
+        {
+            using (var dir = new TempFolder())
+            {
+                // a sparse file whose low 32 bits of size are all ones
+                string file = dir.File("large.bin");
+                using (FileStream stream = File.Create(file))
+                {
+                    stream.Seek(0x1FFFFFFFEL, SeekOrigin.Begin);
+                    stream.WriteByte(1);
+                }
+
+                var reader = new FileAccessor();
+                Assert.True(reader.OpenExisting(file) > 0);
+                Assert.Equal(0x1FFFFFFFFL, reader.GetFileSize());
+                reader.Close();
+                Assert.Equal(0x1FFFFFFFFL, new RandomAccessFileByteInputStream(file).Length);
             }
         }
 

@@ -23,5 +23,17 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
             Assert.True(Task.Run(() => text.SkipLine()).Wait(5000), "SkipLine must stop at the end of input");
             Assert.False(text.MoreTokens());
         }
+
+        [Fact]
+        public void TextStream_ParsesDecimalsAgainOnceNumbersAreNoLongerTakenAsStrings()
+        {
+            var text = new TextStream();
+            text.Init(new StringReader("1.5 .25"));
+
+            text.ParseNumberAsString(true);
+            Assert.True(text.AcceptString("1.5"));
+            text.ParseNumberAsString(false);
+            Assert.True(text.AcceptDouble(0.25));
+        }
     }
 }

@@ -71,5 +71,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Null(container.DataElement(0).Semantics);
             }
         }
+
+        [Fact]
+        public void XmlDataContainer_LabelsATranslationWithTheTargetLanguageOfItsFile()
+        {
+            using (var dir = new TempFolder())
+            {
+                var container = new XmlDataContainer();
+                Assert.True(container.ReadTranslatedLanguagesFromFileIntoList(dir.File("de.xlf", "<xliff><file source-language=\"en\" target-language=\"de\"><body>" +
+                    "<trans-unit id=\"string.ok\"><source>OK</source><target>Einverstanden</target></trans-unit></body></file></xliff>")));
+
+                Assert.Equal("de", container.TranslatedLanguage(0).Language);
+                Assert.Equal("Einverstanden", container.TranslatedLanguage(0).TargetValue[0]);
+            }
+        }
     }
 }

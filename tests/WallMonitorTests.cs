@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Xunit;
 using Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping;
 using Zentevik.EvvaVex.Private.Base.Utilities.Metrics;
@@ -37,6 +38,38 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 var cockpit = PublishedCockpitInfoProviders.GetAllProviders().Single(p => p.ShortName == "WallMonitor");
                 return new[] { cockpit.Info(true), cockpit.Info(false) };
             }
+
+            public string ReportWhileAnotherThreadReads()
+            {
+                RuntimeHelpers.RunModuleConstructor(typeof(Monitored).Module.ModuleHandle);
+
+                Wall.RootPut("WallMonitor", true);
+                WallLoader.Init();
+
+                Wall root = Wall.RootGetWall();
+                var cockpit = PublishedCockpitInfoProviders.GetAllProviders().Single(p => p.ShortName == "WallMonitor");
+                var reader = new Thread(() =>
+                {
+                    for (int i = 0; i < 20000; i++)
+                    {
+                        root.GetString("WallMonitorTestsRead" + i, "x");
+                    }
+                });
+                reader.Start();
+                try
+                {
+                    // each report walks the entries while the reader adds new ones
+                    while (reader.IsAlive)
+                    {
+                        cockpit.Info(true);
+                    }
+                }
+                finally
+                {
+                    reader.Join();
+                }
+                return cockpit.Info(false);
+            }
         }
 
         [Fact]
@@ -60,6 +93,22 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Tests
                 Assert.Contains("WallMonitorTestsCount = (int) 7" + Environment.NewLine, info[1]);
                 Assert.Contains("WallMonitorTestsSub = (Wall) {" + Environment.NewLine + "  Ratio = (double) 0.5" + Environment.NewLine, info[1]);
                 Assert.DoesNotContain("WallMonitorTestsBefore", info[1]);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void Monitoring_ReportsToTheCockpitWhileAnotherThreadReadsTheWall()
+        {
+            AppDomain domain = AppDomain.CreateDomain("wall monitor race", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var monitored = (Monitored)domain.CreateInstanceAndUnwrap(typeof(Monitored).Assembly.FullName, typeof(Monitored).FullName);
+
+                Assert.Contains("WallMonitorTestsRead19999 = (string) x", monitored.ReportWhileAnotherThreadReads());
             }
             finally
             {

@@ -238,40 +238,40 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BootStrapping
 
                 changeCountSeen = changeCount;
                 previousInfoDetails = details;
+                if (instance != null && changeCount > 0)
+                {
+                    nrWalls = 0;
+                    nrTopWalls = 0;
+                    nrWallEntries = 0;
+                    nrTopWallEntries = 0;
+                    info = new StringBuilder(16000);
+                    info.Append("WallMonitor (Changecount=");
+                    info.Append(changeCountSeen);
+                    info.AppendLine("):");
+                    info.AppendLine();
+                    rootWall.Info(ref info, "", details, true);
+                    info.AppendLine();
+                    info.Append("<");
+                    info.Append(nrWallEntries);
+                    info.Append(" wall entries, of which ");
+                    info.Append(nrTopWallEntries);
+                    info.Append(" are toplevel; ");
+                    info.Append(nrWalls);
+                    info.Append(" subWalls, of which ");
+                    info.Append(nrTopWalls);
+                    info.Append(" are toplevel>");
+                    info.AppendLine();
+                    info.Append("<Length: ");
+                    info.Append(info.Length);
+                    info.Append(">");
+                    previousInfo = info.ToString();
+                }
+                else
+                {
+                    previousInfo = "no WallMonitor enabled via Wall," + Environment.NewLine + " use \'WallMonitor = (boolean)true\'";
+                }
+                return previousInfo;
             }
-            if (instance != null && changeCount > 0)
-            {
-                nrWalls = 0;
-                nrTopWalls = 0;
-                nrWallEntries = 0;
-                nrTopWallEntries = 0;
-                info = new StringBuilder(16000);
-                info.Append("WallMonitor (Changecount=");
-                info.Append(changeCountSeen);
-                info.AppendLine("):");
-                info.AppendLine();
-                rootWall.Info(ref info, "", details, true);
-                info.AppendLine();
-                info.Append("<");
-                info.Append(nrWallEntries);
-                info.Append(" wall entries, of which ");
-                info.Append(nrTopWallEntries);
-                info.Append(" are toplevel; ");
-                info.Append(nrWalls);
-                info.Append(" subWalls, of which ");
-                info.Append(nrTopWalls);
-                info.Append(" are toplevel>");
-                info.AppendLine();
-                info.Append("<Length: ");
-                info.Append(info.Length);
-                info.Append(">");
-                previousInfo = info.ToString();
-            }
-            else
-            {
-                previousInfo = "no WallMonitor enabled via Wall," + Environment.NewLine + " use \'WallMonitor = (boolean)true\'";
-            }
-            return previousInfo;
         }
         #endregion
 

@@ -93,7 +93,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.IO
             openFile = new FileAccessor();
             openFile.OpenExisting(fileName);
             firstUse = false;
-            length = (openFile.GetFileSize() & 0xFFFFFFFFL);
+            length = openFile.GetFileSize();
             streamOffset = 0;
         }
 

@@ -355,8 +355,8 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Stream
         }
         else
         {
-			tokenizer.ParseNumbers();
 			tokenizer.OrdinaryChars('.', '.');
+			tokenizer.ParseNumbers();
         }
         return this;
     }

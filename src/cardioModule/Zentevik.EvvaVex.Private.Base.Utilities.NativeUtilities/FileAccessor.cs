@@ -37,10 +37,10 @@ GetMessage(iError)); } } return numberOfBytesRead; } public void Seek(long offse
 , null, 0/*FILE_BEGIN*/); if(bres ==false) { int iError = Marshal.GetLastWin32Error(); string str = "SetFilePointer() failed:"
 + GetMessage(iError); throw new Exception(str); } } public long GetPosition(){ long th; bool bres = SetFilePointerEx(handle, 0,
 &th, FILE_CURRENT); if(bres ==false) { int iError = Marshal.GetLastWin32Error(); string str = "GetPosition() failed:" +
-GetMessage(iError); throw new Exception(str); } return th; } public int GetFileSize() { int fileSize = GetFileSize(handle,
-null); if (fileSize ==-1) // we had an error
+GetMessage(iError); throw new Exception(str); } return th; } public long GetFileSize() { int fileSizeHigh = 0; int fileSize = GetFileSize(handle,
+&fileSizeHigh); if (fileSize ==-1 && Marshal.GetLastWin32Error() != 0) // we had an error
 { int res = GetLastError(); string s = GetMessage(res); throw new IOException(
-"Error getting file size: " + s.ToString()); } return fileSize; } public void Close(){ CloseHandle(handle); handle =
+"Error getting file size: " + s.ToString()); } return ((long)fileSizeHigh << 32) | (uint)fileSize; } public void Close(){ CloseHandle(handle); handle =
 0; } public bool Flush() { return FlushFileBuffers(handle); } public int OpenWriting(string theFileName) {
 fileName = theFileName; handle = CreateFile(fileName, GENERIC_WRITE | GENERIC_READ, (uint)FileShare.ReadWrite, 0,
 (uint)FileMode.OpenOrCreate, 0, 0 ); if(handle == 0 || handle == -1) { int iError=Marshal.GetLastWin32Error() ;if(iError==32 ||

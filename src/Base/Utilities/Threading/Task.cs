@@ -388,13 +388,19 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Threading
 		public static InvokeOnThread GetNamedCommonThread(string name)
 		{
 			InvokeOnThread result = null;
+			bool found;
 			
 			if (name == null)
 			{
 				throw new ArgumentNullException("Name can not be null");
 			}
 
-			if (!globalNamedThreads.TryGetValue(name, out result))
+			lock (globalNamedThreads)
+			{
+				found = globalNamedThreads.TryGetValue(name, out result);
+			}
+
+			if (!found)
 			{
 				lock (globalNamedThreads)
 				{

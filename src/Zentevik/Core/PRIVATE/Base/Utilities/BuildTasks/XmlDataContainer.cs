@@ -220,7 +220,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.BuildTasks
                 return false;
             }
 
-            translatedLanguage.Language = "nl";
+            translatedLanguage.Language = (string)doc.CreateNavigator().Evaluate("string(//@target-language)");
 
             //Select the Root
             xmlNodeList = doc.GetElementsByTagName("trans-unit");
